@@ -1,0 +1,8 @@
+using UI.AppMenu.Carousel;
+
+using UnityEngine;
+
+namespace Experience.SlideShow.Cards
+{
+    
+}

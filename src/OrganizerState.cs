@@ -1,0 +1,9 @@
+/// <summary>
+/// Transitioning is 0, so an unset field reads as Transitioning.
+/// </summary>
+public enum OrganizerState
+{
+    Transitioning,
+    Characters,
+    Pages
+}

@@ -1,0 +1,7 @@
+namespace SevenZip
+{
+  class DataErrorException : System.ApplicationException
+  {
+    public DataErrorException() : base("Data Error") { }
+  }
+}

@@ -1,0 +1,7 @@
+namespace SevenZip
+{
+  class InvalidParamException : System.ApplicationException
+  {
+    public InvalidParamException() : base("Invalid Parameter") { }
+  }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Mach.Serialization;
+using Mach.Serialization.Json;
+
+namespace Utilities
+{
+	public enum OutsideEventType
+	{
+		WebPage,
+		SharePanel,
+		Video
+	}
+	
+	/// <summary>
+	/// Member names are lower case, so ToString gives "app" and "content".
+	/// </summary>
+	public enum ShareCardType
+	{
+		app,
+		content
+	}
+}

@@ -1,0 +1,12 @@
+using Vuforia;
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// Empty subclass; all logic lives in the abstract base.
+    /// </summary>
+    public class VideoTextureRenderer : VideoTextureRendererAbstractBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Vuforia
+{
+	/// <summary>
+	/// Empty subclass; all logic lives in the abstract base.
+	/// </summary>
+	public class VirtualButtonBehaviour : VirtualButtonAbstractBehaviour
+	{						
+	}
+}
