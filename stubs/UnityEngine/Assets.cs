@@ -1,0 +1,139 @@
+// Stand-in for the Unity engine (UnityEngine): text assets, scriptable objects, asset bundles and Resources.
+// Resources.Load reads the app's files under Resources.root (src/Resources, set by the host).
+// Written from the callers in src/; see README.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public sealed class TextAsset : Object
+	{
+		readonly byte[] data;
+
+		public TextAsset(byte[] data)
+		{
+			this.data = data ?? new byte[0];
+		}
+
+		public byte[] bytes { get { return data; } }
+		public string text { get { return Encoding.UTF8.GetString(data); } }
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+			instance.name = type.Name;
+			return instance;
+		}
+	}
+
+	// A bundle file is the stand-in's own plainest format (see AssetBundle.CreateFromMemoryImmediate).
+	public class AssetBundle : Object
+	{
+		internal readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+		public Object mainAsset { get { return assets.Values.FirstOrDefault(); } }
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+		{
+			return new AssetBundle();
+		}
+
+		public bool Contains(string name)
+		{
+			return assets.ContainsKey(name);
+		}
+
+		public Object Load(string name)
+		{
+			Object asset;
+			return assets.TryGetValue(name, out asset) ? asset : null;
+		}
+
+		public Object Load(string name, Type type)
+		{
+			Object asset = Load(name);
+			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		public Object[] LoadAll()
+		{
+			return assets.Values.ToArray();
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			assets.Clear();
+		}
+	}
+
+	public static class Resources
+	{
+		// Where the app's Resources folder is; set by the host.
+		public static string root { get; set; } = "Resources";
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (string.IsNullOrEmpty(path))
+				return null;
+			string basePath = Path.Combine(root, path);
+			string directory = Path.GetDirectoryName(basePath);
+			if (!Directory.Exists(directory))
+				return null;
+			string file = Directory.GetFiles(directory, Path.GetFileName(basePath) + ".*").OrderBy(f => f).FirstOrDefault();
+			if (file == null)
+				return null;
+			Object asset = LoadFile(file, systemTypeInstance);
+			if (asset != null)
+				asset.name = Path.GetFileName(path);
+			return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		static Object LoadFile(string file, Type type)
+		{
+			string extension = Path.GetExtension(file).ToLowerInvariant();
+			byte[] data = File.ReadAllBytes(file);
+			if (extension == ".png" || extension == ".jpg" || extension == ".jpeg")
+			{
+				var texture = new Texture2D(2, 2);
+				texture.LoadImage(data);
+				return texture;
+			}
+			return new TextAsset(data);
+		}
+
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			return Object.FindObjectsOfType(type);
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation { isDone = true };
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+		}
+	}
+}

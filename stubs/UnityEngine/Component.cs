@@ -1,0 +1,138 @@
+// Stand-in for the Unity engine (UnityEngine): Component and Behaviour, with Unity 4's shortcuts.
+// Written from the callers in src/; see README.
+using System;
+using System.Runtime.Serialization;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		GameObject owner;
+
+		internal static Component Create(Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+				throw new ArgumentException("AddComponent asks for a type that is not a concrete component: " + type);
+			try
+			{
+				return (Component)Activator.CreateInstance(type, true);
+			}
+			catch (MissingMethodException)
+			{
+				return (Component)FormatterServices.GetUninitializedObject(type);
+			}
+		}
+
+		internal void Attach(GameObject go)
+		{
+			owner = go;
+		}
+
+		public GameObject gameObject { get { return owner; } }
+		public Transform transform { get { return owner != null ? owner.transform : null; } }
+
+		public override string name
+		{
+			get { return owner != null ? owner.name : base.name; }
+			set
+			{
+				if (owner != null)
+					owner.name = value;
+				else
+					base.name = value;
+			}
+		}
+
+		public string tag
+		{
+			get { return owner.tag; }
+			set { owner.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return owner.CompareTag(tag);
+		}
+
+		public Component GetComponent(Type type) { return owner.GetComponent(type); }
+		public T GetComponent<T>() { return owner.GetComponent<T>(); }
+		public Component GetComponent(string type) { return owner.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
+		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+		public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(); }
+
+		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
+		public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { owner.BroadcastMessage(methodName, parameter, options); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
+
+		// Unity 4 shortcuts
+		public Renderer renderer { get { return owner.renderer; } }
+		public Camera camera { get { return owner.camera; } }
+		public Animation animation { get { return owner.animation; } }
+		public Light light { get { return owner.light; } }
+		public Collider collider { get { return owner.collider; } }
+		public Rigidbody rigidbody { get { return owner.rigidbody; } }
+		public AudioSource audio { get { return owner.audio; } }
+		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
+
+		internal override void DestroyNow()
+		{
+			if (destroyed)
+				return;
+			if (this is Transform)
+				throw new InvalidOperationException("Can't destroy Transform component of '" + name + "'.");
+			DestroyComponent(owner != null && owner.IsInScene && owner.activeInHierarchy);
+			if (owner != null)
+				owner.RemoveComponent(this);
+		}
+
+		internal virtual void DestroyComponent(bool wasActive)
+		{
+			destroyed = true;
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool enabledValue = true;
+
+		public bool enabled
+		{
+			get { return enabledValue; }
+			set
+			{
+				if (enabledValue == value)
+					return;
+				enabledValue = value;
+				EnabledChanged(value);
+			}
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; }
+		}
+
+		internal void SetEnabledSilently(bool value)
+		{
+			enabledValue = value;
+		}
+
+		internal virtual void EnabledChanged(bool value)
+		{
+		}
+	}
+}

@@ -1,0 +1,504 @@
+// Stand-in for the Unity engine (UnityEngine): legacy Animation, Animator, audio and particles as plain
+// holders. Nothing is drawn or heard; a playing animation or audio source only moves its time on with the
+// frames and stops at the clip's end, so that code that waits for the end goes on.
+// Written from the callers in src/; see README.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum WrapMode
+	{
+		Default = 0,
+		Once = 1,
+		Clamp = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8,
+	}
+
+	public enum PlayMode
+	{
+		StopSameLayer = 0,
+		StopAll = 4,
+	}
+
+	public enum QueueMode
+	{
+		CompleteOthers = 0,
+		PlayNow = 2,
+	}
+
+	public enum AnimationCullingType
+	{
+		AlwaysAnimate = 0,
+		BasedOnRenderers = 1,
+		BasedOnClipBounds = 2,
+		BasedOnUserBounds = 3,
+	}
+
+	public sealed class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public string stringParameter;
+	}
+
+	public sealed class AnimationClip : Object
+	{
+		public float length { get; set; } = 1f;
+		public float frameRate { get; set; } = 60f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; } = true;
+
+		public void AddEvent(AnimationEvent evt)
+		{
+		}
+
+		internal void SampleAnimation(GameObject go, float time)
+		{
+		}
+	}
+
+	public sealed class AnimationState
+	{
+		internal Animation owner;
+		internal bool playing;
+
+		public AnimationClip clip { get; internal set; }
+		public string name { get; internal set; }
+		public float time { get; set; }
+		public float speed { get; set; } = 1f;
+		public float weight { get; set; }
+		public bool enabled { get; set; }
+		public int layer { get; set; }
+		public WrapMode wrapMode { get; set; }
+		public float length { get { return clip != null ? clip.length : 0f; } }
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+	}
+
+	// Frame-driven holders register here to move their time on.
+	internal static class Playback
+	{
+		internal static readonly List<Action<float>> tickers = new List<Action<float>>();
+		static bool hooked;
+
+		internal static void Hook()
+		{
+			if (hooked)
+				return;
+			hooked = true;
+			EngineLoop.FrameEnded += () =>
+			{
+				foreach (Action<float> tick in tickers.ToList())
+					tick(Time.deltaTime);
+			};
+		}
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> states = new List<AnimationState>();
+
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		public bool animatePhysics;
+		public AnimationCullingType cullingType;
+
+		public Animation()
+		{
+			Playback.Hook();
+			Playback.tickers.Add(Tick);
+		}
+
+		void Tick(float delta)
+		{
+			if (destroyed)
+			{
+				Playback.tickers.Remove(Tick);
+				return;
+			}
+			if (!enabled || gameObject == null || !gameObject.activeInHierarchy)
+				return;
+			foreach (AnimationState s in states.Where(s => s.playing))
+			{
+				s.time += delta * s.speed;
+				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+				if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever)
+					continue;
+				if ((s.speed >= 0f && s.time >= s.length) || (s.speed < 0f && s.time <= 0f))
+				{
+					s.playing = false;
+					s.enabled = false;
+					s.time = 0f;
+				}
+			}
+		}
+
+		public AnimationState this[string name]
+		{
+			get { return states.FirstOrDefault(s => s.name == name); }
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return states.ToList().GetEnumerator();
+		}
+
+		public int GetClipCount()
+		{
+			return states.Count;
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState s = this[name];
+			return s != null ? s.clip : null;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			RemoveClip(newName);
+			states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default });
+		}
+
+		public void RemoveClip(string clipName)
+		{
+			states.RemoveAll(s => s.name == clipName);
+		}
+
+		public void RemoveClip(AnimationClip clip)
+		{
+			states.RemoveAll(s => s.clip == clip);
+		}
+
+		public bool isPlaying
+		{
+			get { return states.Any(s => s.playing); }
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState s = this[name];
+			return s != null && s.playing;
+		}
+
+		public bool Play()
+		{
+			return clip != null && Play(clip.name);
+		}
+
+		public bool Play(PlayMode mode)
+		{
+			return Play();
+		}
+
+		public bool Play(string animation)
+		{
+			return Play(animation, PlayMode.StopSameLayer);
+		}
+
+		public bool Play(string animation, PlayMode mode)
+		{
+			AnimationState s = this[animation];
+			if (s == null && clip != null && clip.name == animation)
+			{
+				AddClip(clip, animation);
+				s = this[animation];
+			}
+			if (s == null)
+				return false;
+			foreach (AnimationState other in states)
+				if (other != s)
+					other.playing = other.enabled = false;
+			s.playing = true;
+			s.enabled = true;
+			s.weight = 1f;
+			if (s.speed < 0f && s.time <= 0f)
+				s.time = s.length;
+			return true;
+		}
+
+		public void CrossFade(string animation)
+		{
+			Play(animation);
+		}
+
+		public void CrossFade(string animation, float fadeLength)
+		{
+			Play(animation);
+		}
+
+		public void CrossFade(string animation, float fadeLength, PlayMode mode)
+		{
+			Play(animation, mode);
+		}
+
+		public AnimationState PlayQueued(string animation)
+		{
+			Play(animation);
+			return this[animation];
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState s in states)
+			{
+				s.playing = s.enabled = false;
+				s.time = 0f;
+			}
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState s = this[name];
+			if (s != null)
+			{
+				s.playing = s.enabled = false;
+				s.time = 0f;
+			}
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState s in states)
+				s.time = 0f;
+		}
+
+		public void Rewind(string name)
+		{
+			AnimationState s = this[name];
+			if (s != null)
+				s.time = 0f;
+		}
+
+		public void Sample()
+		{
+		}
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
+	public sealed class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
+		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(name); }
+
+		public void Play(string stateName)
+		{
+			Play(stateName, -1, 0f);
+		}
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			parameters["#state"] = stateName;
+		}
+	}
+
+	public sealed class AudioClip : Object
+	{
+		public float length { get; set; }
+		public int samples { get; set; }
+		public int channels { get; set; } = 1;
+		public int frequency { get; set; } = 44100;
+		public bool isReadyToPlay { get { return true; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+		}
+	}
+
+	public sealed class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
+		public static bool pause { get; set; }
+	}
+
+	public sealed class AudioSource : Behaviour
+	{
+		bool playing;
+		bool paused;
+
+		public AudioClip clip;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public float time;
+
+		public AudioSource()
+		{
+			Playback.Hook();
+			Playback.tickers.Add(Tick);
+		}
+
+		void Tick(float delta)
+		{
+			if (destroyed)
+			{
+				Playback.tickers.Remove(Tick);
+				return;
+			}
+			if (!playing || paused || clip == null)
+				return;
+			time += delta * pitch;
+			if (time >= clip.length)
+			{
+				if (loop && clip.length > 0f)
+					time %= clip.length;
+				else
+				{
+					playing = false;
+					time = 0f;
+				}
+			}
+		}
+
+		public bool isPlaying { get { return playing && !paused; } }
+
+		public void Play()
+		{
+			playing = true;
+			paused = false;
+		}
+
+		public void Play(ulong delay)
+		{
+			Play();
+		}
+
+		public void Stop()
+		{
+			playing = false;
+			paused = false;
+			time = 0f;
+		}
+
+		public void Pause()
+		{
+			paused = true;
+		}
+
+		public void UnPause()
+		{
+			paused = false;
+		}
+
+		public void PlayOneShot(AudioClip clip)
+		{
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale)
+		{
+		}
+
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+		{
+		}
+
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+		{
+		}
+	}
+
+	public enum ParticleSystemSimulationSpace
+	{
+		Local = 0,
+		World = 1,
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public Color32 color { get; set; }
+			public float size { get; set; }
+			public float lifetime { get; set; }
+			public float startLifetime { get; set; }
+			public float rotation { get; set; }
+		}
+
+		readonly List<Particle> particles = new List<Particle>();
+		bool playing;
+
+		public float emissionRate { get; set; } = 10f;
+		public bool enableEmission { get; set; } = true;
+		public Color startColor { get; set; } = Color.white;
+		public float startSize { get; set; } = 1f;
+		public float startSpeed { get; set; } = 5f;
+		public float startLifetime { get; set; } = 5f;
+		public float startRotation { get; set; }
+		public float duration { get; set; } = 5f;
+		public float playbackSpeed { get; set; } = 1f;
+		public float gravityModifier { get; set; }
+		public bool loop { get; set; } = true;
+		public bool playOnAwake { get; set; } = true;
+		public int maxParticles { get; set; } = 1000;
+		public float time { get; set; }
+		public ParticleSystemSimulationSpace simulationSpace { get; set; }
+		public int particleCount { get { return particles.Count; } }
+		public bool isPlaying { get { return playing; } }
+		public bool isStopped { get { return !playing; } }
+		public bool isPaused { get { return false; } }
+
+		public void Play() { playing = true; }
+		public void Play(bool withChildren) { playing = true; }
+		public void Stop() { playing = false; }
+		public void Stop(bool withChildren) { playing = false; }
+		public void Pause() { }
+		public void Clear() { particles.Clear(); }
+		public void Clear(bool withChildren) { particles.Clear(); }
+		public bool IsAlive() { return playing || particles.Count > 0; }
+
+		public void Emit(int count)
+		{
+			for (int i = 0; i < count && particles.Count < maxParticles; i++)
+				particles.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
+		}
+
+		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
+		{
+			if (particles.Count < maxParticles)
+				particles.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
+		}
+
+		public int GetParticles(Particle[] target)
+		{
+			int n = Math.Min(target.Length, particles.Count);
+			particles.CopyTo(0, target, 0, n);
+			return n;
+		}
+
+		public void SetParticles(Particle[] source, int size)
+		{
+			particles.Clear();
+			particles.AddRange(source.Take(size));
+		}
+	}
+}

@@ -1,0 +1,327 @@
+// Stand-in for the Unity engine (UnityEngine): Transform, the hierarchy and local/world placement.
+// Written from the callers in src/; see README.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum Space
+	{
+		World = 0,
+		Self = 1,
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal readonly List<Transform> children = new List<Transform>();
+		Transform parentTransform;
+
+		public Vector3 localPosition { get; set; } = Vector3.zero;
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Transform parent
+		{
+			get { return parentTransform; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get { return parentTransform == null ? this : parentTransform.root; }
+		}
+
+		public int childCount { get { return children.Count; } }
+
+		public Transform GetChild(int index)
+		{
+			return children[index];
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return children.ToList().GetEnumerator();
+		}
+
+		public int GetSiblingIndex()
+		{
+			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+		}
+
+		public void SetSiblingIndex(int index)
+		{
+			if (parentTransform == null)
+				return;
+			parentTransform.children.Remove(this);
+			parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
+		}
+
+		public void SetAsLastSibling()
+		{
+			SetSiblingIndex(int.MaxValue);
+		}
+
+		public void SetAsFirstSibling()
+		{
+			SetSiblingIndex(0);
+		}
+
+		public bool IsChildOf(Transform other)
+		{
+			for (Transform t = this; t != null; t = t.parentTransform)
+				if (t == other)
+					return true;
+			return false;
+		}
+
+		public void DetachChildren()
+		{
+			foreach (Transform child in children.ToList())
+				child.SetParent(null, true);
+		}
+
+		public void SetParent(Transform newParent)
+		{
+			SetParent(newParent, true);
+		}
+
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if (newParent == parentTransform)
+				return;
+			GameObject go = gameObject;
+			List<GameObject> affected = go.AllInHierarchy();
+			Dictionary<GameObject, bool> before = affected.ToDictionary(g => g, g => g.activeInHierarchy);
+			Vector3 worldPosition = position;
+			Quaternion worldRotation = rotation;
+			Vector3 worldScale = lossyScale;
+			SetParentSilently(newParent);
+			if (worldPositionStays)
+			{
+				position = worldPosition;
+				rotation = worldRotation;
+				Vector3 parentScale = newParent != null ? newParent.lossyScale : Vector3.one;
+				localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+			}
+			foreach (GameObject g in affected)
+				if (g.IsInScene && before[g] != g.activeInHierarchy)
+					g.ActiveChanged(g.activeInHierarchy);
+		}
+
+		static float Divide(float a, float b)
+		{
+			return b == 0f ? a : a / b;
+		}
+
+		internal void SetParentSilently(Transform newParent)
+		{
+			if (parentTransform != null)
+				parentTransform.children.Remove(this);
+			parentTransform = newParent;
+			if (newParent != null)
+				newParent.children.Add(this);
+		}
+
+		public Transform Find(string name)
+		{
+			if (name == null)
+				return null;
+			if (name == "")
+				return this;
+			Transform current = this;
+			foreach (string part in name.Split('/'))
+			{
+				current = current.children.FirstOrDefault(c => c.name == part);
+				if (current == null)
+					return null;
+			}
+			return current;
+		}
+
+		public Transform FindChild(string name)
+		{
+			return Find(name);
+		}
+
+		// Placement
+
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				Matrix4x4 local = Matrix4x4.TRS(localPosition, localRotation, localScale);
+				return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+			}
+		}
+
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return localToWorldMatrix.inverse; }
+		}
+
+		public Vector3 position
+		{
+			get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
+			set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+		}
+
+		public Vector3 lossyScale
+		{
+			get
+			{
+				if (parentTransform == null)
+					return localScale;
+				Vector3 p = parentTransform.lossyScale;
+				return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z);
+			}
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public Vector3 TransformPoint(Vector3 point)
+		{
+			return localToWorldMatrix.MultiplyPoint3x4(point);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z)
+		{
+			return TransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 point)
+		{
+			return worldToLocalMatrix.MultiplyPoint3x4(point);
+		}
+
+		public Vector3 TransformDirection(Vector3 direction)
+		{
+			return rotation * direction;
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 direction)
+		{
+			return Quaternion.Inverse(rotation) * direction;
+		}
+
+		public Vector3 TransformVector(Vector3 vector)
+		{
+			return localToWorldMatrix.MultiplyVector(vector);
+		}
+
+		public Vector3 InverseTransformVector(Vector3 vector)
+		{
+			return worldToLocalMatrix.MultiplyVector(vector);
+		}
+
+		public void Translate(Vector3 translation)
+		{
+			Translate(translation, Space.Self);
+		}
+
+		public void Translate(Vector3 translation, Space relativeTo)
+		{
+			position += relativeTo == Space.World ? translation : TransformDirection(translation);
+		}
+
+		public void Translate(float x, float y, float z)
+		{
+			Translate(new Vector3(x, y, z), Space.Self);
+		}
+
+		public void Rotate(Vector3 eulerAngles)
+		{
+			Rotate(eulerAngles, Space.Self);
+		}
+
+		public void Rotate(Vector3 eulerAngles, Space relativeTo)
+		{
+			Quaternion q = Quaternion.Euler(eulerAngles);
+			if (relativeTo == Space.Self)
+				localRotation = localRotation * q;
+			else
+				rotation = q * rotation;
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			Rotate(axis, angle, Space.Self);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			if (relativeTo == Space.Self)
+				localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+			else
+				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction.sqrMagnitude > 0f)
+				rotation = Quaternion.LookRotation(direction, worldUp);
+		}
+	}
+}

@@ -1,0 +1,5 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
