@@ -49,6 +49,10 @@ public class ColorConverter : JsonConverter
         {
             return null;
         }
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return default(Color);
+        }
 
         Color result = new Color();
 

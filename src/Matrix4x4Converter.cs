@@ -88,6 +88,10 @@ public class Matrix4x4Converter : JsonConverter
         {
             return null;
         }
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return default(Matrix4x4);
+        }
 
         // Starts from an all-zero matrix, so any entry whose key is missing or unrecognised
         // remains zero.
@@ -98,8 +102,7 @@ public class Matrix4x4Converter : JsonConverter
         for (int index = 0; index < 16; index++)
         {
             reader.Read();
-            // Deserializing the PropertyName token as a string yields the key text.
-            string key = (string)serializer.Deserialize(reader, typeof(string));
+            string key = reader.Value.ToString();
 
             reader.Read();
             float value = (float)serializer.Deserialize(reader, typeof(float));
