@@ -34,6 +34,13 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 
+		// Unity compiles the scripts into an assembly named Assembly-CSharp; here they are in this one.
+		static EngineLoop()
+		{
+			AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+				new System.Reflection.AssemblyName(args.Name).Name == "Assembly-CSharp" ? typeof(EngineLoop).Assembly : null;
+		}
+
 		public static bool InEndOfFrame { get; private set; }
 
 		// The thread that runs frames; the engine's API is for this thread only.
