@@ -181,7 +181,14 @@ namespace UnityEngine
 			MethodInfo method = FindMessage(GetType(), name);
 			if (method == null)
 				return false;
-			object[] args = method.GetParameters().Length == 0 ? null : new[] { argument };
+			ParameterInfo[] parameters = method.GetParameters();
+			// A message whose argument does not fit (two libraries' OnDrag) is an error, not a throw.
+			if (parameters.Length == 1 && argument != null && !parameters[0].ParameterType.IsInstanceOfType(argument))
+			{
+				Debug.LogError("Failed to call function " + name + " of class " + GetType().Name + ": the argument is a " + argument.GetType().Name);
+				return true;
+			}
+			object[] args = parameters.Length == 0 ? null : new[] { argument };
 			object result;
 			try
 			{

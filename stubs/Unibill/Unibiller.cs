@@ -1,0 +1,54 @@
+// Stand-in for Unibill (the purchase library): Unibiller, the store. It answers unpaid: every purchase
+// fails as declined unless a test's own call sets StandInApprovesPurchases. The inventory is the plain
+// list the host gives. Written from the callers in src/; see README.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Unibiller
+{
+	static PurchasableItem[] inventory = new PurchasableItem[0];
+
+	// Host side, not Unibill's API: off by default, so no purchase succeeds.
+	public static bool StandInApprovesPurchases;
+
+	public static event Action<PurchasableItem> onPurchaseComplete;
+	public static event Action<PurchasableItem> onPurchaseFailed;
+
+	public static PurchasableItem[] AllPurchasableItems
+	{
+		get { return inventory; }
+	}
+
+	// Host side, not Unibill's API: the items the store sells.
+	public static void StandInSetInventory(params PurchasableItem[] items)
+	{
+		inventory = items ?? new PurchasableItem[0];
+	}
+
+	public static PurchasableItem GetPurchasableItemById(string id)
+	{
+		return inventory.FirstOrDefault(item => item.Id == id);
+	}
+
+	public static void initiatePurchase(PurchasableItem item, string developerPayload)
+	{
+		if (item == null)
+		{
+			Debug.LogError("Unibiller: initiatePurchase without an item");
+			return;
+		}
+		if (StandInApprovesPurchases)
+		{
+			Debug.Log("Unibiller: purchase of " + item.Id + " complete");
+			if (onPurchaseComplete != null)
+				onPurchaseComplete(item);
+		}
+		else
+		{
+			Debug.Log("Unibiller: purchase of " + item.Id + " declined");
+			if (onPurchaseFailed != null)
+				onPurchaseFailed(item);
+		}
+	}
+}
