@@ -104,22 +104,45 @@ namespace UnityEngine
 			if (file == null)
 				return null;
 			Object asset = LoadFile(file, systemTypeInstance);
-			if (asset != null)
+			if (asset != null && !(asset is GameObject))
 				asset.name = Path.GetFileName(path);
 			return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
 		}
 
+		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
+		// Art that is not here is a blank placeholder: an empty file whose extension names the kind of asset.
 		static Object LoadFile(string file, Type type)
 		{
 			string extension = Path.GetExtension(file).ToLowerInvariant();
 			byte[] data = File.ReadAllBytes(file);
-			if (extension == ".png" || extension == ".jpg" || extension == ".jpeg")
+			switch (extension)
 			{
-				var texture = new Texture2D(2, 2);
-				texture.LoadImage(data);
-				return texture;
+				case ".prefab":
+					Object prefab;
+					if (!prefabs.TryGetValue(file, out prefab) || prefab == null)
+						prefabs[file] = prefab = Prefab.Load(Encoding.UTF8.GetString(data));
+					return prefab;
+				case ".png":
+				case ".jpg":
+				case ".texture":
+					var texture = new Texture2D(4, 4);
+					if (data.Length > 0)
+						texture.LoadImage(data);
+					else
+						texture.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 16).ToArray());
+					return texture;
+				case ".font":
+					return new Font();
+				case ".anim":
+					return new AnimationClip();
+				case ".audio":
+					return AudioClip.Create(Path.GetFileNameWithoutExtension(file), 44100, 1, 44100, false, false);
+				case ".mat":
+					return new Material(Shader.Find("Diffuse"));
+				default:
+					return new TextAsset(data);
 			}
-			return new TextAsset(data);
 		}
 
 		public static Object[] FindObjectsOfTypeAll(Type type)
