@@ -42,6 +42,9 @@ namespace UnityEngine
 		// Called after each frame, before the next; the GUI stand-in and the host hook in here.
 		public static event Action FrameEnded;
 
+		// Called by Reset, so that stand-ins with state of their own start afresh too.
+		internal static event Action Resetting;
+
 		internal static float RealTime { get { return (float)clock.Elapsed.TotalSeconds; } }
 
 		internal static void Register(MonoBehaviour behaviour)
@@ -230,6 +233,8 @@ namespace UnityEngine
 			delayedDestroys.Clear();
 			Time.Reset();
 			MainThread = Thread.CurrentThread;
+			if (Resetting != null)
+				Resetting();
 		}
 	}
 }

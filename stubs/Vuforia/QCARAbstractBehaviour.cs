@@ -1,0 +1,101 @@
+// Stand-in for Vuforia 4 (QCAR): the AR camera's behaviour. On Start it makes the object and marker trackers
+// and calls the QCAR-initialized callbacks; each frame it runs the tracking step (CameraStandIn). Also the
+// Unity player holders and the behaviour component factory. Written from the callers in src/; see README.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Vuforia
+{
+	public abstract class QCARAbstractBehaviour : MonoBehaviour
+	{
+		readonly List<Action> initializedCallbacks = new List<Action>();
+		IUnityPlayer unityPlayer;
+		bool initialized;
+
+		public void SetUnityPlayerImplementation(IUnityPlayer implementation)
+		{
+			unityPlayer = implementation;
+		}
+
+		// A callback registered after initialization is called at once.
+		public void RegisterQCARInitializedCallback(Action callback)
+		{
+			initializedCallbacks.Add(callback);
+			if (initialized)
+			{
+				callback();
+			}
+		}
+
+		public void UnregisterQCARInitializedCallback(Action callback)
+		{
+			initializedCallbacks.Remove(callback);
+		}
+
+		void Start()
+		{
+			TrackerManager.Instance.InitTracker<ObjectTracker>();
+			TrackerManager.Instance.InitTracker<MarkerTracker>();
+			initialized = true;
+			foreach (Action callback in initializedCallbacks.ToList())
+			{
+				callback();
+			}
+		}
+
+		void Update()
+		{
+			if (initialized)
+			{
+				CameraStandIn.UpdateTrackables();
+			}
+		}
+	}
+
+	public interface IUnityPlayer
+	{
+	}
+
+	public class NullUnityPlayer : IUnityPlayer
+	{
+	}
+
+	public class AndroidUnityPlayer : IUnityPlayer
+	{
+	}
+
+	public class IOSUnityPlayer : IUnityPlayer
+	{
+	}
+
+	public class PlayModeUnityPlayer : IUnityPlayer
+	{
+	}
+
+	// Marks the methods of ComponentFactoryStarterBehaviour that set a factory.
+	[AttributeUsage(AttributeTargets.Method)]
+	public class FactorySetter : Attribute
+	{
+	}
+
+	public interface IBehaviourComponentFactory
+	{
+		ImageTargetAbstractBehaviour AddImageTargetBehaviour(GameObject gameObject);
+	}
+
+	// Makes the behaviours of new trackables; the app sets the factory of its own behaviour classes.
+	public static class BehaviourComponentFactory
+	{
+		class NullBehaviourComponentFactory : IBehaviourComponentFactory
+		{
+			public ImageTargetAbstractBehaviour AddImageTargetBehaviour(GameObject gameObject)
+			{
+				return null;
+			}
+		}
+
+		public static IBehaviourComponentFactory Instance { get; set; } = new NullBehaviourComponentFactory();
+	}
+}
