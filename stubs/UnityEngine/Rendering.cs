@@ -473,6 +473,7 @@ namespace UnityEngine
 		public static void Vertex3(float x, float y, float z) { }
 		public static void TexCoord(Vector3 v) { }
 		public static void TexCoord2(float x, float y) { }
+		public static void TexCoord3(float x, float y, float z) { }
 		public static void Color(Color c) { }
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }

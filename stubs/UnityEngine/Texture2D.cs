@@ -425,6 +425,14 @@ namespace UnityEngine
 			return true;
 		}
 
+		public void MarkRestoreExpected()
+		{
+		}
+
+		public void DiscardContents()
+		{
+		}
+
 		internal Color32 Pixel(int x, int y)
 		{
 			if (x < 0 || y < 0 || x >= width || y >= height)
