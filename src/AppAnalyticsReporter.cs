@@ -41,7 +41,7 @@ public class AppAnalyticsReporter : AAnalyticsReporterBase, IAnalyticsApp {
 		Dictionary<string, object> eventData = GenerateDefaultEventData(key);
 		eventData.Add(AnalyticsKeys.App.Parameters.DEVICE_MODEL, SystemInfo.deviceModel);
 		eventData.Add(AnalyticsKeys.App.Parameters.RESOLUTION, Screen.currentResolution);
-		eventData.Add(AnalyticsKeys.App.Parameters.CARRIER_NAME, DeviceData.CarrierName);
+		eventData.Add(AnalyticsKeys.App.Parameters.CARRIER_NAME, Utilities.DeviceData.CarrierName);
 		eventData.Add(AnalyticsKeys.App.Parameters.LANGUAGE, Application.systemLanguage.ToString());
 		eventData.Add(AnalyticsKeys.App.Parameters.VENDOR_ID, UniqueIDs.VendorID);
 		eventData.Add(AnalyticsKeys.App.Parameters.PROCESSOR_TYPE, SystemInfo.processorType);

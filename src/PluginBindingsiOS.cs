@@ -5,14 +5,9 @@ using System.IO;
 using GlobalDataKeys;
 using UnityEngine;
 using System.Runtime.InteropServices;
-using Galdarix.App.IO;
-using Galdarix.App.Core;
-using Galdarix.App.Network;
-using Galdarix.App.Data;
 using Galdarix.App.AR.Cameras;
 using Galdarix.App.AR.TrackerManagers;
 using Utilities;
-using Galdarix.App.Util;
 
 /// <summary>
 /// Apple specific plugin bindings for <see cref="INativePluginBindings"/>.
@@ -1010,7 +1005,7 @@ public class PluginBindingsiOS : NativePluginBindingsBase,
         {
             _galdarixLog((int)level, message, stackTrace);
         }
-        else if (level >= LogLevel.Error)
+        else if (level >= LogLevel.ERROR)
         {
             _galdarixLog((int)level, message, StackTraceUtility.ExtractStackTrace());
         }

@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using Galdarix.App.Core;
 using Galdarix.App.AR.Cameras;
 using Galdarix.App.AR.TrackerManagers;
 using GlobalDataKeys;
-using Galdarix.App.CodeTokenizer;
 using App.Main;
 
 internal class PluginFactory

@@ -184,7 +184,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		instanceID = nextInstanceID;
 		nextInstanceID++;
 
-		Galdarix.Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Init.", instanceID.ToString()));
+		Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Init.", instanceID.ToString()));
 		Init(addTarget);
 		this.preload = preload;
 		this.datPath = datPath;
@@ -231,12 +231,12 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	{
 		if(scannerIsActive)
 		{
-			Galdarix.Utilities.Log.Warning(string.Format("({0})QCARSCanner::DoActivate() instance is already active", instanceID.ToString()));
+			Utilities.Log.Warning(string.Format("({0})QCARSCanner::DoActivate() instance is already active", instanceID.ToString()));
 			return true;
 		}
 		// Tracking starts only after Vuforia is ready and this scanner's targets exist.
 		WaitInitialized(RequestTrackerStart);
-		Galdarix.Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Activating", instanceID.ToString()));
+		Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Activating", instanceID.ToString()));
 		scannerIsActive = true;
 		return true;
 	}
@@ -245,11 +245,11 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	{
 		if(!scannerIsActive)
 		{
-			Galdarix.Utilities.Log.Warning(string.Format("({0})QCARSCanner::DoDeactivate() instance is already inactive", instanceID.ToString()));
+			Utilities.Log.Warning(string.Format("({0})QCARSCanner::DoDeactivate() instance is already inactive", instanceID.ToString()));
 			return true;
 		}
 		WaitInitialized(RequestTrackerStop);
-		Galdarix.Utilities.Log.Debug("(" + instanceID.ToString() + ")QCAR Scanner: Deactivating");
+		Utilities.Log.Debug("(" + instanceID.ToString() + ")QCAR Scanner: Deactivating");
 		scannerIsActive = false;
 		return true;
 	}
@@ -284,14 +284,14 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		}
 		else
 		{
-			Galdarix.Utilities.Log.Error(string.Format("QCARScanner: GotTargetAsset: Could not locate the pending status to remove for the url {0}.", url), null);
+			Utilities.Log.Error(string.Format("QCARScanner: GotTargetAsset: Could not locate the pending status to remove for the url {0}.", url), null);
 		}
 
 		if(string.IsNullOrEmpty(error))
 		{
 			if(preload)
 			{
-				Galdarix.Utilities.Log.Debug(string.Format("QCAR Scanner: Preloading: {0}", url));
+				Utilities.Log.Debug(string.Format("QCAR Scanner: Preloading: {0}", url));
 				data.BeginDownloading();
 			}
 			// Maps the URL back to its target key; if several keys share a URL, only the first
@@ -382,7 +382,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 
 	void LoadOrGetDataSet(string filePath)
 	{
-		Galdarix.Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Load or Get Data Set: {1}", instanceID.ToString(), filePath));
+		Utilities.Log.Debug(string.Format("({0})QCAR Scanner: Load or Get Data Set: {1}", instanceID.ToString(), filePath));
 		lock(dataSetLock)
 		{
 			// Full paths are compared case-insensitively so a dataset already loaded by another
@@ -391,14 +391,14 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 			ITrackerManager mgr = TrackerManagerTools.TrackerManager;
 			if (mgr == null)
 			{
-				Galdarix.Utilities.Log.Error("QCARScanner: LoadOrGetDataSet: TrackerManager is null.", null);
+				Utilities.Log.Error("QCARScanner: LoadOrGetDataSet: TrackerManager is null.", null);
 				return;
 			}
 
 			IEnumerable<DataSet> loadedSets = mgr.GetDataSets();
 			if (loadedSets == null)
 			{
-				Galdarix.Utilities.Log.Error("QCARScanner: LoadOrGetDataSet: TrackerManager datasets is null.", null);
+				Utilities.Log.Error("QCARScanner: LoadOrGetDataSet: TrackerManager datasets is null.", null);
 				return;
 			}
 
@@ -442,7 +442,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	{
 		if(!TrackerManagerTools.TrackerManager.IsTrackerManagerAvailable)
 		{
-			Galdarix.Utilities.Log.Warning("QCARScanner::CreateTrackables -- TrackerManager is NULL.  Aborting.");
+			Utilities.Log.Warning("QCARScanner::CreateTrackables -- TrackerManager is NULL.  Aborting.");
 			yield break;
 		}
 
@@ -450,7 +450,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		// fails never adds an entry, so this loop never ends.
 		while(targetDataPaths.Count != targetDatas.Count)
 		{
-			Galdarix.Utilities.Log.Debug("QCAR Scanner: Create Trackables: MISMATCHING DATA TO TARGETS");
+			Utilities.Log.Debug("QCAR Scanner: Create Trackables: MISMATCHING DATA TO TARGETS");
 			string[] datapaths = targetDataPaths.Values.ToArray();
 			string[] downloadedpaths = targetDatas.Keys.ToArray();
 			int maxIt = datapaths.Length > downloadedpaths.Length ? datapaths.Length : downloadedpaths.Length;
@@ -458,16 +458,16 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 			{
 				if(i < datapaths.Length)
 				{
-					Galdarix.Utilities.Log.Debug(string.Format("QCAR Scanner: Create Trackables: Defined: {0}", datapaths[i].ToString()));
+					Utilities.Log.Debug(string.Format("QCAR Scanner: Create Trackables: Defined: {0}", datapaths[i].ToString()));
 				}
 				if(i < downloadedpaths.Length)
 				{
-					Galdarix.Utilities.Log.Debug(string.Format("QCAR Scanner: Create Trackables: Downloading: {0}", downloadedpaths[i].ToString()));
+					Utilities.Log.Debug(string.Format("QCAR Scanner: Create Trackables: Downloading: {0}", downloadedpaths[i].ToString()));
 				}
 			}
 			yield return null;
 		}
-		Galdarix.Utilities.Log.Debug("Getting trackables");
+		Utilities.Log.Debug("Getting trackables");
 		// Only trackables belonging to this scanner's dataset become targets.
 		IEnumerable<TrackableBehaviour> trackables = TrackerManagerTools.TrackerManager.GetStateManager.GetTrackableBehaviours().Where((trackableBehaviour) =>
 		                                                                                                       dataSet.GetTrackables().Contains(trackableBehaviour.Trackable));
@@ -478,7 +478,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		}
 		catch(NullReferenceException ex)
 		{
-			Galdarix.Utilities.Log.Error(ex.Message, null);
+			Utilities.Log.Error(ex.Message, null);
 		}
 	}
 
@@ -486,7 +486,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	{
 		if(!TrackerManagerTools.TrackerManager.IsStateManagerAvailable || dataSet == null)
 		{
-            Galdarix.Utilities.Log.Warning(string.Format("({0})QCARScanner::DestroyTargets aborting due to null value(s)", instanceID.ToString()));
+            Utilities.Log.Warning(string.Format("({0})QCARScanner::DestroyTargets aborting due to null value(s)", instanceID.ToString()));
 			return;
 		}
 		targetDatas = new Dictionary<string, Galdarix.SceneManagement.Targets.IInitializableTarget>();

@@ -18,7 +18,7 @@ public class QRTargetData : ScannerTargetData
 	/// </summary>
 	public override void Create(TargetManager.TrackingUpdate<Targets.IInitializableTarget> trackingFound, TargetManager.TrackingUpdate<Targets.IInitializableTarget> trackingLost, TargetManager.TrackingUpdate<Targets.IInitializableTarget> trackingExtended, TargetManager.TrackingUpdate<Targets.IInitializableTarget> trackingDestroyed, Action<IInitializableTarget, ScannerTargetData> addTarget, Action<ScannerTargetData> targetCreationFailed)
 	{
-		Galdarix.Utilities.Presentations.PresentWebPage(url);
+		Utilities.Presentations.PresentWebPage(url);
 		targetCreationFailed(this);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SampleClassLibrary.Helpers;
 
 /// <summary>
 /// Called from ViewTransition. Class used to play intro, outro, and transition animations.

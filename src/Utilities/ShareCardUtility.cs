@@ -1,6 +1,4 @@
 using UnityEngine;
-using Mach.Serialization;
-using Mach.Serialization.Json;
 
 namespace Utilities
 {

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo,
-// LayerMask, Input and the attributes the scripts carry. Paths, screen size, language and layer names are
-// set by the host. Written from the callers in src/; see README.
+// LayerMask, Input (with the location service) and the attributes the scripts carry. Paths, screen size,
+// language, layer names and the location are set by the host. Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -380,6 +380,44 @@ namespace UnityEngine
 	}
 
 	// The host's touches and keys for the current frame.
+	public enum LocationServiceStatus
+	{
+		Stopped = 0,
+		Initializing = 1,
+		Running = 2,
+		Failed = 3,
+	}
+
+	public struct LocationInfo
+	{
+		public LocationInfo(float latitude, float longitude)
+		{
+			this.latitude = latitude;
+			this.longitude = longitude;
+		}
+
+		public float latitude { get; }
+		public float longitude { get; }
+	}
+
+	// The device has location off unless the host turns it on and gives a fix.
+	public sealed class LocationService
+	{
+		public bool isEnabledByUser { get; set; }
+		public LocationInfo lastData { get; set; }
+		public LocationServiceStatus status { get; private set; }
+
+		public void Start()
+		{
+			status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
+		}
+
+		public void Stop()
+		{
+			status = LocationServiceStatus.Stopped;
+		}
+	}
+
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -394,6 +432,7 @@ namespace UnityEngine
 			EngineLoop.FrameEnded += ClearFrame;
 		}
 
+		public static LocationService location { get; } = new LocationService();
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount { get { return touches.Length; } }

@@ -1,0 +1,5 @@
+// The app's version as the device's package gives it.
+public interface IBundleVersion
+{
+	string BundleVersion { get; }
+}

@@ -1,0 +1,10 @@
+// The device's paths, language and carrier.
+public interface IDeviceData
+{
+	string StreamingAssetsPath { get; }
+	string ApplicationCachePath { get; }
+	string UserPreferredLanguage { get; }
+	string CarrierName { get; }
+	string MobileCountryCode { get; }
+	string MobileNetworkCode { get; }
+}

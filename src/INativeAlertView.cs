@@ -1,0 +1,4 @@
+// An alert shown by the device.
+public interface INativeAlertView
+{
+}
