@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo,
-// LayerMask, Input and the attributes the scripts carry. Paths, screen size, language and layer names are
-// set by the host. Written from the callers in src/; see README.
+// LayerMask, Input, TouchScreenKeyboard and the attributes the scripts carry. Paths, screen size, language
+// and layer names are set by the host. Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -434,6 +434,18 @@ namespace UnityEngine
 			keysUp.Clear();
 			for (int i = 0; i < 3; i++)
 				buttonsDown[i] = buttonsUp[i] = false;
+		}
+	}
+
+	// The device's on-screen keyboard: a holder of its text and whether it is shown.
+	public sealed class TouchScreenKeyboard
+	{
+		public string text { get; set; }
+		public bool active { get; set; }
+
+		public static TouchScreenKeyboard Open(string text)
+		{
+			return new TouchScreenKeyboard { text = text, active = true };
 		}
 	}
 
