@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo,
-// LayerMask, Input (with the location service) and the attributes the scripts carry. Paths, screen size,
-// language, layer names and the location are set by the host. Written from the callers in src/; see README.
+// LayerMask, Input (with the location service), TouchScreenKeyboard and the attributes the scripts carry.
+// Paths, screen size, language, layer names and the location are set by the host. Written from the callers
+// in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -473,6 +474,18 @@ namespace UnityEngine
 			keysUp.Clear();
 			for (int i = 0; i < 3; i++)
 				buttonsDown[i] = buttonsUp[i] = false;
+		}
+	}
+
+	// The device's on-screen keyboard: a holder of its text and whether it is shown.
+	public sealed class TouchScreenKeyboard
+	{
+		public string text { get; set; }
+		public bool active { get; set; }
+
+		public static TouchScreenKeyboard Open(string text)
+		{
+			return new TouchScreenKeyboard { text = text, active = true };
 		}
 	}
 
