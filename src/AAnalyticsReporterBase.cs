@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using GALDARIX.Utility;
 
 /// <summary>
 /// Shared base for reporters that send single events. It builds the fields every event carries.

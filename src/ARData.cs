@@ -1,6 +1,6 @@
 using UnityEngine;
 using Galdarix.App.AR;
-using Galdarix.App.AR.Targets;
+using Targets;
 
 [System.Serializable]
 public class ARData : ManagerDataBase

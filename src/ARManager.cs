@@ -2,10 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Vuforia;
-using Vuforia.Samples.TargetManagement;
 using System;
 using Utilities;
-using Galdarix.App.AR.Targets;
+using Targets;
 using Galdarix.App.AR;
 
 
@@ -85,8 +84,8 @@ public class ARManager : ConfigurationBase
 
         WaitVuforiaInitialized( delegate()
         {
-            Galdarix.App.AR.TrackerManagerTools.TrackerManager.ReInit( true );
-            Galdarix.App.AR.TrackerManagerTools.TrackerManager.SetPersistentMode( false );
+            TrackerManagerTools.TrackerManager.ReInit( true );
+            TrackerManagerTools.TrackerManager.SetPersistentMode( false );
         } );
     }
 
@@ -148,7 +147,7 @@ public class ARManager : ConfigurationBase
         this.targetManager.Init( register, analyticsApp, analyticsTarget, analyticsExperience, analyticsVideo, analyticsAudio );
 
         // Make sure the trackers are stopped at this state//
-        var trackerManager = Galdarix.App.AR.TrackerManagerTools.TrackerManager;
+        var trackerManager = TrackerManagerTools.TrackerManager;
         // Stops any cloud or image tracking left running, so a later Activate starts from a
         // stopped state.
         if( trackerManager != null ) {

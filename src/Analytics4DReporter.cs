@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using Newtonsoft.Json;
-using GaldarixAsyncExtension;
 using GlobalDataKeys;
 using Utilities;
 using Analytics4D;

@@ -19,15 +19,14 @@ public class Analytics4DReporterData : DataBase<IAnalyticsReporter, IAnalyticsMa
 		// The reporter lives on the ApplicationManager object, so it persists independently of any
 		// target.
 		var reporter = ApplicationManager.Instance.gameObject.AddComponent<Analytics4DReporter>();
-		reporter.RegisterComparers(sensorComparers);
+		// The comparers are built from the scene: the configuration can not hold them.
+		reporter.RegisterComparers(sensorComparers ?? SensorSupplier.GetComparers());
 		reporter.projectIDFilters = projectIDFilters;
 		reporter.framesPerSample = framesPerSample;
 
 		TargetManager.TrackingFoundEvent += (IARTarget target) =>
 		{
-			// A direct cast throws on targets that do not implement IAnalyticsDataTarget, so the
-			// null check only filters null targets.
-			var trackable = (IAnalyticsDataTarget)target;
+			var trackable = target as IAnalyticsDataTarget;
 			if (trackable != null)
 			{
 				reporter.Begin4DCollection(trackable.ProjectID, trackable.ContentID);
@@ -36,7 +35,7 @@ public class Analytics4DReporterData : DataBase<IAnalyticsReporter, IAnalyticsMa
 
 		TargetManager.TrackingLostEvent += (IARTarget target) =>
 		{
-			var trackable = (IAnalyticsDataTarget)target;
+			var trackable = target as IAnalyticsDataTarget;
 			if (trackable != null)
 			{
 				reporter.End4DCollection(trackable.ProjectID, trackable.ContentID);

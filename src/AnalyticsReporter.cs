@@ -33,6 +33,7 @@ IAnalyticsTarget, IAnalyticsVideo
 	private readonly object incompleteEventsLock = new object();
 	private readonly Queue<AnalyticEvent> incompleteEvents = new Queue<AnalyticEvent>();
 	private Thread queueThread;	
+	private bool flushAfterDrain = false;
 	
 	/// <summary>
 	/// Leaves every delegate and reporter null, so any logging call on an instance built this way
@@ -55,6 +56,7 @@ IAnalyticsTarget, IAnalyticsVideo
 		// on the same clock.
 		AnalyticsWrapperInternal.EventTimer timers = new AnalyticsWrapperInternal.EventTimer();
 		AnalyticsWrapperInternal.TrackedEventQueue<AnalyticsWrapperInternal.ShareEvent> shareEvents = new AnalyticsWrapperInternal.TrackedEventQueue<AnalyticsWrapperInternal.ShareEvent>(shareEventCountKey);
+		AnalyticsDefaultTargetParameters.targetCounter = new SessionTracker(targetAcquisitionCounterKey);
 		
 		appAnalytics = new AppAnalyticsReporter(this.EnqueueEvent, this.ForceFlush, shareEvents,
 			ApplicationManager.Session.IncrementCount);
@@ -302,8 +304,20 @@ IAnalyticsTarget, IAnalyticsVideo
 		}
 	}
 	
+	/// <summary>
+	/// While a worker is completing events, the flush waits until it has passed them on, so the
+	/// events queued before the request are flushed with it.
+	/// </summary>
 	protected void ForceFlush()
 	{
+		lock (incompleteEventsLock)
+		{
+			if (queueThread != null)
+			{
+				flushAfterDrain = true;
+				return;
+			}
+		}
 		forceFlush.Invoke();
 	}
 
@@ -385,8 +399,9 @@ IAnalyticsTarget, IAnalyticsVideo
 				enqueueEvent.Invoke(newEvent);
 			}
 			
-			if (force == true)
+			if (force == true || flushAfterDrain == true)
 			{
+				flushAfterDrain = false;
 				forceFlush.Invoke();
 			}
 			

@@ -59,6 +59,7 @@ public class ColorRecoProcess : EvmevanSubProcess
 
 	public override void Deinitialize ()
 	{
+		EvmevanManager.OnCrayonAction -= CrayonUpdated;
 		StartCoroutine( DestroyParticles() );
 		base.Deinitialize();
 	}
@@ -86,7 +87,7 @@ public class ColorRecoProcess : EvmevanSubProcess
 			yield return new WaitForEndOfFrame();
 		}
 
-		if(currentCrayon.state == CrayonState.Selected)
+		if(currentCrayon.state == ButtonState.Active)
 			particleHolder.SetActive(true);
 		else
 			particleHolder.SetActive(false);
@@ -96,7 +97,7 @@ public class ColorRecoProcess : EvmevanSubProcess
 	{
 		if( crayon.crayonID == crayonID )
 		{
-			if( crayon.state == CrayonState.Selected )
+			if( crayon.state == ButtonState.Active )
 			{
 				if( particleHolder != null )
 					particleHolder.SetActive(true);
@@ -159,7 +160,7 @@ public class ColorRecoProcess : EvmevanSubProcess
 
 						int x_width = colorCoordinates.GetLength(0);
 						// Example: x = 128 of width 256 on a 200-wide target gives 100.
-						Vector2 target_pos = getTargetPositionFromCoordinate(x, y, x_width);
+						Vector2 target_pos = getTargetPositionFromCoordinate(x, y, x_width, colorCoordinates.GetLength(1));
 						
 						particle.transform.parent = particleHolder.transform;
 						particle.transform.localPosition = new Vector3(target_pos.x, 0, target_pos.y);
@@ -172,11 +173,11 @@ public class ColorRecoProcess : EvmevanSubProcess
 		}
 	}
 
-	private Vector2 getTargetPositionFromCoordinate(int x, int y, int stride)
+	private Vector2 getTargetPositionFromCoordinate(int x, int y, int stride, int rows)
 	{
 		Vector2 dimensions = imageTarget.GetSize();
 		float x_pos = (x * dimensions.x) / stride;
-        float y_pos = (y * dimensions.y) / stride;
+        float y_pos = (y * dimensions.y) / rows;
 		return new Vector2(x_pos, y_pos);
 	}
 

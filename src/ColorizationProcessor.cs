@@ -19,6 +19,8 @@ public class ColorizationProcessor : EvmevanProcessor {
         base.Initialize(_parentTarget);
 
         // Removes before adding so repeated Initialize calls do not add a second handler.
+        TargetManager.TrackingFoundEvent -= OnTrackingFound;
+        TargetManager.TrackingFoundEvent += OnTrackingFound;
         TargetManager.TrackingLostEvent -= OnTrackingLost;
         TargetManager.TrackingLostEvent += OnTrackingLost;
 
@@ -41,8 +43,6 @@ public class ColorizationProcessor : EvmevanProcessor {
 
     public override void Deinitialize()
     {
-        // TrackingFoundEvent is never subscribed in this class, so OnTrackingFound does not run
-        // from here; removing it does no harm.
         TargetManager.TrackingFoundEvent -= OnTrackingFound;
         TargetManager.TrackingLostEvent -= OnTrackingLost;
 

@@ -281,7 +281,7 @@ public class ConnectivityProvider : IDisposable
 			}
 
 			pingTestProcess = null;
-			StartPingTest ();
+			TryRunPingTest ();
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using Targets;
 using UnityEngine;
 using Vuforia;
-using TrackerManagerTools;
 
 /// <summary>
 /// Forwards Vuforia state changes from the TrackableBehaviour on this GameObject to the callbacks

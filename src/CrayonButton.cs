@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using UI.AppMenu.ARPrompts;
 using UnityEngine;
 
 /// <summary>
@@ -18,11 +17,7 @@ public class CrayonButton : MonoBehaviour, IHasOnClick
     public ButtonState state = ButtonState.Inactive;
     private readonly HashSet<MagicCrayonColor> crayonsSubscribedToOnCrayonUnlocked = new HashSet<MagicCrayonColor>();
     public Color32 activeColor = Color.white;
-    /// <summary>
-    /// The Color constructor takes values from 0 to 1, so these become 255-range bytes once
-    /// converted to Color32.
-    /// </summary>
-    public Color32 disabledColor = new Color(81, 81, 81, 255);
+    public Color32 disabledColor = new Color32(81, 81, 81, 255);
 
     public string AnalyticsNameOfInputType
     {

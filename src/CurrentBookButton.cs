@@ -20,7 +20,7 @@ public class CurrentBookButton : MonoBehaviour, IHasOnClick {
     {
         // The logo index is the numeric value of the colour-set enum. The current set is used
         // first, then the previous one; otherwise the texture is left as it is.
-        if (EvmevanManager.Instance.ActiveEvmevanSet != CrayonColorsHelper.EvmevanColorSet.NONE)
+        if (EvmevanManager.Instance.ActiveEvmevanSet != EvmevanDataSet.NONE)
         {
             int index = (int)EvmevanManager.Instance.ActiveEvmevanSet;
             if (bookLogos.Count > index && bookLogos[index] != null)
@@ -28,7 +28,7 @@ public class CurrentBookButton : MonoBehaviour, IHasOnClick {
                 currentBookButtonTexture.mainTexture = bookLogos[index];
             }
         }
-        else if (EvmevanManager.Instance.PreviousEvmevanSet != CrayonColorsHelper.EvmevanColorSet.NONE)
+        else if (EvmevanManager.Instance.PreviousEvmevanSet != EvmevanDataSet.NONE)
         {
             int index = (int)EvmevanManager.Instance.PreviousEvmevanSet;
             if (bookLogos.Count > index && bookLogos[index] != null)

@@ -37,7 +37,7 @@ public abstract class DragAndDropReactorImpl : VectorControlReactorBase {
 		}
 			
 		// Kinematic stops physics from fighting the direct position writes while dragging.
-		rigidbody.isKinematic = true;
+		if(rigidbody != null) rigidbody.isKinematic = true;
 			
 		if(x) DragMovement(Axis.X, _input);
 		if(y) DragMovement(Axis.Y, _input);

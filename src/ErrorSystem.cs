@@ -6,7 +6,7 @@ using System.Threading;
 // soft errors are only logged.
 //
 // Create an ErrorSystem with an IAnalyticsError reporter. Errors raised before that are queued and
-// processed when the next error is raised.
+// processed, in raise order, when it is created.
 //
 // ErrorSystem comes with two static functions, RaiseSoftError which internally logs an error, and
 // RaiseHardError which logs an error and shows an alert. Both pass to the ErrorSystem the
@@ -50,11 +50,12 @@ public class ErrorSystem
         }
         analytics = reporter;
         instance = this;
+        FlushErrors();
     }
 
     /// <summary>
-    /// Errors raised while no instance exists wait here, in raise order, until the next error
-    /// arrives after construction.
+    /// Errors raised while no instance exists wait here, in raise order, until an instance is
+    /// constructed. Raised from any thread, so it is used under its own lock.
     /// </summary>
     private static Queue<Error> errors = new Queue<Error>();
 
@@ -74,12 +75,15 @@ public class ErrorSystem
         {
             // Queued errors keep their message key, so a hard error raised early still shows its
             // alert once processed.
-            errors.Enqueue(new Error(RaiseError, e, messageKey));
+            lock (errors)
+            {
+                errors.Enqueue(new Error(RaiseError, e, messageKey));
+            }
         }
         else
         {
             // Earlier queued errors are processed first so the log keeps raise order; each
-            // re-enters RaiseError, which now finds an instance.
+            // re-enters RaiseError, which now finds an instance and an empty queue.
             instance.FlushErrors();
             instance.Log(e);
             // A null or empty key marks a soft error, which is logged but never shown.
@@ -92,8 +96,13 @@ public class ErrorSystem
 
     private void FlushErrors()
     {
-        while (errors.Count > 0) {
-            Error error = errors.Dequeue();
+        Error[] queued;
+        lock (errors)
+        {
+            queued = errors.ToArray();
+            errors.Clear();
+        }
+        foreach (Error error in queued) {
             error.Process();
         }
     }

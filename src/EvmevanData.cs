@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
-using ProgrammerTools.PlayerPrefsUtilities;
 
 [Serializable]
 public class BookData

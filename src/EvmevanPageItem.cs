@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using UI.AppMenu.ARPrompts;
 using UnityEngine;
-using ProgrammerTools.PlayerPrefsUtilities;
 
 /// <summary>
 /// Page entry loaded from the manifest; its paths hold a "#ContentBase" token that is resolved on

@@ -280,10 +280,8 @@ public class FileCacheManager : IFileCacheManager
                                    else
                                    {
                                        // When the header request reports an error the cached copy
-                                       // is assumed usable, but the callback gets a freshly
-                                       // generated path rather than the cached one, and that path
-                                       // is also reserved.
-                                       localCallback(true, GenerateLocalPath(localUrl));
+                                       // is assumed usable.
+                                       localCallback(true, data.localPath);
                                    }
                                });
                 }
@@ -364,6 +362,7 @@ public class FileCacheManager : IFileCacheManager
             else
             {
                 Utilities.Log.Debug(string.Format("UpdateCacheLocalPath called for '{0}', which is not in cache.", url));
+                ClearDirtyBit();
             }
         }
     }
@@ -396,6 +395,7 @@ public class FileCacheManager : IFileCacheManager
             else
             {
                 Utilities.Log.Debug(string.Format("UpdateCacheLocalPath called for '{0}', which is not in cache.", url));
+                ClearDirtyBit();
             }
         }
     }
@@ -414,6 +414,8 @@ public class FileCacheManager : IFileCacheManager
                 }
                 cache[url].flags.Add(flag, data);
             }
+
+            WriteCache();
         }
     }
 
@@ -582,6 +584,7 @@ public class FileCacheManager : IFileCacheManager
         if (data == null)
         {
             Log("FileCacheManager::RemoveFile -- data null!");
+            ClearDirtyBit();
             return;
         }
 

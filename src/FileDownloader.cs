@@ -1,4 +1,3 @@
-using Files;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,9 +7,7 @@ using System.Threading;
 using System.IO;
 using Utilities;
 using System.ComponentModel;
-using Utilities.WRC;
 using GlobalDataKeys;
-using Utilities.HTTP;
 
 /// <summary>
 /// File downloader that will multi-thread the downloads and collect their results depending on the character of
@@ -95,12 +92,12 @@ public class FileDownloader : IDisposable
         Utilities.Log.DeadLock("FileDownload::CreateDownload before lock");
         lock (modifyingDownloadsLock)
         {
-            if (!downloads.ContainsKey(localUrl))
+            if (!downloads.ContainsKey(localUrl) || downloads[localUrl].IsFinished)
             {
                 // A URL that is already pending is ignored, so its callback is dropped and only
-                // the first caller is notified. The FileDownload constructor starts its thread at
-                // once.
-                downloads.Add(url, new FileDownload(localUrl, localDest, localCallBack, Status, HandleFinishedDownloads, downloadTimeout, localMethod, localPostData));
+                // the first caller is notified; one that has finished but is still kept until the
+                // batch drains is replaced. The FileDownload constructor starts its thread at once.
+                downloads[url] = new FileDownload(localUrl, localDest, localCallBack, Status, HandleFinishedDownloads, downloadTimeout, localMethod, localPostData);
             }
         }
         Utilities.Log.DeadLock("FileDownload::CreateDownload after lock");
@@ -156,7 +153,7 @@ public class FileDownloader : IDisposable
     /// This runs as the completion action for every FileDownload, and it is also run after a
     /// cancel. Entries that finished without being cancelled stay in the dictionary, with sent set,
     /// until every entry has finished; then the whole dictionary is cleared. Until that happens,
-    /// CreateDownload for the same URL is ignored.
+    /// CreateDownload for the same URL replaces the finished entry.
     /// </summary>
     void HandleFinishedDownloads()
     {
@@ -563,9 +560,9 @@ public class FileDownloader : IDisposable
                 }
 
                 FileInfo info = new FileInfo(dest);
-                // A total of 0 means the size is unknown, so the length check is skipped and any
-                // file size is accepted.
-                if (localTotalAmount != 0 && info.Length != localTotalAmount)
+                // A total of 0, or -1 when the server sent no Content-Length, means the size is
+                // unknown, so the length check is skipped and any file size is accepted.
+                if (localTotalAmount > 0 && info.Length != localTotalAmount)
                 {
                     Log(string.Format("{0} - {1}", IO.Errors.CONTENT_LENGTH_MISMATCH, url));
                     error = IO.Errors.CONTENT_LENGTH_MISMATCH;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI.Cards.Lists;
 
 /// <summary>
 /// Correct ScreenRaycaster.Camera on the ScreenRaycater attached to input types not in the "GUI" layer

@@ -1,4 +1,3 @@
-using Evmevan.Analytics;
 using UnityEngine;
 
 /// <summary>

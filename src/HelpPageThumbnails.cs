@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Evmevan.Analytics;
 using UnityEngine;
 
 /// <summary>

@@ -10,7 +10,7 @@ public class IOAnalyticsReporter : IAnalyticsReporter
 	string filePath;
 	ISerializationHandler serializationHandler;
 	Action<AnalyticEvent[]> enqueueEvents;
-	string filename;
+	string filename = AnalyticsManager.CACHE_FILE_NAME;
 
 	public IOAnalyticsReporter()
 	{
@@ -31,8 +31,8 @@ public class IOAnalyticsReporter : IAnalyticsReporter
 	{
 		this.enqueueEvents = enqueueEvents;
 
-		// Registering again replays the file again. Only the array sink is used; the other
-		// arguments are ignored.
+		// The file is removed once read, so registering after the constructor replays nothing
+		// twice. Only the array sink is used; the other arguments are ignored.
 		Flush();
 	}
 
@@ -48,7 +48,8 @@ public class IOAnalyticsReporter : IAnalyticsReporter
 
 	/// <summary>
 	/// Returns null when the file is absent. If no path has been set yet, it is built from filename
-	/// under the cache directory.
+	/// under the cache directory. The file is removed once read: the manager writes what it has not
+	/// sent again.
 	/// </summary>
 	AnalyticEvent[] ReadIOAnalytics ()
 	{
@@ -60,6 +61,7 @@ public class IOAnalyticsReporter : IAnalyticsReporter
 		if (File.Exists(filePath))
 		{
 			var json = File.ReadAllText(filePath);
+			File.Delete(filePath);
 			AnalyticEvent[] events = serializationHandler.Deserialize<AnalyticEvent[]>(json);
 
 			return events;
@@ -73,7 +75,7 @@ public class IOAnalyticsReporterData : DataBase<IAnalyticsReporter, IAnalyticsMa
 {
 	public AnalyticInterface interfaces;
 
-	public string filename;
+	public string filename = AnalyticsManager.CACHE_FILE_NAME;
 
 	public IOAnalyticsReporterData() : base() 
 	{

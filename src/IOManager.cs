@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Text;
 using DownloadSystem;
-using SampleClassLibrary;
 using UI.Cards;
 using UnityEngine;
 
@@ -590,13 +589,12 @@ public class IOManager : MonoBehaviour
 
         instance.downloadManager.UploadFile(instance.reqGen.GetScreenshotUploadURL(), localPath, GlobalDataKeys.IO.ServerRequests.UploadFields.Screenshots.FILE, "image/png", parameters, response => 
         {
-			// An empty response counts as failure, and the null or empty response itself is passed
-			// on as the error.
+			// An empty response counts as failure.
 			if(String.IsNullOrEmpty(response))
 			{
 				Utilities.Log.Error("Upload Screenshot At Path: Upload Failed!");
 
-				callback(null, null, response);
+				callback(null, null, "ERROR");
 
 				return;
 			}

@@ -375,7 +375,10 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
     if (pause)
     {
       StopAllCoroutines();
-      renderer.enabled = false;
+      if (renderer != null)
+      {
+        renderer.enabled = false;
+      }
 
       if (cachedMedia != null)
       {
@@ -386,7 +389,7 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
 
   protected void ReInitPlayer()
   {
-    if (!cachedMedia.loaded)
+    if (cachedMedia.loaded)
     {
       return;
     }
@@ -461,9 +464,8 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
       position = length;
     }
 
-    // The cache's position replaces the REACHED_END value whenever a cache exists, so that value
-    // only survives without a cache, when length is also 0.
-    if (cachedMedia != null)
+    // Otherwise the position is where the cache last stopped.
+    else if (cachedMedia != null)
     {
       position = cachedMedia.position;
     }
@@ -690,6 +692,7 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
       if (currentState < AVideoPlayerHelper.MediaState.ERROR)
       {
         isPlayableOnTexture = videoPlayerHelper.IsPlayableOnTexture();
+        videoLength = videoPlayerHelper.GetLength();
 
         if (isPlayableOnTexture)
         {
@@ -904,8 +907,8 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
     }
 
     /// <summary>
-    /// When over the limit, the least recently played non-playing caches are unloaded first; with a
-    /// limit of 1 and two loaded, the older one is unloaded unless it is playing.
+    /// Called before a media loads: at the limit, the least recently played non-playing caches are
+    /// unloaded first; with a limit of 1 and one loaded, it is unloaded unless it is playing.
     /// </summary>
     public static void CheckLoadedMedia()
     {
@@ -913,11 +916,11 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
       int LoadedMediaCount = loadedMedia.Count;
 
       //Only a limited amount of media can be loaded, so make sure we are in the limit.
-      if (LoadedMediaCount > countAllowedToBeLoaded)
+      if (LoadedMediaCount >= countAllowedToBeLoaded)
       {
         loadedMedia.Sort(SortByLastPlayedTime);
 
-        for (int mediaFound = 0; mediaFound < LoadedMediaCount && LoadedMediaCount > countAllowedToBeLoaded; mediaFound++)
+        for (int mediaFound = 0; mediaFound < loadedMedia.Count && LoadedMediaCount >= countAllowedToBeLoaded; mediaFound++)
         {
           if (loadedMedia[mediaFound].state != AVideoPlayerHelper.MediaState.PLAYING)
           {
@@ -927,7 +930,7 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
           }
         }
 
-        if (LoadedMediaCount > countAllowedToBeLoaded)
+        if (LoadedMediaCount >= countAllowedToBeLoaded)
         {
           Log.Debug("MediaPlayer: MediaPlayerManager: RegisterForMediaPlayer: Failed to find " +
                     "a media to DeInit");

@@ -5,5 +5,8 @@ public enum OrganizerState
 {
     Transitioning,
     Characters,
-    Pages
+    Pages,
+    Inactive,
+    Both,
+    Transition = Transitioning
 }

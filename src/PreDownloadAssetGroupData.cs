@@ -34,7 +34,7 @@ public class PreDownloadAssetGroupData
     /// </summary>
     public ReadOnlyCollection<string> AssetPaths
     {
-        get { return new ReadOnlyCollection<string>(this.assetPaths.ToArray()); }
+        get { return this.assetPaths == null ? null : new ReadOnlyCollection<string>(this.assetPaths.ToArray()); }
     }
 
 
@@ -61,7 +61,7 @@ public class PreDownloadAssetGroupData
     /// </summary>
     public void Create()
     {
-        if (this.assetPaths.Count <= 0)
+        if (this.assetPaths == null || this.assetPaths.Count <= 0)
             return;
 
         this.CallAndClearLoadingStatus();

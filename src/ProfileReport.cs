@@ -1,4 +1,3 @@
-using Threading;
 
 /// <summary>
 /// Profiling hooks whose bodies are empty, so calls to them have no effect.

@@ -29,7 +29,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	bool downloadOnly;
 	DataSet dataSet;
 	readonly HashSet<string> targetDataPathsWaitingOnIO = new HashSet<string>();
-	Dictionary<string, Galdarix.SceneManagement.Targets.IInitializableTarget> targetDatas = new Dictionary<string, Galdarix.SceneManagement.Targets.IInitializableTarget>();
+	Dictionary<string, Targets.IInitializableTarget> targetDatas = new Dictionary<string, Targets.IInitializableTarget>();
 	bool inited = false;
 	object initLock = new object();
 	object dataSetLock = new object();
@@ -85,7 +85,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	/// </summary>
 	public void WaitInitialized(Action initAction)
 	{
-		Galdarix.ARManager.WaitVuforiaInitialized(()=>{
+		ARManager.WaitVuforiaInitialized(()=>{
 			lock(initLock)
 			{
 				if (initAction != null)
@@ -271,7 +271,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	/// Called once per target URL; the loading status is released when the last pending URL comes
 	/// back, whether or not it failed.
 	/// </summary>
-	void GotTargetAsset(Galdarix.SceneManagement.Targets.IInitializableTarget data, string url, string error)
+	void GotTargetAsset(Targets.IInitializableTarget data, string url, string error)
 	{
 		// warning: this method can get called on the Vuforia background thread
 		if(targetDataPathsWaitingOnIO.Contains(url))
@@ -310,7 +310,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		}
 		else
 		{
-			ErrorSystem.RaiseHardError(new IOException(string.Format("QCAR Scanner: Handle Target IO Request Complete: Target Download Error: {0}", error)), Galdarix.GlobalDataKeys.ErrorKeys.DOWNLOAD_ERROR);
+			ErrorSystem.RaiseHardError(new IOException(string.Format("QCAR Scanner: Handle Target IO Request Complete: Target Download Error: {0}", error)), GlobalDataKeys.ErrorKeys.DOWNLOAD_ERROR);
 		}
 	}
 
@@ -340,7 +340,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 			if(!downloadOnly)
 			{
 				string path = IOManager.GetLocalPath(xmlPath);
-				Galdarix.ARManager.WaitVuforiaInitialized(()=>{
+				ARManager.WaitVuforiaInitialized(()=>{
 					LoadOrGetDataSet(path);
 				});
 			}
@@ -352,7 +352,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		}
 		else
 		{
-			ErrorSystem.RaiseHardError(new IOException(string.Format("QCARScanner::HandleDataSetIORequestComplete - DataSet Download Error: {0}", error)), Galdarix.GlobalDataKeys.ErrorKeys.LOCAL_CONFIGURATION_ERROR);
+			ErrorSystem.RaiseHardError(new IOException(string.Format("QCARScanner::HandleDataSetIORequestComplete - DataSet Download Error: {0}", error)), GlobalDataKeys.ErrorKeys.LOCAL_CONFIGURATION_ERROR);
 			Status = ObjectStatus.Error;
 		}
 	}
@@ -417,7 +417,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 					// downloaded ones load from the absolute local path.
 					if (!dataSet.Load(xmlRenamedPath))
 					{
-						ErrorSystem.RaiseHardError(new Exception(string.Format("({0})QCAR Scanner: Load Data Set: Failed to load data set.", instanceID.ToString())), Galdarix.GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
+						ErrorSystem.RaiseHardError(new Exception(string.Format("({0})QCAR Scanner: Load Data Set: Failed to load data set.", instanceID.ToString())), GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
 						Status = ObjectStatus.Error;
 						return;
 					}
@@ -426,7 +426,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 				{
 					if (!dataSet.Load(filePath, DataSet.StorageType.STORAGE_ABSOLUTE))
 					{
-						ErrorSystem.RaiseHardError(new Exception(string.Format("({0})QCAR Scanner: Load Data Set: Failed to load data set.", instanceID.ToString())), Galdarix.GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
+						ErrorSystem.RaiseHardError(new Exception(string.Format("({0})QCAR Scanner: Load Data Set: Failed to load data set.", instanceID.ToString())), GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
 						Status = ObjectStatus.Error;
 						return;
 					}
@@ -482,6 +482,26 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		}
 	}
 
+	/// <summary>
+	/// Hands on a target for each trackable whose content came down under its name, sized by its
+	/// image target; a trackable without content is skipped.
+	/// </summary>
+	void AddTargets(IEnumerable<TrackableBehaviour> trackables)
+	{
+		foreach (TrackableBehaviour trackableBehaviour in trackables)
+		{
+			Targets.IInitializableTarget data;
+			if (!targetDatas.TryGetValue(trackableBehaviour.TrackableName, out data))
+			{
+				Utilities.Log.Warning(string.Format("({0})QCAR Scanner: Add Targets: No content for the trackable {1}.", instanceID.ToString(), trackableBehaviour.TrackableName));
+				continue;
+			}
+			ImageTargetAbstractBehaviour imageTarget = trackableBehaviour as ImageTargetAbstractBehaviour;
+			Vector2 size = imageTarget != null ? imageTarget.GetSize() : Vector2.zero;
+			addTarget(new QCARTargetData(data as Target, trackableBehaviour, size));
+		}
+	}
+
 	public void DestroyTargets()
 	{
 		if(!TrackerManagerTools.TrackerManager.IsStateManagerAvailable || dataSet == null)
@@ -489,7 +509,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
             Utilities.Log.Warning(string.Format("({0})QCARScanner::DestroyTargets aborting due to null value(s)", instanceID.ToString()));
 			return;
 		}
-		targetDatas = new Dictionary<string, Galdarix.SceneManagement.Targets.IInitializableTarget>();
+		targetDatas = new Dictionary<string, Targets.IInitializableTarget>();
 
 		ObjectTracker tracker = Vuforia.TrackerManager.Instance.GetTracker<ObjectTracker>();
 		if(tracker != null)

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
 using Vuforia;
-using Galdarix.SceneManagement.Targets;
-using Galdarix.SceneManagement.Targets.TargetData;
+using Targets;
 
 public class QCARTargetData : ScannerTargetData
 {
@@ -55,7 +54,7 @@ public class QCARTargetData : ScannerTargetData
 		else
 		{
 			targetCreationFailed(this);
-			ErrorSystem.RaiseHardError(new Exception("QCAR Target Data: Create: Failed to create target."), Galdarix.GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
+			ErrorSystem.RaiseHardError(new Exception("QCAR Target Data: Create: Failed to create target."), GlobalDataKeys.ErrorKeys.LOCAL_CONTENT_ERROR);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
-using Galdarix.SceneManagement.Targets;
-using Galdarix.SceneManagement.Targets.TargetData;
+using Targets;
 
 public class QRTargetData : ScannerTargetData
 {

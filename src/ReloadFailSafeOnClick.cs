@@ -15,7 +15,7 @@ public class ReloadFailSafeOnClick : MonoBehaviour {
 
 		FailSafeCharacterMode.instance.DisableFailSafeMode ();
 
-	    if (EvmevanManager.Instance.ActiveEvmevanSet == EvmevanManager.EvmevanSet.None && EvmevanManager.Instance.PreviousEvmevanSet != EvmevanManager.EvmevanSet.None)
+	    if (EvmevanManager.Instance.ActiveEvmevanSet == EvmevanDataSet.NONE && EvmevanManager.Instance.PreviousEvmevanSet != EvmevanDataSet.NONE)
 	    {
 	        EvmevanManager.Instance.ActivateDataset(EvmevanManager.Instance.PreviousEvmevanSet);
 	    }

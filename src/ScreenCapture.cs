@@ -159,7 +159,7 @@ public class ScreenCapture : MonoBehaviour
 		float crop_sides = width * percent_crop;
 
         saveTex = new Texture2D(width - ((int)crop_sides * 2), height - (int)crop_top);
-		saveTex.ReadPixels(new Rect((int)crop_sides, (int)crop_bottom, width, height), 0, 0);
+		saveTex.ReadPixels(new Rect((int)crop_sides, (int)crop_bottom, saveTex.width, saveTex.height), 0, 0);
 		saveTex.Apply();
 
         RenderTexture.active = null; //release RenderTexture.active from the tmp captureTexture (otherwise crashes on Nexus 5)

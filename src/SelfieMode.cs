@@ -304,9 +304,7 @@ public class SelfieMode : MonoBehaviour
 			dragObjectTrigger.direction = DragObjectTriggerImpl.DirectionName.Both;
 			dragObjectTrigger.numFingers = 1;
 			dragObjectTrigger.movementTolerance = 0f;
-			// The value 11 is assigned as is to a field named as a mask, while other masks here
-			// are written 1 << 11.
-			dragObjectTrigger.rayCastLayerMask = 11;
+			dragObjectTrigger.rayCastLayerMask = 1 << 11;
 			dragObjectTrigger.triggerObject = targetObject;
 
 			dragAndDropReactor.x = true;

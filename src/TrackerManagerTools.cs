@@ -29,8 +29,8 @@ public static class TrackerManagerTools {
 		get {
 			if(Mode == TrackingMode.Vuforia) {
 				// One instance is kept per implementation, so toggling modes back and forth reuses
-				// the same objects.
-				return (cameraDeviceVuforiaInstance ?? (cameraDeviceVuforiaInstance = new CameraDevice_Vuforia()));
+				// the same objects; the Vuforia ones are PluginFactory's.
+				return (cameraDeviceVuforiaInstance ?? (cameraDeviceVuforiaInstance = (CameraDevice_Vuforia)PluginFactory.CameraDevice));
 			} else {
 				return (cameraDeviceEmptyInstance ?? (cameraDeviceEmptyInstance = new CameraDeviceEmpty()));
 			}
@@ -40,7 +40,7 @@ public static class TrackerManagerTools {
 	public static ITrackerManager TrackerManager {
 		get {
 			if(Mode == TrackingMode.Vuforia) {
-				return (trackerManagerVuforiaInstance ?? (trackerManagerVuforiaInstance = new TrackerManager_Vuforia()));
+				return (trackerManagerVuforiaInstance ?? (trackerManagerVuforiaInstance = (TrackerManager_Vuforia)PluginFactory.TrackerManager));
 			} else {
 				return (trackerManagerEmptyInstance ?? (trackerManagerEmptyInstance = new TrackerManagerEmpty()));
 			}
@@ -72,20 +72,18 @@ public static class TrackerManagerTools {
 	/// </summary>
 	/// <param name="enabled">If set to <c>true</c> enables Vuforia.</param>
 	public static void ToggleVuforia(bool enabled) {
-		// Disabling selects Vision, never None.
-		Mode = enabled ? TrackingMode.Vuforia : TrackingMode.Vision;
-		ToggleVuforiaCameraGameObjects();
-		ToggleCameraDevices();
 		if(!enabled) {
-			// Once Mode has left Vuforia, this getter returns the empty manager, whose flags are
-			// always false. The image tracker stop below therefore does not reach the Vuforia
-			// manager.
+			// Stopped before Mode leaves Vuforia, while this getter still returns the Vuforia manager.
 			if(TrackerManager != null) {
 				if(TrackerManager.IsStateManagerAvailable && TrackerManager.IsImageTrackerActive) {
 					TrackerManager.StopImageTracking();
 				}
 			}
 		}
+		// Disabling selects Vision, never None.
+		Mode = enabled ? TrackingMode.Vuforia : TrackingMode.Vision;
+		ToggleVuforiaCameraGameObjects();
+		ToggleCameraDevices();
 	}
 
 	#endregion // PUBLIC_METHODS

@@ -6,10 +6,8 @@ using Utilities;
 using UI.Cards;
 using UI.AppMenu;
 using Action = System.Action;
-using UI.Experiences;
 using System.Reflection;
 using ApplicationState = ApplicationManager.ApplicationState;
-using Ixnotia.Elranex.ConfigurationSystem;
 
 #pragma warning disable 0414
 

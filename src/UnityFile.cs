@@ -1,5 +1,3 @@
-using Connection.Serialization;
-using DataSource;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

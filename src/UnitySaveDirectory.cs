@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 
-using DataSource;
 using Connection;
 using Utilities;
 

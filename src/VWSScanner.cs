@@ -3,15 +3,10 @@ using System;
 using UnityEngine;
 using Vuforia;
 
-using GaldarixAsyncExtension;
 
 using Targets;
-using IOManagerHttpMethods;
 
 using Utilities;
-using Error;
-using Tracking;
-using TrackerManagerTools;
 using GlobalDataKeys;
 
 

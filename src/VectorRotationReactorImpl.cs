@@ -117,10 +117,6 @@ public abstract class VectorRotationReactorImpl : VectorControlReactorBase {
 		if(collider.Raycast(ray, out hitInfo, raycastDist)) {
             radius = Vector3.Distance(hitInfo.point, transform.position);
 		}
-		
-		// This overwrites any radius from the raycast above, so the radius after this call is
-		// always 5.
-		radius = 5.0f;
 	}
 
 	// v3.0 
@@ -142,15 +138,15 @@ public abstract class VectorRotationReactorImpl : VectorControlReactorBase {
         // get new point on plane
         Vector3 planePoint = ray.GetPoint(enter);
  
-		// squareDist = the distance from the center of the sphere
+		// squareDist = the squared distance from the center of the sphere
 		//              to the new point on the plane.
-		float squareDist = Vector3.Distance(planePoint, transform.position);
+		float squareDist = (planePoint - transform.position).sqrMagnitude;
 		
 		// check outside sphere or on surface
-		if(squareDist < radius) {
+		if(squareDist < radius * radius) {
 			// Points inside the radius are pushed toward the camera; points outside are pulled
 			// onto the sphere's edge.
-			float nonRadius = Mathf.Sqrt(radius - squareDist);
+			float nonRadius = Mathf.Sqrt(radius * radius - squareDist);
 			planePoint -= camNorm * nonRadius;
 		} else {
 			Vector3 inverseUnit = (planePoint - transform.position).normalized;

@@ -183,11 +183,11 @@ public class ViewElement : MonoBehaviour
         if (!animation && !ViewSettings.AddAnimationIfMissing(this))
             return;
 
-        // Lookup order: intro_<intent>, then plain intro (skipped for NONE), then the default
+        // Lookup order: intro_<intent>, then plain intro (skipped for Immediate), then the default
         // animation.
         anim = animation["intro_" + intent.ToString().ToLower()];
 
-        if (!anim && intent != ViewTransition.Intent.NONE)
+        if (!anim && intent != ViewTransition.Intent.Immediate)
             anim = animation["intro"];
 
         if(!anim)
@@ -205,7 +205,7 @@ public class ViewElement : MonoBehaviour
         // play backwards.
         anim = animation["outro_" + intent.ToString().ToLower()];
 
-        if (!anim && intent != ViewTransition.Intent.NONE)
+        if (!anim && intent != ViewTransition.Intent.Immediate)
             anim = animation["outro"];
 
         if (anim) return;

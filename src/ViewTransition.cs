@@ -119,7 +119,8 @@ public class ViewTransition
 				if (to_view != null && to_view.element_instances.ContainsKey(elementPath))
 					continue;
 				ViewElement element = from_view.element_instances[elementPath];
-				to_outro.Add(element);
+				// An element that failed to load or was destroyed has nothing to play out.
+				if (element != null) to_outro.Add(element);
 			}
 		}
 	}

@@ -7,8 +7,6 @@ using System.Collections;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Text.RegularExpressions;
-using Galdarix.App.SerializationManagers;
-using Galdarix.App.Util;
 using Utilities;
 
 /// <summary>

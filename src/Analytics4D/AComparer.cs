@@ -27,6 +27,7 @@ namespace Analytics4D
 			// The first sample is the baseline for threshold comparisons and is sent once as a
 			// Timespan send.
 			this.previous = sampler.Sample();
+			this.lastTime = DateTime.UtcNow;
 
 			reportChange(GetData(), DateTime.UtcNow, "4d_collection_config");
 			SendData(previous, DateTime.UtcNow, SendReason.Timespan);
@@ -34,45 +35,42 @@ namespace Analytics4D
 
 		public void Compare(float deltaTime)
 		{
-			// Elapsed time runs from construction, not from the last send, and lags one call
-			// behind because lastTime is read before it is updated.
-			var passedTimespan = lastTime.Subtract(startTime);
-			lastTime = DateTime.UtcNow;
+			// Both spans run from the last send.
+			var currentTime = DateTime.UtcNow;
+			var passedTimespan = currentTime.Subtract(lastTime);
 
 			if(passedTimespan < minTimespan)
 			{
 				return;
 			}
 
-			var currentTime = DateTime.UtcNow;
-
 			var current = sampler.Sample();
 
 			if(passedTimespan >= timespan)
 			{
-				// Takes a fresh sample rather than the current one, so previous is set to a sample
-				// that was not sent.
-				SendData(sampler.Sample(), currentTime, SendReason.Timespan);
+				previous = current;
+				lastTime = currentTime;
+				SendData(current, currentTime, SendReason.Timespan);
 			}
 			else
 			{
 				// Threshold checks and sends run on a new thread per call, so SendData and the
-				// report callback can run off Unity's main thread.
+				// report callback can run off Unity's main thread. The baseline is the last sample
+				// sent, read here before the thread starts.
+				var baseline = previous;
 				var analyticsThread = new Thread(() => 
 				{
-					var innerCurrentTime = DateTime.UtcNow;
-
-					if (SurpassedThreshold(previous, current))
+					if (SurpassedThreshold(baseline, current))
 					{
-						SendData(current, innerCurrentTime, SendReason.Threshold);
+						previous = current;
+						lastTime = currentTime;
+						SendData(current, currentTime, SendReason.Threshold);
 					}
 				});
 
 				analyticsThread.Name = "Analytics Thread";
 				analyticsThread.Start ();
 			}
-            
-			previous = current;
 		}
 
 		abstract protected bool SurpassedThreshold(W previous, W current);

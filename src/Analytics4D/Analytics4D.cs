@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using Galdarix;
-using Galdarix.Util;
 using UnityEngine;
 namespace Analytics4D
 {

@@ -8,11 +8,11 @@ namespace Analytics4D
 	{
 		public static Analytics4D.IComparer[] GetComparers()
 		{
-			// Without a QCARBehaviour in the scene the array is empty, and Begin4DCollection then
-			// logs an error instead of collecting.
+			// Without a QCARBehaviour with its camera in the scene the array is empty, and
+			// Begin4DCollection then logs an error instead of collecting.
 			var trackerBehavior = UnityEngine.Object.FindObjectOfType<Vuforia.QCARBehaviour>();
 
-			if (trackerBehavior != null)
+			if (trackerBehavior != null && trackerBehavior.camera != null)
 			{
 				var cameraSampler = new QCARCameraSampler(trackerBehavior);
 				var cameraComparer = new QCARCameraComparer(cameraSampler);

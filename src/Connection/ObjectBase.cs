@@ -1,6 +1,3 @@
-using DataSource;
-using Mach.Serialization;
-using Mach.Serialization.Json;
 
 namespace Connection
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DataSource;
 using Experience;
 using Utilities;
 

@@ -1,13 +1,8 @@
 using System;
-using DataSource;
-using soomla;
 using Targets.Chapters;
 using Targets.Chapters.Data;
-using Timing;
-using Timing.Events;
 using TrackingEffects;
 using UnityEngine;
-using Utilities.Platform.Video;
 
 
 namespace Targets

@@ -243,8 +243,8 @@ namespace Targets {
 		public static Dictionary<string, UnityEngine.Transform> AllActiveTargetTransforms() {
 			// ToDictionary throws if two tracked targets share a TargetID.
 			return targets.Where(
-				(target) => target.CurrentTrackingStatus == TrackingStatus.Tracking && target is Targets.Target
-			).Select((target) => (Targets.Target)target).ToDictionary((x) => x.TargetID, (x) => x.Transform);
+				(target) => target.CurrentTrackingStatus == TrackingStatus.Tracking && target is Target
+			).Select((target) => (Target)target).ToDictionary((x) => x.TargetID, (x) => x.Transform);
 		}
 
 		/// <summary>
@@ -290,18 +290,17 @@ namespace Targets {
 			ProfileReport.Report(ProfileReport.ProfileType.TargetToInstatiate, ProfileReport.ProfileFlag.Begin, target.ToString());
 			target.Activate(trackingEffectsManager);
 			_trackingFoundEvent(target);
-			// The casts to Targets.Target assume every found target is that type; any other
+			// The casts to Target assume every found target is that type; any other
 			// IARTarget throws here.
-			EvmevanManager.Instance.SetCurrentTarget((Targets.Target)target);
-			if(((Targets.Target)target).Transform.tag != "CrayonUnlock") {
+			EvmevanManager.Instance.SetCurrentTarget((Target)target);
+			if(((Target)target).Transform.tag != "CrayonUnlock") {
 				TargetFoundProcessUI();
 			}
 			// Cloud recognition is only stopped when the target came from cloud data or when the
 			// tracked count has reached maximumTargets. Despite its name, targetCountAtMax here is
-			// true when the count is below the limit. With maximumTargets at -1 it is never below,
-			// so the early return is never taken.
+			// true when the count is below the limit, which it always is with -1 (unlimited).
 			bool usingLocalTarget = target.OriginType != typeof(VWSTargetData);
-			bool targetCountAtMax = GetTargetsByStatus(TrackingStatus.Tracking).Count() < maximumTargets;
+			bool targetCountAtMax = maximumTargets == -1 || GetTargetsByStatus(TrackingStatus.Tracking).Count() < maximumTargets;
 			if(usingLocalTarget && targetCountAtMax) {
 				return;
 			}
@@ -333,7 +332,7 @@ namespace Targets {
 			TargetLostProcessUI();
 			_trackingLostEvent(target);
 			target.Deactivate();
-			EvmevanManager.Instance.RemoveCurrentTarget((Targets.Target)target);
+			EvmevanManager.Instance.RemoveCurrentTarget((Target)target);
 			ApplicationManager appManager = ApplicationManager.Instance;
 			if(appManager == null) {
 				Utilities.Log.Error("TrackerManager: TrackingLost: ApplicationManager.Instance is null.");
@@ -345,7 +344,7 @@ namespace Targets {
 			// Local targets with the tracked count at or above the limit leave cloud recognition
 			// as it is. Otherwise it is restarted so a new target can be found.
 			bool usingLocalTarget = target.OriginType != typeof(VWSTargetData);
-			bool targetCountAtMax = GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
+			bool targetCountAtMax = maximumTargets != -1 && GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
 			if(usingLocalTarget && targetCountAtMax) {
 				return;
 			}
@@ -380,7 +379,7 @@ namespace Targets {
 				return;
 			}
 			bool usingLocalTarget = target.OriginType != typeof(VWSTargetData);
-			bool targetCountAtMax = GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
+			bool targetCountAtMax = maximumTargets != -1 && GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
 			if(usingLocalTarget && targetCountAtMax) {
 				return;
 			}
@@ -413,7 +412,7 @@ namespace Targets {
 				return;
 			}
 			bool usingLocalTarget = target.OriginType != typeof(VWSTargetData);
-			bool targetCountAtMax = GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
+			bool targetCountAtMax = maximumTargets != -1 && GetTargetsByStatus(TrackingStatus.Tracking).Count() >= maximumTargets;
 			if(usingLocalTarget && targetCountAtMax) {
 				return;
 			}

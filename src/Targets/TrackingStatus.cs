@@ -1,9 +1,5 @@
-using DataSource;
-using soomla;
 using Targets.Chapters;
 using Targets.Chapters.Data;
-using Timing;
-using Timing.Events;
 using TrackingEffects;
 using UnityEngine;
 

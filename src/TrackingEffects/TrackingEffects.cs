@@ -1,6 +1,4 @@
 using UnityEngine;
-using Timing;
-using Timing.Events;
 using Targets.Chapters;
 
 namespace TrackingEffects

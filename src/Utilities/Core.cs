@@ -52,6 +52,12 @@ namespace Utilities
 			AcquireIPAddress();
 		}
 
+		// Once analytics exist, the native will-pause message ends the analytics session.
+		public void Init(IAnalyticsApp analytics)
+		{
+			Init(analytics.LogSessionEnded);
+		}
+
 		// Writes a PNG of the screen, at the end of the frame, to persistentDataPath/fileName.
 		public static IEnumerator TakeScreenShot(string fileName, Action onComplete)
 		{

@@ -1,19 +1,23 @@
 // Stand-in for Unibill (the purchase library): Unibiller, the store. It answers unpaid: every purchase
 // fails as declined unless a test's own call sets StandInApprovesPurchases. The inventory is the plain
-// list the host gives. Written from the callers in src/; see README.
+// list the host gives; restoreTransactions gives back what was bought through it since the inventory was
+// set. Written from the callers in src/; see README.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public static class Unibiller
 {
 	static PurchasableItem[] inventory = new PurchasableItem[0];
+	static readonly List<PurchasableItem> bought = new List<PurchasableItem>();
 
 	// Host side, not Unibill's API: off by default, so no purchase succeeds.
 	public static bool StandInApprovesPurchases;
 
 	public static event Action<PurchasableItem> onPurchaseComplete;
 	public static event Action<PurchasableItem> onPurchaseFailed;
+	public static event Action<bool> onTransactionsRestored;
 
 	public static PurchasableItem[] AllPurchasableItems
 	{
@@ -24,6 +28,19 @@ public static class Unibiller
 	public static void StandInSetInventory(params PurchasableItem[] items)
 	{
 		inventory = items ?? new PurchasableItem[0];
+		bought.Clear();
+	}
+
+	// Each item bought is completed again, then onTransactionsRestored(true).
+	public static void restoreTransactions()
+	{
+		foreach (PurchasableItem item in bought.ToList())
+		{
+			if (onPurchaseComplete != null)
+				onPurchaseComplete(item);
+		}
+		if (onTransactionsRestored != null)
+			onTransactionsRestored(true);
 	}
 
 	public static PurchasableItem GetPurchasableItemById(string id)
@@ -41,6 +58,8 @@ public static class Unibiller
 		if (StandInApprovesPurchases)
 		{
 			Debug.Log("Unibiller: purchase of " + item.Id + " complete");
+			if (!bought.Contains(item))
+				bought.Add(item);
 			if (onPurchaseComplete != null)
 				onPurchaseComplete(item);
 		}

@@ -37,7 +37,8 @@ namespace UnityEngine
 		}
 	}
 
-	// A bundle file is the stand-in's own plainest format (see AssetBundle.CreateFromMemoryImmediate).
+	// A bundle file is the stand-in's own plainest format: the prefab JSON of one GameObject (see Prefab), in
+	// UTF-8. That GameObject is the bundle's main asset, named by its name; other bytes are no bundle (null).
 	public class AssetBundle : Object
 	{
 		internal readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
@@ -46,7 +47,19 @@ namespace UnityEngine
 
 		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
 		{
-			return new AssetBundle();
+			GameObject main;
+			try
+			{
+				main = Prefab.Load(Encoding.UTF8.GetString(binary ?? new byte[0]));
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("AssetBundle: CreateFromMemoryImmediate: not a bundle: " + e.Message);
+				return null;
+			}
+			var bundle = new AssetBundle();
+			bundle.assets[main.name] = main;
+			return bundle;
 		}
 
 		public bool Contains(string name)
@@ -123,6 +136,11 @@ namespace UnityEngine
 					if (!prefabs.TryGetValue(file, out prefab) || prefab == null)
 						prefabs[file] = prefab = Prefab.Load(Encoding.UTF8.GetString(data));
 					return prefab;
+				case ".asset":
+					Object asset;
+					if (!prefabs.TryGetValue(file, out asset) || asset == null)
+						prefabs[file] = asset = Prefab.LoadAsset(Encoding.UTF8.GetString(data));
+					return asset;
 				case ".png":
 				case ".jpg":
 				case ".texture":

@@ -82,6 +82,19 @@ namespace UnityEngine
 			get { return length > 0f ? time / length : 0f; }
 			set { time = value * length; }
 		}
+
+		// Clip lengths per second.
+		public float normalizedSpeed
+		{
+			get { return length > 0f ? speed / length : 0f; }
+			set { speed = value * length; }
+		}
+
+		// Unity's TrackedReference: a state tests as true when it exists.
+		public static implicit operator bool(AnimationState state)
+		{
+			return !ReferenceEquals(state, null);
+		}
 	}
 
 	// Frame-driven holders register here to move their time on.

@@ -6,7 +6,8 @@
 //     "children": [ { ... } ] }
 // Field values: numbers, strings, booleans, enum names, arrays (vectors, colours, rects, lists and arrays),
 // objects (serializable classes); { "ref": "Child/Path" } for an object of the prefab (with "component": "Type"
-// for one of its components; "" is the root), { "resource": "path" } for another asset.
+// for one of its components; "" is the root), { "resource": "path" } for another asset; objects by name for
+// a dictionary with string keys. A scriptable object is a file <name>.asset: { "type": "Full.Name", "fields": { ... } }.
 // Written for the app's views; see README.
 using System;
 using System.Collections;
@@ -30,6 +31,15 @@ namespace UnityEngine
 			foreach (KeyValuePair<Component, JObject> p in pending)
 				SetFields(p.Key, p.Value, go);
 			return go;
+		}
+
+		internal static ScriptableObject LoadAsset(string json)
+		{
+			JObject data = JObject.Parse(json);
+			ScriptableObject asset = ScriptableObject.CreateInstance(FindType((string)data["type"]));
+			if (data["fields"] != null)
+				SetFields(asset, (JObject)data["fields"], null);
+			return asset;
 		}
 
 		static GameObject Build(JObject data, Transform parent, List<KeyValuePair<Component, JObject>> pending)
@@ -150,6 +160,13 @@ namespace UnityEngine
 				foreach (JToken item in array)
 					list.Add(Convert(item, element, root));
 				return list;
+			}
+			if (obj != null && typeof(IDictionary).IsAssignableFrom(type))
+			{
+				var dictionary = (IDictionary)Activator.CreateInstance(type);
+				foreach (JProperty p in obj.Properties())
+					dictionary[p.Name] = Convert(p.Value, type.GetGenericArguments()[1], root);
+				return dictionary;
 			}
 			if (obj != null)
 			{

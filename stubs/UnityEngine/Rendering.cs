@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): cameras, lights, renderers, materials, shaders, meshes, fonts
-// and GL, as plain holders of their values. Nothing is drawn. A camera's Render fills its target texture
-// from the host's camera image when one is set (the background the AR camera shows).
+// Stand-in for the Unity engine (UnityEngine): cameras, lights, renderers, materials, shaders, meshes and fonts,
+// as plain holders of their values. Nothing is drawn here (GL draws: see GL.cs). A camera's Render fills its
+// target texture from the host's camera image when one is set (the background the AR camera shows).
 // Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
@@ -207,6 +207,13 @@ namespace UnityEngine
 		Soft = 2,
 	}
 
+	public enum LightRenderMode
+	{
+		Auto = 0,
+		ForcePixel = 1,
+		ForceVertex = 2,
+	}
+
 	public sealed class Light : Behaviour
 	{
 		public LightType type = LightType.Point;
@@ -216,6 +223,8 @@ namespace UnityEngine
 		public float spotAngle = 30f;
 		public int cullingMask = -1;
 		public LightShadows shadows;
+		public float cookieSize = 10f;
+		public LightRenderMode renderMode;
 	}
 
 	public class Shader : Object
@@ -293,6 +302,7 @@ namespace UnityEngine
 
 		public bool SetPass(int pass)
 		{
+			GL.SetPass(this);
 			return true;
 		}
 
@@ -447,35 +457,5 @@ namespace UnityEngine
 	{
 		public Material material { get; set; }
 		public int fontSize { get; set; }
-	}
-
-	// GL: immediate drawing, of which nothing is drawn.
-	public static class GL
-	{
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
-		public const int QUADS = 7;
-		public const int LINES = 1;
-
-		public static Matrix4x4 modelview { get; set; } = Matrix4x4.identity;
-
-		public static void PushMatrix() { }
-		public static void PopMatrix() { }
-		public static void LoadIdentity() { }
-		public static void LoadOrtho() { }
-		public static void LoadPixelMatrix() { }
-		public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
-		public static void LoadProjectionMatrix(Matrix4x4 mat) { }
-		public static void Viewport(Rect pixelRect) { }
-		public static void Begin(int mode) { }
-		public static void End() { }
-		public static void Vertex(Vector3 v) { }
-		public static void Vertex3(float x, float y, float z) { }
-		public static void TexCoord(Vector3 v) { }
-		public static void TexCoord2(float x, float y) { }
-		public static void TexCoord3(float x, float y, float z) { }
-		public static void Color(Color c) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo,
+// Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo, AndroidJavaClass,
 // LayerMask, Input (with the location service), TouchScreenKeyboard and the attributes the scripts carry.
 // Paths, screen size, language, layer names and the location are set by the host. Written from the callers
 // in src/; see README.
@@ -56,6 +56,11 @@ namespace UnityEngine
 		{
 			return new StackTrace(1, true).ToString();
 		}
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message) { }
 	}
 
 	public static class Time
@@ -306,6 +311,30 @@ namespace UnityEngine
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int systemMemorySize { get { return 2048; } }
 		public static string graphicsDeviceName { get { return "stand-in GPU"; } }
+	}
+
+	// A Java class of the phone: its static fields come from a table the host may fill, keyed
+	// "class.FIELD"; android.os.Build's MANUFACTURER and MODEL default to the stand-in's device model.
+	public class AndroidJavaClass
+	{
+		public static readonly Dictionary<string, object> staticFields = new Dictionary<string, object>();
+
+		readonly string className;
+
+		public AndroidJavaClass(string className)
+		{
+			this.className = className;
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			object value;
+			if (staticFields.TryGetValue(className + "." + fieldName, out value))
+				return (T)value;
+			if (className == "android.os.Build" && (fieldName == "MANUFACTURER" || fieldName == "MODEL"))
+				return (T)(object)SystemInfo.deviceModel;
+			return default(T);
+		}
 	}
 
 	// Layer names come from a table that the host may fill; the first eight are Unity's built-in ones.

@@ -440,6 +440,11 @@ namespace UnityEngine
 			return pixels[y * width + x];
 		}
 
+		internal void SetPixel(int x, int y, Color32 color)
+		{
+			pixels[y * width + x] = color;
+		}
+
 		// Filled by a camera render: the stand-in copies a source texture scaled to this target.
 		internal void Fill(Texture2D source)
 		{

@@ -149,18 +149,52 @@ namespace Vuforia
 
 		public static readonly QCARRenderer Instance = new QCARRenderer();
 
-		// The camera image, or null when there is none.
+		Texture2D videoSource;
+		bool videoPortrait;
+		Texture2D video;
+
+		// The camera image as the device's camera texture holds it, or null when there is none: rows from the top
+		// of the image and, on a portrait screen, a quarter turn from what the screen shows (the host's image),
+		// which the app's drawing turns back.
 		public Texture VideoBackgroundTexture
 		{
-			get { return CameraStandIn.CameraImage; }
+			get
+			{
+				Texture2D image = CameraStandIn.CameraImage;
+				bool portrait = QCARRuntimeUtilities.IsPortraitOrientation;
+				if (image != null && (image != videoSource || portrait != videoPortrait))
+				{
+					video = SensorImage(image, portrait);
+					videoSource = image;
+					videoPortrait = portrait;
+				}
+				return image != null ? video : null;
+			}
 		}
 
-		// The image fills its texture; without an image, a 640 x 480 feed.
+		// The image fills its texture (turned as VideoBackgroundTexture is); without an image, a 640 x 480 feed.
 		public VideoTextureInfo GetVideoTextureInfo()
 		{
 			Texture2D image = CameraStandIn.CameraImage;
-			Vec2I size = new Vec2I { x = image != null ? image.width : 640, y = image != null ? image.height : 480 };
+			bool turned = image != null && QCARRuntimeUtilities.IsPortraitOrientation;
+			Vec2I size = new Vec2I { x = image == null ? 640 : turned ? image.height : image.width, y = image == null ? 480 : turned ? image.width : image.height };
 			return new VideoTextureInfo { textureSize = size, imageSize = size };
+		}
+
+		// In portrait the sensor's x runs down the screen and its y from right to left.
+		static Texture2D SensorImage(Texture2D image, bool portrait)
+		{
+			int w = image.width, h = image.height;
+			int tw = portrait ? h : w, th = portrait ? w : h;
+			Color32[] source = image.GetPixels32();
+			Color32[] pixels = new Color32[tw * th];
+			for (int y = 0; y < th; y++)
+				for (int x = 0; x < tw; x++)
+					pixels[y * tw + x] = portrait ? source[(h - 1 - x) * w + (w - 1 - y)] : source[(h - 1 - y) * w + x];
+			Texture2D sensor = new Texture2D(tw, th, TextureFormat.RGBA32, false);
+			sensor.SetPixels32(pixels);
+			sensor.Apply();
+			return sensor;
 		}
 	}
 

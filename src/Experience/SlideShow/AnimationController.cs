@@ -85,7 +85,7 @@ namespace Experience.SlideShow
     {
       get
       {
-        return velocity > 0.0f ? PlayDirection.Forward : velocity < 0.0f ? PlayDirection.Reverse : PlayDirection.None;
+        return velocity > 0.0f ? PlayDirection.Forward : velocity < 0.0f ? PlayDirection.Reverse : PlayDirection.Stopped;
       }
     }
     /// <summary>
@@ -216,7 +216,7 @@ namespace Experience.SlideShow
 
     private void ProcessAnimationState(float newVelocity)
     {
-      PlayDirection newDirection = newVelocity > 0.0f ? PlayDirection.Forward : newVelocity < 0.0f ? PlayDirection.Reverse : PlayDirection.None;
+      PlayDirection newDirection = newVelocity > 0.0f ? PlayDirection.Forward : newVelocity < 0.0f ? PlayDirection.Reverse : PlayDirection.Stopped;
 
       // While the clip still has room in the requested direction it keeps playing; only at an end
       // does the index advance or rewind.

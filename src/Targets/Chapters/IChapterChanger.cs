@@ -1,11 +1,7 @@
 using System;
-using DataSource;
-using ModestTree;
 using Targets.Chapters.Data;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Utilities;
-using Zenject;
 
 namespace Targets.Chapters 
 {

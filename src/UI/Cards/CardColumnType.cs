@@ -1,6 +1,3 @@
-using DG.Tweening;
-
-using ThirdParty.Extensions;
 using UI.Cards.Element;
 using UI.Cards.Element.Buttons;
 

@@ -1,5 +1,3 @@
-using ThirdParty.Extensions;
-using ServerDefs;
 using Targets;
 using UI.Cards.Element;
 using UI.Cards.Element.Buttons;

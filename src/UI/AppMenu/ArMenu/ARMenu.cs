@@ -95,7 +95,7 @@ namespace UI.AppMenu.ArMenu
 
                 // Every state's branch is set, so states above the current one get empty arrays
                 // and close.
-                for(ARMenuState type = ARMenuState.Closed ; type < ARMenuState.Count ; type++)
+                for(ARMenuState type = ARMenuState.Closed ; type < ARMenuState.Total ; type++)
                 {
                     SetBranchElements(type.ToString(), GetMenuElementsForState(type));
                 }

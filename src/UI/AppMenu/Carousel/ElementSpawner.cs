@@ -51,9 +51,9 @@ namespace UI.AppMenu.Carousel {
       int startingIndex = 0;
       int index = 0;
 
-      // Walks the enum from Discover up to Max, so column order follows the enum order; only
+      // Walks the enum from Discover up to Total, so column order follows the enum order; only
       // Discover, Offers and Favorites that CardManager has are kept.
-      for (CardColumnType columnIt = CardColumnType.Discover; columnIt < CardColumnType.Max; ++columnIt) {
+      for (CardColumnType columnIt = CardColumnType.Discover; columnIt < CardColumnType.Total; ++columnIt) {
         bool columnTypeAllowedInMenu = columnIt == CardColumnType.Discover ||
           columnIt == CardColumnType.Offers ||
           columnIt == CardColumnType.Favorites;

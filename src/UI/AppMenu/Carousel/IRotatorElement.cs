@@ -1,12 +1,7 @@
 using System;
 
-using DG.Tweening;
-
-using TableForm.Measurement;
-
 using UnityEngine;
 
-using ThirdParty.ExtensionMethods;
 using Utilities;
 
 namespace UI.AppMenu.Carousel

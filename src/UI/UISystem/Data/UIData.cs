@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Ixnotia.Elranex.ConfigurationSystem;
 using UI.Cards;
 
 namespace UI.UISystem.Data
@@ -264,10 +263,14 @@ namespace UI.UISystem.Data
 
 			foreach(string stateName in this.states.Keys)
 			{
-				// Lists are compared element by element only when they are different instances.
-				// Indexing other.states throws KeyNotFoundException if the key is missing there. A
-				// null list in other falls through to .Count and throws.
-				if (other.states[stateName] == null || this.states[stateName] != other.states[stateName])
+				// Lists are compared element by element only when they are different instances. A key
+				// missing in other, or a null list on one side only, makes the data unequal.
+				if (!other.states.ContainsKey(stateName) || (this.states[stateName] == null) != (other.states[stateName] == null))
+				{
+					return false;
+				}
+
+				if (this.states[stateName] != other.states[stateName])
 				{
 					if(this.states[stateName].Count != other.states[stateName].Count)
 					{

@@ -1,6 +1,3 @@
-using ServerDefs;
-
-
 namespace UI.Cards.Element.Buttons
 {
     /// <summary>

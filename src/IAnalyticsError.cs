@@ -1,0 +1,5 @@
+// Errors raised through the ErrorSystem.
+public interface IAnalyticsError
+{
+	void LogError(AnalyticsDefaultErrorParameters defaultErrorParameters);
+}
