@@ -1,7 +1,8 @@
 // Stand-in for FingerGestures (the touch library): the host's touches. Not FingerGestures' API: the host
 // (example/, the tests) calls these for the user's fingers, and every live recognizer of the gesture's
 // kind raises the gesture, its Selection picked at the gesture's start. Continuous gestures run one
-// engine frame before each update and before the end. See README.
+// engine frame before each update and before the end. As on a device, Input.mousePosition follows the
+// first finger of a tap, drag or swipe. See README.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -12,6 +13,7 @@ public static class TouchStandIn
 
 	public static void Tap(Vector2 position)
 	{
+		Input.mousePosition = position;
 		foreach (TapRecognizer recognizer in UnityEngine.Object.FindObjectsOfType<TapRecognizer>())
 			recognizer.Raise(new TapGesture { Position = position, Selection = recognizer.Select(position), Fingers = Fingers(1) });
 	}
@@ -25,6 +27,7 @@ public static class TouchStandIn
 		Continuous(recognizers, gestures, frames, (gesture, phase, step) =>
 		{
 			Vector2 position = Vector2.Lerp(from, to, (float)step / frames);
+			Input.mousePosition = position;
 			gesture.Phase = phase;
 			gesture.DeltaMove = position - gesture.Position;
 			gesture.Position = position;
@@ -33,6 +36,7 @@ public static class TouchStandIn
 
 	public static void Swipe(Vector2 from, FingerGestures.SwipeDirection direction)
 	{
+		Input.mousePosition = from;
 		foreach (SwipeRecognizer recognizer in UnityEngine.Object.FindObjectsOfType<SwipeRecognizer>())
 			recognizer.Raise(new SwipeGesture { Position = from, Selection = recognizer.Select(from), Direction = direction, Fingers = Fingers(1) });
 	}

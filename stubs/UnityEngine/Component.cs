@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Component and Behaviour, with Unity 4's shortcuts.
 // Written from the callers in src/; see README.
 using System;
+using System.Reflection;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -13,14 +14,21 @@ namespace UnityEngine
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 				throw new ArgumentException("AddComponent asks for a type that is not a concrete component: " + type);
+			Component c;
 			try
 			{
-				return (Component)Activator.CreateInstance(type, true);
+				c = (Component)Activator.CreateInstance(type, true);
 			}
 			catch (MissingMethodException)
 			{
-				return (Component)FormatterServices.GetUninitializedObject(type);
+				c = (Component)FormatterServices.GetUninitializedObject(type);
 			}
+			// As Unity's serializer does, a behaviour's serialized lists and arrays start empty, not null.
+			if (c is MonoBehaviour)
+				foreach (FieldInfo f in SerializedFields(type))
+					if (f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType))
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+			return c;
 		}
 
 		internal void Attach(GameObject go)

@@ -1,0 +1,138 @@
+using UnityEngine;
+using Xunit;
+
+// The behaviour framework: touches (TouchStandIn) raise FingerGestures gestures, triggers turn them into
+// fires and controls, and the app's reactors act on the object. The objects are built as SelfieMode builds
+// the selfie character (AttachBaseBehaviors, AttachYAxisRotation).
+public class ReactorTests
+{
+	static readonly Vector2 center = new Vector2(640f, 360f);
+	static readonly Vector2 aside = new Vector2(100f, 100f);
+
+	// A main camera 10 units in front of a character at the origin, which fills the screen's centre.
+	static GameObject Scene(System.Type collider)
+	{
+		TestRun.Start();
+		var cam = new GameObject("Selfie Camera", typeof(Camera));
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0f, 0f, -10f);
+		var character = new GameObject("Character", collider, typeof(MeshRenderer));
+		EngineLoop.Frame(0.02f);
+		return character;
+	}
+
+	[Fact]
+	public void TouchFiresAndReleaseFiresTheReleaseReactors()
+	{
+		GameObject character = Scene(typeof(BoxCollider));
+		var red = new Material(Shader.Find("Diffuse"));
+		var swap = character.AddComponent<ChangeMaterialReactor>();
+		swap.objects = new[] { character };
+		swap.materials = new[] { red };
+		var animator = character.AddComponent<Animator>();
+		var wave = character.AddComponent<AnimatorReactor>();
+		wave.speed = 2f;
+		var flag = character.AddComponent<BoolLogicBase>();
+		flag.value = true;
+		wave.AddBool("wave", flag);
+		var trigger = character.AddComponent<TouchAndReleaseTrigger>();
+		trigger.fires.Add(swap);
+		trigger.releaseReactors.Add(wave);
+		EngineLoop.Frame(0.02f);
+
+		TouchStandIn.Tap(aside);
+		Assert.NotSame(red, character.renderer.sharedMaterial);
+
+		TouchStandIn.Drag(center, center + new Vector2(0f, 50f), 2);
+		Assert.Same(red, character.renderer.sharedMaterial);
+		Assert.True(animator.GetBool("wave"));
+		Assert.Equal(2f, animator.speed);
+	}
+
+	[Fact]
+	public void DragAsideTurnsTheCharacterDragOnItDoesNotAndPinchScalesIt()
+	{
+		GameObject character = Scene(typeof(BoxCollider));
+		var turn = character.AddComponent<RotationControlReactor>();
+		turn.speed = -1f;
+		var drag = character.AddComponent<DragTrigger>();
+		drag.controls.Add(turn);
+		drag.controlMin = -5f;
+		drag.controlMax = 5f;
+		drag.movementTolerance = 5f;
+		drag.direction = DragTriggerImpl.DirectionName.Horizontal;
+		var touch = character.AddComponent<TouchAndReleaseTrigger>();
+		var disabler = character.AddComponent<EnableDisableComponentReactor>();
+		var enabler = character.AddComponent<EnableDisableComponentReactor>();
+		disabler.disableComponents.Add(drag);
+		enabler.enableComponents.Add(drag);
+		touch.fires.Add(disabler);
+		touch.releaseReactors.Add(enabler);
+		var scale = character.AddComponent<ScaleControlReactor>();
+		scale.speed = 0.015f;
+		var pinch = character.AddComponent<PinchTrigger>();
+		pinch.controls.Add(scale);
+		pinch.controlMin = -7.5f;
+		pinch.controlMax = 7.5f;
+		pinch.minDistance = 0.5f;
+		EngineLoop.Frame(0.02f);
+
+		// Ten steps of 10 pixels, each clamped to 5, at -1 degree per pixel.
+		TouchStandIn.Drag(aside, aside + new Vector2(100f, 0f), 10);
+		Assert.Equal(310f, character.transform.eulerAngles.y, 2);
+
+		TouchStandIn.Drag(center, center + new Vector2(100f, 0f), 10);
+		Assert.Equal(310f, character.transform.eulerAngles.y, 2);
+		Assert.True(drag.enabled);
+
+		// Ten steps of 10 pixels, each clamped to 7.5, at 0.015 per pixel.
+		TouchStandIn.Pinch(center, 100f, 10);
+		Assert.Equal(2.125f, character.transform.localScale.x, 3);
+	}
+
+	[Fact]
+	public void DragOnTheCharacterMovesItAndFreesItsBodyOnRelease()
+	{
+		GameObject character = Scene(typeof(BoxCollider));
+		character.layer = 11;
+		Rigidbody body = character.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		var trigger = character.AddComponent<DragObjectTrigger>();
+		var move = character.AddComponent<DragAndDropReactor>();
+		trigger.controls.Add(move);
+		trigger.rayCastLayerMask = 1 << 11;
+		move.x = true;
+		move.z = true;
+		move.movementSpeed = 60000f;
+		EngineLoop.Frame(0.02f);
+
+		TouchStandIn.Drag(aside, aside + new Vector2(200f, 0f), 4);
+		Assert.Equal(Vector3.zero, character.transform.position);
+
+		// 200 pixels of a 720-pixel-high view 60 degrees high, 10 units away: 3.21 units.
+		TouchStandIn.Drag(center, center + new Vector2(200f, 0f), 4);
+		Assert.InRange(character.transform.position.x, 3.19f, 3.22f);
+		Assert.Equal(0f, character.transform.position.z, 3);
+		Assert.False(body.isKinematic);
+	}
+
+	[Fact]
+	public void TrackballKeepsTheTouchedPointUnderTheFinger()
+	{
+		GameObject character = Scene(typeof(SphereCollider));
+		character.transform.localScale = Vector3.one * 4f;
+		var trigger = character.AddComponent<DragObjectTrigger>();
+		var ball = character.AddComponent<VectorRotationReactor>();
+		ball.useFixedRadius = false;
+		trigger.controls.Add(ball);
+		EngineLoop.Frame(0.02f);
+
+		// The front of the sphere (radius 2) is touched, and the finger moves 50 pixels right: the
+		// ray there meets the plane through the centre at x 0.80, and the sphere at z -1.83.
+		TouchStandIn.Drag(center, center + new Vector2(50f, 0f), 5);
+		Vector3 touched = character.transform.rotation * new Vector3(0f, 0f, -2f);
+		Assert.Equal(0.80f, touched.x, 2);
+		Assert.Equal(0f, touched.y, 2);
+		Assert.Equal(-1.83f, touched.z, 2);
+	}
+}
