@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Linq;
+using UI.AppMenu.Carousel;
 using UnityEngine;
 using Xunit;
 
@@ -9,22 +13,20 @@ public class ReactorTests
 	static readonly Vector2 center = new Vector2(640f, 360f);
 	static readonly Vector2 aside = new Vector2(100f, 100f);
 
-	// A main camera 10 units in front of a character at the origin, which fills the screen's centre.
-	static GameObject Scene(System.Type collider)
+	// A main camera 10 units in front of an object at the origin, which fills the screen's centre.
+	static GameObject Scene(string name, params Type[] parts)
 	{
 		TestRun.Start();
 		var cam = new GameObject("Selfie Camera", typeof(Camera));
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0f, 0f, -10f);
-		var character = new GameObject("Character", collider, typeof(MeshRenderer));
-		EngineLoop.Frame(0.02f);
-		return character;
+		return new GameObject(name, parts);
 	}
 
 	[Fact]
 	public void TouchFiresAndReleaseFiresTheReleaseReactors()
 	{
-		GameObject character = Scene(typeof(BoxCollider));
+		GameObject character = Scene("Character", typeof(BoxCollider), typeof(MeshRenderer));
 		var red = new Material(Shader.Find("Diffuse"));
 		var swap = character.AddComponent<ChangeMaterialReactor>();
 		swap.objects = new[] { character };
@@ -52,7 +54,7 @@ public class ReactorTests
 	[Fact]
 	public void DragAsideTurnsTheCharacterDragOnItDoesNotAndPinchScalesIt()
 	{
-		GameObject character = Scene(typeof(BoxCollider));
+		GameObject character = Scene("Character", typeof(BoxCollider), typeof(MeshRenderer));
 		var turn = character.AddComponent<RotationControlReactor>();
 		turn.speed = -1f;
 		var drag = character.AddComponent<DragTrigger>();
@@ -93,7 +95,7 @@ public class ReactorTests
 	[Fact]
 	public void DragOnTheCharacterMovesItAndFreesItsBodyOnRelease()
 	{
-		GameObject character = Scene(typeof(BoxCollider));
+		GameObject character = Scene("Character", typeof(BoxCollider), typeof(MeshRenderer));
 		character.layer = 11;
 		Rigidbody body = character.AddComponent<Rigidbody>();
 		body.isKinematic = true;
@@ -119,7 +121,7 @@ public class ReactorTests
 	[Fact]
 	public void TrackballKeepsTheTouchedPointUnderTheFinger()
 	{
-		GameObject character = Scene(typeof(SphereCollider));
+		GameObject character = Scene("Character", typeof(SphereCollider));
 		character.transform.localScale = Vector3.one * 4f;
 		var trigger = character.AddComponent<DragObjectTrigger>();
 		var ball = character.AddComponent<VectorRotationReactor>();
@@ -134,5 +136,73 @@ public class ReactorTests
 		Assert.Equal(0.80f, touched.x, 2);
 		Assert.Equal(0f, touched.y, 2);
 		Assert.Equal(-1.83f, touched.z, 2);
+	}
+
+	// The intro as its view holds it: the queue of pages, with the recognizers in a child.
+	[Fact]
+	public void SwipesPageTheIntro()
+	{
+		TestRun.Start();
+		string root = Resources.root;
+		Resources.root = Path.Combine(Application.dataPath, "Resources");
+		Directory.CreateDirectory(Resources.root);
+		File.WriteAllText(Path.Combine(Resources.root, "Intro.prefab"), "{ \"name\": \"Intro\", \"components\": [ { \"type\": \"DraggableViewQueue\", \"fields\": { \"views\": [ { \"elements\": [\"Page 1\"] }, { \"elements\": [\"Page 2\"] } ] } } ], \"children\": [ { \"name\": \"Gestures\", \"components\": [ { \"type\": \"SwipeRecognizer\" }, { \"type\": \"DragRecognizer\" } ] } ] }");
+		foreach (string page in new[] { "Page 1", "Page 2" })
+			File.WriteAllText(Path.Combine(Resources.root, page + ".prefab"), "{ \"name\": \"" + page + "\", \"components\": [ { \"type\": \"ViewElement\" } ] }");
+		try
+		{
+			UnityEngine.Object.Instantiate(Resources.Load("Intro"));
+			Func<string> shown = () =>
+			{
+				EngineLoop.RunFrames(3);
+				return string.Join(",", GameObject.Find("Element Root").GetComponentsInChildren<ViewElement>().Select(e => e.name));
+			};
+			Assert.Equal("Page 1(Clone)", shown());
+
+			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Left);
+			Assert.Equal("Page 2(Clone)", shown());
+			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Left);
+			Assert.Equal("Page 2(Clone)", shown());
+			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Right);
+			Assert.Equal("Page 1(Clone)", shown());
+		}
+		finally
+		{
+			Resources.root = root;
+		}
+	}
+
+	public class Column : MonoBehaviour, IRotatorElement
+	{
+		public string id { get { return name; } }
+
+		public void Init(int index, float radius, float localAngle, Action<int> switchIndex, out Action<float> rotateMethod)
+		{
+			rotateMethod = angle => { };
+		}
+	}
+
+	// The carousel as its view holds it: a widget with a collider to drag on, and under it the Rotator
+	// with its recognizer, raycaster and three columns (25 degrees apart, one degree per pixel).
+	[Fact]
+	public void HorizontalDragTurnsTheCarouselToTheNearestColumn()
+	{
+		GameObject carousel = Scene("Carousel", typeof(UIWidget), typeof(BoxCollider));
+		carousel.GetComponent<UIWidget>().width = 1280;
+		var rotator = new GameObject("Rotator", typeof(Rotator), typeof(DragRecognizer), typeof(ScreenRaycaster));
+		rotator.transform.parent = carousel.transform;
+		for (int i = 0; i < 3; i++)
+			new GameObject("Column " + i, typeof(Column)).transform.parent = rotator.transform;
+		float angle = 0f;
+		rotator.GetComponent<Rotator>().rotateEvent += a => angle = a;
+		rotator.GetComponent<Rotator>().FindElements();
+		EngineLoop.RunFrames(2);
+
+		TouchStandIn.Drag(center, center + new Vector2(0f, -40f), 4);
+		Assert.Equal(0f, angle);
+
+		TouchStandIn.Drag(center, center + new Vector2(-40f, 0f), 4);
+		EngineLoop.RunFrames(60);
+		Assert.Equal(-50f, angle);
 	}
 }
