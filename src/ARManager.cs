@@ -17,7 +17,7 @@ public class ARManager : ConfigurationBase
     public delegate void ARStateChangedRegister( ARStateChanged callback );
     private event ARStateChanged ChangedARState;
     /// <summary>
-    /// Static, so it is shared by every instance; Init only appends to it.
+    /// Static, so it is shared by every instance; Init appends to it and DoDestroy empties it.
     /// </summary>
     private static List<ScannerBase> scanners = new List<ScannerBase>();
     public static List<ScannerBase> Scanners { get { return scanners; } }
@@ -274,6 +274,8 @@ public class ARManager : ConfigurationBase
         }
         // Set after Deactivate, so listeners see Inactive before Destroying.
         Status = ObjectStatus.Destroying;
+        // The scanners destroy themselves on Destroying; a later Init lists its own.
+        scanners.Clear();
         return true;
     }
 }

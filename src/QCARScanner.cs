@@ -339,7 +339,8 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 			}
 			if(!downloadOnly)
 			{
-				string path = IOManager.GetLocalPath(xmlPath);
+				// A bundled dataset is in no cache: its path is the one it loads from under StreamingAssets.
+				string path = xmlPath.StartsWith("#QCAR/") ? Utilities.DeviceData.StreamingAssetsPath + "/QCAR/" + xmlPath.Remove(0, "#QCAR/".Length) : IOManager.GetLocalPath(xmlPath);
 				ARManager.WaitVuforiaInitialized(()=>{
 					LoadOrGetDataSet(path);
 				});
