@@ -360,7 +360,7 @@ public class ApplicationManager : MonoBehaviour
 		UI.AppMenu.ArMenu.TierButtonFlashlight.Init();
 
 		Utilities.Core core = gameObject.AddComponent<Utilities.Core>();
-		core.Init(doOnApplicationWillPause);
+		core.Init(() => doOnApplicationWillPause());
 	}
 	
 	private void Start()

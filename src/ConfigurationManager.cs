@@ -37,13 +37,10 @@ public class ConfigurationManager
 			if ( string.IsNullOrEmpty( error ) )
 			{
 				CurrentIdentity = identity;
+				localizationInit = localizaionInit;
+				analyticsInit();
 
 				SetConfiguration();
-
-				analyticsInit();
-				// This is assigned after SetConfiguration has started. A configuration that
-				// returns before this line would find localizationInit still unset.
-				localizationInit = localizaionInit;
 			}
 			else
 				ErrorSystem.RaiseSoftError( new IOException( string.Format( "ConfigurationManager: ctor: Failed getting Identity with error \"{0}\"", error ) ) );
@@ -156,7 +153,7 @@ public class ConfigurationManager
 				// configuration exists, a later timeout does nothing.
 				if ( configuration == null )
 				{
-					getConfigurationTimeout.Start();
+					getConfigurationTimeout.Stop();
 					getConfigurationTimeout.Dispose();
 					
 					try
@@ -230,8 +227,8 @@ public class ConfigurationManager
 	}
     
 	/// <summary>
-	/// Also serves as the callback for local loads. A failure always falls back to the bundled
-	/// local file, on the main thread.
+	/// Also serves as the callback for local loads. A failure falls back to the bundled local file,
+	/// on the main thread, unless the local file itself failed.
 	/// </summary>
 	private void ConfigurationReturned( Configuration newConfiguration, string url, string error )
 	{
@@ -272,10 +269,11 @@ public class ConfigurationManager
 		{
 			ErrorSystem.RaiseHardError( new IOException( "Configuration Manager: Configuration Returned: Fatal Error: " + error ), GlobalDataKeys.ErrorKeys.LOCAL_CONFIGURATION_ERROR );
 
-			Loom.QueueOnMainThread( () =>
-			{
-				ApplyConfiguration( localConfigurationPath );
-			} );
+			if ( url != localConfigurationPath )
+				Loom.QueueOnMainThread( () =>
+				{
+					ApplyConfiguration( localConfigurationPath );
+				} );
 		}
 	}
 }

@@ -52,10 +52,10 @@ namespace Utilities
 			AcquireIPAddress();
 		}
 
-		// Once analytics exist, the native will-pause message ends the analytics session.
+		// Once analytics exist, the native will-pause message also ends the analytics session.
 		public void Init(IAnalyticsApp analytics)
 		{
-			Init(analytics.LogSessionEnded);
+			onApplicationWillPause += analytics.LogSessionEnded;
 		}
 
 		// Writes a PNG of the screen, at the end of the frame, to persistentDataPath/fileName.
