@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using State = ApplicationManager.ApplicationState;
+
+// Downloads, the file cache, loads and the key store through IOManager as the booted app holds it; the
+// configuration's pre-download group; connectivity from the pings.
+public class IOTests
+{
+	static Backend WithFiles()
+	{
+		var backend = new Backend();
+		Directory.CreateDirectory(Path.Combine(backend.Data, "files"));
+		File.WriteAllText(Path.Combine(backend.Data, "files", "a.txt"), "page one");
+		File.WriteAllBytes(Path.Combine(backend.Data, "files", "page.png"), new Texture2D(3, 2).EncodeToPNG());
+		return backend;
+	}
+
+	static ApplicationManager Boot(Backend backend, bool useLocalConfig = true)
+	{
+		AppScene.Prepare(backend == null ? 8642 : backend.Port);
+		ApplicationManager app = AppScene.Create(useLocalConfig);
+		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
+		return app;
+	}
+
+	static string Download(params string[] urls)
+	{
+		string error = null;
+		bool done = false;
+		IOManager.Download(urls, (requested, e) => { error = e; done = true; });
+		Assert.True(EngineLoop.RunUntil(() => done, 10f));
+		return error;
+	}
+
+	[Fact]
+	public void DownloadsGoIntoTheCacheWhichAnswersTheNextRequestAndAMissingFileReportsItsError()
+	{
+		using (Backend backend = WithFiles())
+		{
+			Boot(backend);
+			string text = backend.Url("files/a.txt"), image = backend.Url("files/page.png");
+
+			Assert.True(string.IsNullOrEmpty(Download(text, image)));
+			Assert.True(IOManager.CheckCache(text) && IOManager.CheckCache(image));
+			Assert.Equal("page one", File.ReadAllText(IOManager.GetLocalPath(text)));
+			Assert.True(string.IsNullOrEmpty(Download(text)));
+			Assert.Equal(1, backend.Count("GET /files/a.txt"));
+			Assert.False(string.IsNullOrEmpty(Download(backend.Url("files/missing.txt"))));
+
+			Texture2D texture = null;
+			IOManager.GetTexture(image, (t, url, e) => texture = t, 0);
+			Assert.True(EngineLoop.RunUntil(() => texture != null, 5f));
+			Assert.Equal(3, texture.width);
+			Assert.Equal(2, texture.height);
+			AppScene.End();
+		}
+	}
+
+	[Fact]
+	public void AValueWrittenToAKeyIsReadBack()
+	{
+		Boot(null);
+		IOManager.WriteToKey("favourites", new List<string> { "page1", "page2" });
+		Assert.Equal(new[] { "page1", "page2" }, IOManager.ReadFromKey<List<string>>("favourites"));
+		AppScene.End();
+	}
+
+	[Fact]
+	public void APreDownloadGroupHoldsTheDefaultStateUntilItsFilesAreInPlace()
+	{
+		using (Backend backend = WithFiles())
+		{
+			string path = Path.Combine(backend.Data, "configuration", "1.json");
+			JObject configuration = JObject.Parse(File.ReadAllText(path));
+			JToken books = configuration["managersData"].First(data => (string)data["#type"] == "EvmevanData");
+			books["contentManagerSettings"]["PreDownloadData"] = JObject.FromObject(new
+			{
+				SubFolder = "Pages",
+				DownloadCount = 1,
+				assetPaths = new[] { backend.Url("files/a.txt"), backend.Url("files/page.png") }
+			});
+			File.WriteAllText(path, configuration.ToString());
+
+			Boot(backend, false);
+			string pages = Path.Combine(Application.persistentDataPath, "Pages");
+			Assert.True(File.Exists(Path.Combine(pages, "a.txt")) && File.Exists(Path.Combine(pages, "page.png")));
+			AppScene.End();
+		}
+	}
+
+	[Fact]
+	public void ConnectivityFallsAfterTheConfiguredFailedPingsAndComesBack()
+	{
+		Boot(null);
+		Func<ConnectivityStatus, bool> reaches = status => EngineLoop.RunUntil(() => IOManager.GetConnectivityStatus() == status, 10f, 0.5f);
+		Assert.True(reaches(ConnectivityStatus.FullConnectivity));
+		try
+		{
+			// An address the stand-in cannot parse: its echo fails at once, and nothing leaves this machine.
+			Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", "no-address");
+			Assert.True(reaches(ConnectivityStatus.NoConnectivity));
+			Assert.Contains("The ping test has failed 3 times", AppScene.Log.ToString());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", null);
+		}
+		Assert.True(reaches(ConnectivityStatus.FullConnectivity));
+		AppScene.End();
+	}
+}
