@@ -18,17 +18,21 @@ public class RuntimeTests
 	[Fact]
 	public void AnErrorRaisedOnAWorkerThreadIsShownOnTheMainThreadAsTheDevicesAlert()
 	{
-		AppScene.Prepare();
-		Boot();
-		var worker = new Thread(() => ErrorSystem.RaiseHardError(new IOException("lost"), GlobalDataKeys.ErrorKeys.DOWNLOAD_ERROR));
-		worker.Start();
-		worker.Join();
-		const string alert = "Device: Alert: Error | A download failed.";
-		Assert.DoesNotContain(alert, AppScene.Log.ToString());
+		// The backend answers the downloads of the start, whose failures would show the same alert.
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			Boot();
+			var worker = new Thread(() => ErrorSystem.RaiseHardError(new IOException("lost"), GlobalDataKeys.ErrorKeys.DOWNLOAD_ERROR));
+			worker.Start();
+			worker.Join();
+			const string alert = "Device: Alert: Error | A download failed.";
+			Assert.DoesNotContain(alert, AppScene.Log.ToString());
 
-		EngineLoop.RunFrames(1);
-		Assert.Contains(alert, AppScene.Log.ToString());
-		AppScene.End();
+			EngineLoop.RunFrames(1);
+			Assert.Contains(alert, AppScene.Log.ToString());
+			AppScene.End();
+		}
 	}
 
 	[Fact]
