@@ -60,9 +60,9 @@ public class ARTests : IDisposable
 	public void CloudRecognitionFindsAPageOutsideTheDataSets()
 	{
 		ScanBook();
-		CameraStandIn.ShowTarget("OceanFriends_p1");
-		Assert.True(EngineLoop.RunUntil(() => Shown("Ocean Friend"), 10));
-		Assert.Equal("OceanFriends_p1", EvmevanManager.Instance.CurrentTarget.TargetID);
+		CameraStandIn.ShowTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend 3"), 10));
+		Assert.Equal("EnchantedForest_p3", EvmevanManager.Instance.CurrentTarget.TargetID);
 	}
 
 	[Fact]
@@ -100,5 +100,39 @@ public class ARTests : IDisposable
 
 		CameraStandIn.HideTarget("EnchantedForest_p1");
 		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state == TrackingEffects.TrackingEffectBase.State.Scanning, 5));
+	}
+
+	// A page of the dataset leaves cloud recognition running (its limit is -1, unlimited); a cloud page stops it
+	// while in view, and losing it starts it again.
+	[Fact]
+	public void CloudRecognitionRunsBesideADataSetPageAndPausesForACloudPage()
+	{
+		ScanBook();
+		var trackers = TrackerManagerTools.TrackerManager;
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		Assert.True(trackers.IsCloudRecognitionActive);
+
+		CameraStandIn.ShowTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend 3"), 10));
+		Assert.False(trackers.IsCloudRecognitionActive);
+
+		CameraStandIn.HideTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => !Shown("Forest Friend 3"), 5));
+		Assert.True(trackers.IsCloudRecognitionActive);
+		Assert.True(Shown("Forest Friend"));
+	}
+
+	// Vision4D (the selfie's placement) turns Vuforia off: its tracker stops before the AR camera goes.
+	[Fact]
+	public void Vision4DStopsVuforiasTracker()
+	{
+		ScanBook();
+		ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
+		Assert.True(EngineLoop.RunUntil(() => tracker.IsActive, 5));
+
+		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.Vision4D);
+		Assert.False(tracker.IsActive);
+		Assert.False(ApplicationManager.ARCamera.gameObject.activeSelf);
 	}
 }

@@ -70,6 +70,8 @@ namespace Vuforia
 
 		internal bool IsStarted { get; private set; }
 
+		internal bool TorchOn { get; private set; }
+
 		static CameraDevice()
 		{
 			EngineLoop.Resetting += () => Instance.Deinit();
@@ -85,6 +87,7 @@ namespace Vuforia
 		public bool Deinit()
 		{
 			Stop();
+			TorchOn = false;
 			initialized = false;
 			return true;
 		}
@@ -113,6 +116,7 @@ namespace Vuforia
 
 		public bool SetFlashTorchMode(bool on)
 		{
+			TorchOn = initialized && on;
 			return initialized;
 		}
 

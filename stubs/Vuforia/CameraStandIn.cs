@@ -22,6 +22,12 @@ namespace Vuforia
 		// The camera image the host gave, or null.
 		public static Texture2D CameraImage { get; private set; }
 
+		// Whether the camera's flash torch is on.
+		public static bool FlashTorchOn
+		{
+			get { return CameraDevice.Instance.TorchOn; }
+		}
+
 		static CameraStandIn()
 		{
 			EngineLoop.Resetting += Reset;
