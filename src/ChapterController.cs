@@ -5,13 +5,16 @@ using Targets.Chapters;
 using Targets.Chapters.Data;
 using Targets.Chapters.Transitions;
 using TrackingEffects;
+using UI.Cards;
+using UI.Cards.Columns;
 using Utilities;
 
 /// <summary>
 /// Shows the chapters of one target, one at a time: downloads the files a chapter's experiences
 /// need, creates those experiences and activates them on the target, deactivating the ones of the
 /// chapter before. Tells the tracking effects each phase, keeps the chapters gone through for Back,
-/// and raises OnChangeChaptersStart/Finished with the chapter left and the chapter shown.
+/// puts the shown chapter's cards in the AR menu, and raises OnChangeChaptersStart/Finished with the
+/// chapter left and the chapter shown.
 /// </summary>
 public class ChapterController : IChapterChanger
 {
@@ -29,6 +32,11 @@ public class ChapterController : IChapterChanger
 	private readonly Dictionary<int, List<Action<bool>>> downloadWaiters = new Dictionary<int, List<Action<bool>>>();
 
 	private readonly List<ITransitionable> activeExperiences = new List<ITransitionable>();
+
+	/// <summary>
+	/// The chapters' cards downloaded so far, by ID.
+	/// </summary>
+	private readonly Dictionary<int, CardBase> cards = new Dictionary<int, CardBase>();
 
 	/// <summary>
 	/// The chapter whose experiences are active, NULL_CHAPTER when none.
@@ -160,6 +168,7 @@ public class ChapterController : IChapterChanger
 		presenting = false;
 		changeCount++;
 		activeExperiences.Clear();
+		ShowCards(presentedIndex, false);
 		presentedIndex = Target.NULL_CHAPTER;
 		history.Clear();
 		index = 0;
@@ -266,6 +275,7 @@ public class ChapterController : IChapterChanger
 				activeExperiences.Add(ready);
 			}
 			presentedIndex = destination;
+			ShowCards(destination, true);
 			OnChangeChaptersFinished(origin, destination);
 		};
 
@@ -284,7 +294,54 @@ public class ChapterController : IChapterChanger
 			experience.Deactivate(reason);
 		}
 		activeExperiences.Clear();
+		ShowCards(presentedIndex, false);
 		presentedIndex = Target.NULL_CHAPTER;
+	}
+
+	/// <summary>
+	/// Puts the chapter's cards in the experience column, or takes them out; a card not downloaded yet
+	/// joins when it arrives, if the chapter is still shown.
+	/// </summary>
+	private void ShowCards(int chapterIndex, bool show)
+	{
+		ColumnDataHashTable column = CardManager.experiences;
+		if (column == null || chapterIndex == Target.NULL_CHAPTER || target.Chapters[chapterIndex].cardIDs == null)
+		{
+			return;
+		}
+		foreach (int id in target.Chapters[chapterIndex].cardIDs)
+		{
+			CardBase card;
+			if (cards.TryGetValue(id, out card))
+			{
+				if (show)
+				{
+					column.Add(card);
+				}
+				else
+				{
+					column.Remove(card);
+				}
+			}
+			else if (show)
+			{
+				int change = changeCount;
+				int cardID = id;
+				IOManager.DownloadCard(cardID, (downloaded, url, error) =>
+				{
+					if (downloaded == null)
+					{
+						Log.Warning(string.Format("ChapterController: ShowCards: The card {0} could not be downloaded: {1}", cardID, error));
+						return;
+					}
+					cards[cardID] = downloaded;
+					if (change == changeCount)
+					{
+						column.Add(downloaded);
+					}
+				});
+			}
+		}
 	}
 
 	/// <summary>

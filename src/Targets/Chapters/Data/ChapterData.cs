@@ -11,6 +11,12 @@ namespace Targets.Chapters.Data
 		public string[] experienceKeys = new string[0];
 
 		/// <summary>
+		/// The backend's cards (IOManager.DownloadCard) of the chapter's experiences, in the AR menu's
+		/// experience column while the chapter is shown.
+		/// </summary>
+		public int[] cardIDs = new int[0];
+
+		/// <summary>
 		/// Set by the ChapterController once every file the chapter's experiences need is in the
 		/// cache; never read from JSON.
 		/// </summary>
