@@ -50,7 +50,7 @@ public class ColorUnlockExperience : AExperience
         // Matched
         if (!EvmevanManager.Instance.Manifest.MagicCrayons[i].IsUnlocked)
         {
-          // This branch only logs the event; it does not set the crayon's unlocked state.
+          EvmevanManager.Instance.Manifest.MagicCrayons[i].ChangeLockStatus(true);
           this.analyticsExperience.LogExperienceCustomEvent("crayon_unlock", this.analyticsDefaultParams, new Dictionary<string, object>(){{ "name", EvmevanManager.Instance.Manifest.MagicCrayons[i].ItemID }});
         }
         else 
