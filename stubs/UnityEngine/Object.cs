@@ -52,9 +52,10 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (o == null && other != null)
+			if (ReferenceEquals(o, null) && other != null)
 				return false;
-			return this == o;
+			// An object is equal to itself also once destroyed, so collections still find it to remove it.
+			return ReferenceEquals(this, o) || this == o;
 		}
 
 		public override int GetHashCode()
