@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // The scene's UI pieces that no code adds, as the scene holds them: the GUI camera's UICamera under the
-// InputController, the Android back button handler, the splash shown on pause, selfie and fail-safe modes.
+// InputController, the Android back button handler, the splash shown on pause, selfie and fail-safe modes (and the
+// fail-safe settings' reader).
 public static class UIScene
 {
 	public const int GuiLayer = 9;
@@ -21,6 +22,7 @@ public static class UIScene
 
 		new GameObject("View Manager").AddComponent(typeof(ApplicationManager).Assembly.GetType("AndroidBackButtonHandler"));
 		new GameObject("FailSafe").AddComponent<FailSafeCharacterMode>();
+		new GameObject("FailSafe Manifest").AddComponent<FailSafeManifest>();
 
 		var selfie = new GameObject("SelfieMode");
 		selfie.SetActive(false);

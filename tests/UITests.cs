@@ -97,6 +97,25 @@ public class UITests
 	}
 
 	[Fact]
+	public void AnElementThatFailsToLoadLeavesTheMenuWorking()
+	{
+		using (new Run(true))
+		{
+			string settings = Path.Combine(Application.streamingAssetsPath, "appconfiglight.json");
+			File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"Empty\": []", "\"Empty\": [\"Elements/Missing\", \"Elements/Top Menu\"]"));
+			Assert.True(Shows("Splash"));
+			UIManager.ChangeMenuState("Empty");
+			Assert.True(Shows("Empty"));
+			Assert.Contains("No prefab found for Elements/Missing", AppScene.Log.ToString());
+			Assert.Equal(new[] { "Top Menu(Clone)" }, Views());
+
+			UIManager.ChangeMenuState("StandardMenu");
+			Assert.True(Shows("StandardMenu"));
+			Assert.Equal(new[] { "StandardMenu(Clone)" }, Views());
+		}
+	}
+
+	[Fact]
 	public void ASingleButtonPromptShowsItsTextsAndCallsItsCallbackWhenClickedThenGoesAway()
 	{
 		using (new Run(true))
@@ -208,8 +227,12 @@ public class UITests
 			GUI.PressButton(DebugMenu.RELOAD_BUTTON);
 			Assert.True(EngineLoop.RunUntil(() => run.App.State == State.Menu && run.App.GetComponent<UIManager>() != before, 15f));
 
+			// The backend's configuration is the same, so nothing is rebuilt.
+			before = run.App.GetComponent<UIManager>();
 			GUI.PressButton(DebugMenu.APPLY_BUTTON);
 			Assert.True(EngineLoop.RunUntil(() => backend.Count("GET /configuration/1") == 1, 15f));
+			EngineLoop.RunFrames(30);
+			Assert.Same(before, run.App.GetComponent<UIManager>());
 		}
 	}
 }
