@@ -1,14 +1,14 @@
 using UnityEngine;
 
 // The scene's UI pieces that no code adds, as the scene holds them: the GUI camera's UICamera under the
-// InputController, the Android back button handler, the splash shown on pause, selfie and fail-safe modes (and the
-// fail-safe settings' reader).
+// InputController, the Android back button handler, the splash shown on pause, selfie and fail-safe modes
+// and the fail-safe settings' reader.
 public static class UIScene
 {
 	public const int GuiLayer = 9;
 
 	// After AppScene.Create; the GUI camera draws the views' layer and takes their clicks.
-	public static void Create(ApplicationManager app)
+	public static void Create()
 	{
 		LayerMask.SetLayerName(GuiLayer, "GUI");
 		var root = new GameObject("UI Root");

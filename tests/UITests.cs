@@ -23,7 +23,7 @@ public class UITests
 			if (introShown)
 				PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
 			App = AppScene.Create(true);
-			UIScene.Create(App);
+			UIScene.Create();
 		}
 
 		public static string Prefs
