@@ -296,13 +296,19 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
+			return StartCoroutineNamed(methodName, null, false);
 		}
 
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
+			return StartCoroutineNamed(methodName, value, true);
+		}
+
+		// As in Unity, a coroutine that takes a parameter cannot be started by name without a value.
+		Coroutine StartCoroutineNamed(string methodName, object value, bool hasValue)
+		{
 			MethodInfo method = FindMessage(GetType(), methodName);
-			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType) || (!hasValue && method.GetParameters().Length > 0))
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;

@@ -22,7 +22,7 @@ public class SplashUI : MonoBehaviour
         {
             StopWaitForUI();
             Activate();
-            SelfieMode.Instance.StartCoroutine("UpdateCamera");
+            SelfieMode.Instance.StartCoroutine("UpdateCamera", SelfieMode.Instance.UseFrontCam);
         }
         else
         {
