@@ -187,4 +187,32 @@ public class ExperienceTests : IDisposable
 		target.Activate(null);
 		Assert.True(EngineLoop.RunUntil(() => Sent().Contains("\"crayon_already_unlocked\""), 10f));
 	}
+
+	// The bundle's Animation holds three clips; the target steps through two of them, looping. A press plays the next
+	// step; a drag back plays backward four times as fast (the controller names its states by position).
+	[Fact]
+	public void TouchesStepTheSlideShowsClips()
+	{
+		Target target = Present("exp_slides");
+		Assert.True(EngineLoop.RunUntil(() => target.Experiences["slides"].gameObject != null, 10f), AppScene.Log.ToString());
+		GameObject slides = target.Experiences["slides"].gameObject;
+		Animation animation = slides.GetComponent<Animation>();
+		Func<int, string> press = frames =>
+		{
+			Assert.True(UICamera.Click(slides));
+			EngineLoop.RunFrames(frames);
+			return animation.clip.name;
+		};
+		Assert.Equal("one", press(40));
+		Assert.Equal("two", press(40));
+		Assert.Equal("one", press(10));
+
+		Assert.True(UICamera.Drag(slides, new Vector2(-40f, 0f)));
+		EngineLoop.RunFrames(3);
+		Assert.InRange(animation["0"].time, -0.1f, -0.01f);
+		Assert.True(UICamera.Drag(slides, new Vector2(-40f, 0f)));
+		EngineLoop.RunFrames(3);
+		Assert.Equal("two", animation.clip.name);
+		Assert.Equal(0.6f, animation["1"].time, 3);
+	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for NGUI (UICamera): the host's taps on UI objects. Click sends OnClick to an object that can
-// take it (active, its button enabled, its collider on, the UI camera for its layer enabled); Drag sends
-// OnDrag and OnDragEnd, then a click as the touch's clickNotification allows. Written from the callers
+// Stand-in for NGUI (UICamera): the host's taps on UI objects. Click sends OnPress(true), OnPress(false) and
+// OnClick to an object that can take it (active, its button enabled, its collider on, the UI camera for its
+// layer enabled); Drag sends OnPress(true), OnDragStart, OnDrag and OnDragEnd, OnPress(false), then a click
+// as the touch's clickNotification allows. Written from the callers
 // in src/; see README.
 using UnityEngine;
 
@@ -34,6 +35,8 @@ public class UICamera : MonoBehaviour
 		currentTouch = new MouseOrTouch { pressed = target };
 		try
 		{
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
 		finally
@@ -52,9 +55,12 @@ public class UICamera : MonoBehaviour
 		currentTouch = touch;
 		try
 		{
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
 			target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 			touch.totalDelta += delta;
 			target.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			bool click = touch.clickNotification == ClickNotification.Always ||
 				(touch.clickNotification == ClickNotification.BasedOnDelta && touch.totalDelta.magnitude < clickDragThreshold);
 			if (click && Accepts(target))

@@ -72,7 +72,8 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public float weight { get; set; }
-		public bool enabled { get; set; }
+		// An enabled state is a playing one: its time moves on at its speed.
+		public bool enabled { get { return playing; } set { playing = value; } }
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
@@ -118,7 +119,27 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
-		readonly List<AnimationState> states = new List<AnimationState>();
+		readonly List<AnimationState> clipStates = new List<AnimationState>();
+		bool clipsAdded;
+
+		// The clips it was saved with; each becomes a state named after its clip when first used.
+		[SerializeField]
+		AnimationClip[] animations;
+
+		List<AnimationState> states
+		{
+			get
+			{
+				if (!clipsAdded)
+				{
+					clipsAdded = true;
+					foreach (AnimationClip c in animations ?? new AnimationClip[0])
+						if (c != null)
+							AddClip(c, c.name);
+				}
+				return clipStates;
+			}
+		}
 
 		public AnimationClip clip;
 		public bool playAutomatically = true;
