@@ -1,13 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using UI.AppMenu.Carousel;
 using UnityEngine;
 using Xunit;
 
 // The behaviour framework: touches (TouchStandIn) raise FingerGestures gestures, triggers turn them into
 // fires and controls, and the app's reactors act on the object. The objects are built as SelfieMode builds
-// the selfie character (AttachBaseBehaviors, AttachYAxisRotation).
+// the selfie character (AttachBaseBehaviors, AttachYAxisRotation); the intro's paging and the carousel run in the
+// booted app's views.
 public class ReactorTests
 {
 	static readonly Vector2 center = new Vector2(640f, 360f);
@@ -138,71 +138,80 @@ public class ReactorTests
 		Assert.Equal(-1.83f, touched.z, 2);
 	}
 
-	// The intro as its view holds it: the queue of pages, with the recognizers in a child.
+	// The app from its local configuration (the given settings added to its UI data) with the scene's UI, on a first
+	// run unless the intro was shown; ended on Dispose.
+	sealed class App : IDisposable
+	{
+		public App(bool introShown, int port = 8642, string uiData = "")
+		{
+			AppScene.Prepare(port);
+			string config = Path.Combine(Application.streamingAssetsPath, "appconfiglight.json");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("\"introEnabled\"", uiData + "\"introEnabled\""));
+			if (introShown)
+				PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+			AppScene.Create(true);
+			UIScene.Create();
+		}
+
+		public void Dispose()
+		{
+			AppScene.End();
+		}
+	}
+
+	// Runs until the menu shows the state and takes input again.
+	static bool Shows(string state)
+	{
+		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15f);
+	}
+
+	// The intro of a first run, its first page left out by the configuration.
 	[Fact]
 	public void SwipesPageTheIntro()
 	{
-		TestRun.Start();
-		string root = Resources.root;
-		Resources.root = Path.Combine(Application.dataPath, "Resources");
-		Directory.CreateDirectory(Resources.root);
-		File.WriteAllText(Path.Combine(Resources.root, "Intro.prefab"), "{ \"name\": \"Intro\", \"components\": [ { \"type\": \"DraggableViewQueue\", \"fields\": { \"views\": [ { \"elements\": [\"Page 1\"] }, { \"elements\": [\"Page 2\"] } ] } } ], \"children\": [ { \"name\": \"Gestures\", \"components\": [ { \"type\": \"SwipeRecognizer\" }, { \"type\": \"DragRecognizer\" } ] } ] }");
-		foreach (string page in new[] { "Page 1", "Page 2" })
-			File.WriteAllText(Path.Combine(Resources.root, page + ".prefab"), "{ \"name\": \"" + page + "\", \"components\": [ { \"type\": \"ViewElement\" } ] }");
-		try
+		using (new App(false))
 		{
-			UnityEngine.Object.Instantiate(Resources.Load("Intro"));
-			Func<string> shown = () =>
+			Func<string, bool> shows = page => EngineLoop.RunUntil(() =>
 			{
-				EngineLoop.RunFrames(3);
-				return string.Join(",", GameObject.Find("Element Root").GetComponentsInChildren<ViewElement>().Select(e => e.name));
-			};
-			Assert.Equal("Page 1(Clone)", shown());
+				Transform root = GameObject.Find("Element Root").transform;
+				return string.Join(",", Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n.StartsWith("Intro Page"))) == "Intro Page " + page + "(Clone)";
+			}, 10f);
+			Assert.True(Shows("Intro"));
+			Assert.True(shows("2"));
 
 			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Left);
-			Assert.Equal("Page 2(Clone)", shown());
+			Assert.True(shows("3"));
 			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Left);
-			Assert.Equal("Page 2(Clone)", shown());
+			EngineLoop.RunFrames(30);
+			Assert.True(shows("3"));
 			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Right);
-			Assert.Equal("Page 1(Clone)", shown());
-		}
-		finally
-		{
-			Resources.root = root;
+			Assert.True(shows("2"));
 		}
 	}
 
-	public class Column : MonoBehaviour, IRotatorElement
-	{
-		public string id { get { return name; } }
-
-		public void Init(int index, float radius, float localAngle, Action<int> switchIndex, out Action<float> rotateMethod)
-		{
-			rotateMethod = angle => { };
-		}
-	}
-
-	// The carousel as its view holds it: a widget with a collider to drag on, and under it the Rotator
-	// with its recognizer, raycaster and three columns (25 degrees apart, one degree per pixel).
+	// The carousel under the main menu with two card columns (the backend serves the card stream); the front column
+	// stands at the centre of the carousel.
 	[Fact]
 	public void HorizontalDragTurnsTheCarouselToTheNearestColumn()
 	{
-		GameObject carousel = Scene("Carousel", typeof(UIWidget), typeof(BoxCollider));
-		carousel.GetComponent<UIWidget>().width = 1280;
-		var rotator = new GameObject("Rotator", typeof(Rotator), typeof(DragRecognizer), typeof(ScreenRaycaster));
-		rotator.transform.parent = carousel.transform;
-		for (int i = 0; i < 3; i++)
-			new GameObject("Column " + i, typeof(Column)).transform.parent = rotator.transform;
-		float angle = 0f;
-		rotator.GetComponent<Rotator>().rotateEvent += a => angle = a;
-		rotator.GetComponent<Rotator>().FindElements();
-		EngineLoop.RunFrames(2);
+		using (var backend = new Backend())
+		using (new App(true, backend.Port, "\"cardData\": { \"columnTypes\": [\"Discover\", \"Favorites\"] }, "))
+		{
+			Assert.True(Shows("Splash"));
+			Assert.True(UICamera.Click(GameObject.Find("Element Root/Splash(Clone)/Start Button")));
+			Assert.True(Shows("StandardMenu"));
+			UIManager.ChangeMenuState(UIManager.MENU_STATE_CAROUSEL);
+			Assert.True(Shows("CarouselMenu"));
+			Func<string, float> away = column => GameObject.Find("Element Root/Carousel(Clone)/Rotator/" + column + "/Card Column(Clone)").transform.localPosition.magnitude;
+			Assert.True(EngineLoop.RunUntil(() => away("0 Spawner Discover") < 0.01f && away("1 Spawner Favorites") > 1f, 5f));
 
-		TouchStandIn.Drag(center, center + new Vector2(0f, -40f), 4);
-		Assert.Equal(0f, angle);
+			TouchStandIn.Drag(center, center + new Vector2(0f, -30f), 4);
+			EngineLoop.RunFrames(60);
+			Assert.True(away("0 Spawner Discover") < 0.01f);
 
-		TouchStandIn.Drag(center, center + new Vector2(-40f, 0f), 4);
-		EngineLoop.RunFrames(60);
-		Assert.Equal(-50f, angle);
+			TouchStandIn.Drag(center, center + new Vector2(-30f, 0f), 4);
+			EngineLoop.RunFrames(60);
+			Assert.True(away("1 Spawner Favorites") < 0.01f);
+		}
 	}
 }
