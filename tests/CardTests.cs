@@ -17,6 +17,16 @@ public class CardTests
 		return app;
 	}
 
+	// As content's "add to favourites" reactor does it, for the backend's card of that ID.
+	static void AddFavourite(int id)
+	{
+		var reactor = new GameObject("Favourite").AddComponent<AddToFavoritesReactor>();
+		reactor.optionalCardID = id;
+		EngineLoop.RunFrames(1);
+		reactor.Fire();
+		Assert.True(EngineLoop.RunUntil(() => CardManager.favorites.cards.Any(card => card.ID == id), 10f));
+	}
+
 	static int[] Ids(UI.Cards.Columns.ColumnData column)
 	{
 		return column.cards.Select(card => card.ID).ToArray();
@@ -47,11 +57,7 @@ public class CardTests
 		{
 			AppScene.Prepare(backend.Port);
 			Boot();
-			var reactor = new GameObject("Favourite").AddComponent<AddToFavoritesReactor>();
-			reactor.optionalCardID = 3;
-			EngineLoop.RunFrames(1);
-			reactor.Fire();
-			Assert.True(EngineLoop.RunUntil(() => CardManager.favorites.cards.Count > 0, 10f));
+			AddFavourite(3);
 			string received = Path.Combine(Path.GetDirectoryName(backend.Data), "received", "analytics");
 			Func<bool> logged = () => Directory.Exists(received) && Directory.GetFiles(received).SelectMany(f => JArray.Parse(File.ReadAllText(f)))
 				.Any(e => (string)e["event"] == "favorite" && (string)e["properties"]["card_id"] == "3");
@@ -114,6 +120,44 @@ public class CardTests
 			Assert.Equal(new[] { 3, 4 }, Ids(CardManager.discover));
 			Assert.Equal("1", removed);
 			Assert.Equal("4", added);
+			AppScene.End();
+		}
+	}
+
+	static string[] Shown(CardColumn column)
+	{
+		Transform grid = column.grid.transform;
+		return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponentInChildren<UILabel>()).Select(label => label == null ? null : label.text).ToArray();
+	}
+
+	[Fact]
+	public void TheCarouselHoldsOneColumnPerConfiguredColumnShowingItsCards()
+	{
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+			AppScene.Create(false);
+			UIScene.Create();
+			Assert.True(EngineLoop.RunUntil(() => CardManager.offers != null && CardManager.offers.cards.Count > 0 && UIManager.CurrentState == "Splash", 15f));
+			// The carousel menu: its spawner loads one column element per column CardManager has.
+			UIManager.ChangeMenuState(UIManager.MENU_STATE_CAROUSEL);
+			CardColumn[] columns = null;
+			Assert.True(EngineLoop.RunUntil(() => (columns = GameObject.Find("Element Root/Carousel(Clone)").GetComponentsInChildren<CardColumn>()).Length == 3, 10f));
+
+			Assert.Equal(new[] { "0 Spawner Discover", "1 Spawner Favorites", "2 Spawner Offers" }, columns.Select(c => c.id).OrderBy(id => id));
+			CardColumn discover = columns.Single(c => c.id.EndsWith("Discover")), favorites = columns.Single(c => c.id.EndsWith("Favorites"));
+			Assert.Equal(new[] { "Meet the fox", "Colour the dragon" }, Shown(discover));
+			Assert.Equal(new[] { "The garden book" }, Shown(columns.Single(c => c.id.EndsWith("Offers"))));
+			Assert.Empty(Shown(favorites));
+			Assert.Equal("Cards you add to your favourites show here.", favorites.emptyLabel.text);
+
+			// The column shows its cards anew on each change; the old card views leave the grid.
+			AddFavourite(3);
+			AddFavourite(1);
+			EngineLoop.RunFrames(2);
+			Assert.Equal(new[] { "Colour the dragon", "Meet the fox" }, Shown(favorites));
+			Assert.False(favorites.emptyLabel.gameObject.activeSelf);
 			AppScene.End();
 		}
 	}
