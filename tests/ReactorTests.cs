@@ -138,15 +138,13 @@ public class ReactorTests
 		Assert.Equal(-1.83f, touched.z, 2);
 	}
 
-	// The app from its local configuration (the given settings added to its UI data) with the scene's UI, on a first
-	// run unless the intro was shown; ended on Dispose.
+	// The app from its local configuration with the scene's UI, on a first run unless the intro was shown; ended on
+	// Dispose.
 	sealed class App : IDisposable
 	{
-		public App(bool introShown, int port = 8642, string uiData = "")
+		public App(bool introShown, int port = 8642)
 		{
 			AppScene.Prepare(port);
-			string config = Path.Combine(Application.streamingAssetsPath, "appconfiglight.json");
-			File.WriteAllText(config, File.ReadAllText(config).Replace("\"introEnabled\"", uiData + "\"introEnabled\""));
 			if (introShown)
 				PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
 			AppScene.Create(true);
@@ -189,13 +187,13 @@ public class ReactorTests
 		}
 	}
 
-	// The carousel under the main menu with two card columns (the backend serves the card stream); the front column
+	// The carousel under the main menu with its card columns (the backend serves the card stream); the front column
 	// stands at the centre of the carousel.
 	[Fact]
 	public void HorizontalDragTurnsTheCarouselToTheNearestColumn()
 	{
 		using (var backend = new Backend())
-		using (new App(true, backend.Port, "\"cardData\": { \"columnTypes\": [\"Discover\", \"Favorites\"] }, "))
+		using (new App(true, backend.Port))
 		{
 			Assert.True(Shows("Splash"));
 			Assert.True(UICamera.Click(GameObject.Find("Element Root/Splash(Clone)/Start Button")));
