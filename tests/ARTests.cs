@@ -17,15 +17,30 @@ public class ARTests : IDisposable
 		backend.Dispose();
 	}
 
-	// Picks the book as its button does and opens the camera.
+	// Runs until the menu shows the state and takes input again.
+	static bool Shows(string state)
+	{
+		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
+	}
+
+	static bool Click(string path)
+	{
+		return UICamera.Click(GameObject.Find("Element Root/" + path));
+	}
+
+	// Starts the app and picks the book with its button on the book menu, which opens the camera.
 	void ScanBook()
 	{
 		AppScene.Prepare(backend.Port);
+		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
 		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		app = AppScene.Create(false);
-		Assert.True(EngineLoop.RunUntil(() => app.State == ApplicationManager.ApplicationState.Menu, 15));
-		EvmevanManager.Instance.ActivateDataset(EvmevanDataSet.EnchantedForest);
-		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.AR);
+		UIScene.Create();
+		Assert.True(Shows("Splash"));
+		Assert.True(Click("Splash(Clone)/Start Button") && Shows("StandardMenu"));
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/EnchantedForest Button") && Shows("AR"));
+		Assert.Equal(EvmevanDataSet.EnchantedForest, EvmevanManager.Instance.ActiveEvmevanSet);
 	}
 
 	static bool Shown(string name)
@@ -92,8 +107,9 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => bar() != null && bar().IsActivated, 5));
 		Assert.Equal(TrackingEffects.TrackingEffectBase.State.Scanning, effect().state);
 
+		// While the chapter downloads, the effect moves onto the page and on to loading.
 		CameraStandIn.ShowTarget("EnchantedForest_p1");
-		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state == TrackingEffects.TrackingEffectBase.State.DownloadStart, 5));
+		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state != TrackingEffects.TrackingEffectBase.State.Scanning, 5));
 		Assert.Equal("EnchantedForest_p1", effect().transform.parent.name);
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
 		Assert.Null(effect());
@@ -134,5 +150,55 @@ public class ARTests : IDisposable
 		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.Vision4D);
 		Assert.False(tracker.IsActive);
 		Assert.False(ApplicationManager.ARCamera.gameObject.activeSelf);
+	}
+
+	const string Menu = "AR Menu(Clone)/";
+	const string Tier1 = Menu + "Tier1/Tier1(Clone)/Tier/";
+
+	// Clicks a tier button (its "Button" child forwards the click), once the tier shows it.
+	static void ClickTierButton(string path)
+	{
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 5));
+		Assert.True(Click(path + "/Button"));
+	}
+
+	[Fact]
+	public void TheARMenusFlashlightTurnsTheTorchOnAndAPauseTurnsItOff()
+	{
+		ScanBook();
+		Assert.True(Click(Menu + "Closed/Closed(Clone)/AR Menu Button"));
+		ClickTierButton(Tier1 + "Flashlight Button/Tier Button Flashlight(Clone)");
+		Assert.True(CameraStandIn.FlashTorchOn);
+		Assert.Equal("iconFlashlightActive", GameObject.Find("Element Root/" + Tier1 + "Flashlight Button/Tier Button Flashlight(Clone)/Icon").GetComponent<UISprite>().spriteName);
+
+		EngineLoop.SendApplicationPause(true);
+		Assert.False(CameraStandIn.FlashTorchOn);
+	}
+
+	// Two pages in view give the menu two experience cards: Tier1 has the flashlight, share and photo buttons,
+	// share opens Tier2 with a button per card, and the photo goes to its review.
+	[Fact]
+	public void TheARMenuHasItsTier1ButtonsAndACardButtonPerExperienceCard()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		CameraStandIn.ShowTarget("EnchantedForest_p2");
+		Assert.True(EngineLoop.RunUntil(() => UI.Cards.CardManager.experiences.cards.Count == 2, 10));
+		Assert.True(Shows("Tracking"));
+		Assert.True(Click(Menu + "Closed/Closed(Clone)/AR Menu Button"));
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + Tier1 + "Photo Button") != null, 5));
+		Assert.NotNull(GameObject.Find("Element Root/" + Tier1 + "Flashlight Button"));
+
+		ClickTierButton(Tier1 + "Sharing Button/Tier Button Share(Clone)");
+		string tier2 = Menu + "Tier2/Tier2(Clone)/Tier/";
+		Func<string, string> label = title =>
+		{
+			GameObject go = GameObject.Find("Element Root/" + tier2 + title + "/" + title + "/Label");
+			return go != null ? go.GetComponent<UILabel>().text : null;
+		};
+		Assert.True(EngineLoop.RunUntil(() => label("Meet the Friend") == "Meet the Friend" && label("Meet the Second Friend") == "Meet the Second Friend", 5));
+
+		ClickTierButton(Tier1 + "Photo Button/Tier Button Photo(Clone)");
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));
 	}
 }

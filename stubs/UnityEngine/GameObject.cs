@@ -112,6 +112,9 @@ namespace UnityEngine
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed)
 					continue;
+				// A component's Awake that deactivates the object leaves the others for its next activation.
+				if (nowActive && !activeInHierarchy)
+					break;
 				if (nowActive)
 					mb.Activate();
 				else

@@ -152,7 +152,12 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c) && !c.destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled))
 						found.Add(c);
 			}
-			return found.ToArray();
+			// An array of the type asked for, as Unity's, so that "as T[]" works on it.
+			if (!typeof(Object).IsAssignableFrom(type))
+				return found.ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

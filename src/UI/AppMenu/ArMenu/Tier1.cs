@@ -191,6 +191,8 @@ namespace UI.AppMenu.ArMenu
 
         protected override void CardAdded(CardBase cardBase)
         {
+            // The button made for the card takes it from the queue when it registers.
+            pendingCards.Enqueue(cardBase);
             AddButton(cardBase.Title, CARD_BUTTON_PREFAB_PATH);
         }
 
