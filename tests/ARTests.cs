@@ -201,4 +201,26 @@ public class ARTests : IDisposable
 		ClickTierButton(Tier1 + "Photo Button/Tier Button Photo(Clone)");
 		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));
 	}
+
+	// A configuration changed on the backend rebuilds the managers on resume; the book picked again is scanned
+	// by the new scanners alone.
+	[Fact]
+	public void AfterTheConfigurationChangesTheBookIsPickedAndScannedAgain()
+	{
+		ScanBook();
+		string configuration = System.IO.Path.Combine(backend.Data, "configuration", "1.json");
+		System.IO.File.WriteAllText(configuration, System.IO.File.ReadAllText(configuration).Replace("\"pingInterval\": 5", "\"pingInterval\": 4"));
+		System.IO.File.SetLastWriteTimeUtc(configuration, DateTime.UtcNow.AddMinutes(1));
+		ARManager before = app.GetComponent<ARManager>();
+		EngineLoop.SendApplicationPause(true);
+		EngineLoop.SendApplicationPause(false);
+		Assert.True(EngineLoop.RunUntil(() => before == null && app.State == ApplicationManager.ApplicationState.AR, 15) && Shows("AR"));
+		Assert.Equal(2, ARManager.Scanners.Count);
+
+		Assert.True(Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/EnchantedForest Button") && Shows("AR"));
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+	}
 }
