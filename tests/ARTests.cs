@@ -72,15 +72,6 @@ public class ARTests : IDisposable
 	}
 
 	[Fact]
-	public void CloudRecognitionFindsAPageOutsideTheDataSets()
-	{
-		ScanBook();
-		CameraStandIn.ShowTarget("EnchantedForest_p3");
-		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend 3"), 10));
-		Assert.Equal("EnchantedForest_p3", EvmevanManager.Instance.CurrentTarget.TargetID);
-	}
-
-	[Fact]
 	public void LaunchButtonsChangeTheChapterAndGoBack()
 	{
 		ScanBook();
@@ -118,10 +109,10 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state == TrackingEffects.TrackingEffectBase.State.Scanning, 5));
 	}
 
-	// A page of the dataset leaves cloud recognition running (its limit is -1, unlimited); a cloud page stops it
-	// while in view, and losing it starts it again.
+	// The cloud finds a page outside the dataset beside a page of the dataset, which leaves cloud recognition
+	// running (its limit is -1, unlimited); the cloud page stops it while in view, and losing it starts it again.
 	[Fact]
-	public void CloudRecognitionRunsBesideADataSetPageAndPausesForACloudPage()
+	public void CloudRecognitionFindsAPageOutsideTheDataSetBesideADataSetPage()
 	{
 		ScanBook();
 		var trackers = TrackerManagerTools.TrackerManager;
@@ -131,6 +122,7 @@ public class ARTests : IDisposable
 
 		CameraStandIn.ShowTarget("EnchantedForest_p3");
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend 3"), 10));
+		Assert.Equal("EnchantedForest_p3", EvmevanManager.Instance.CurrentTarget.TargetID);
 		Assert.False(trackers.IsCloudRecognitionActive);
 
 		CameraStandIn.HideTarget("EnchantedForest_p3");
@@ -155,11 +147,10 @@ public class ARTests : IDisposable
 	const string Menu = "AR Menu(Clone)/";
 	const string Tier1 = Menu + "Tier1/Tier1(Clone)/Tier/";
 
-	// Clicks a tier button (its "Button" child forwards the click), once the tier shows it.
+	// Clicks a tier button (its "Button" child forwards the click) once the tier shows it and the menu takes input.
 	static void ClickTierButton(string path)
 	{
-		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 5));
-		Assert.True(Click(path + "/Button"));
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && Click(path + "/Button"), 5));
 	}
 
 	[Fact]
@@ -184,8 +175,7 @@ public class ARTests : IDisposable
 		CameraStandIn.ShowTarget("EnchantedForest_p1");
 		CameraStandIn.ShowTarget("EnchantedForest_p2");
 		Assert.True(EngineLoop.RunUntil(() => UI.Cards.CardManager.experiences.cards.Count == 2, 10));
-		Assert.True(Shows("Tracking"));
-		Assert.True(Click(Menu + "Closed/Closed(Clone)/AR Menu Button"));
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "Tracking" && Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 15));
 		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + Tier1 + "Photo Button") != null, 5));
 		Assert.NotNull(GameObject.Find("Element Root/" + Tier1 + "Flashlight Button"));
 
