@@ -131,9 +131,10 @@ public class ARTests : IDisposable
 		Assert.True(Shown("Forest Friend"));
 	}
 
-	// Vision4D (the selfie's placement) turns Vuforia off: its tracker stops before the AR camera goes.
+	// Vision4D (the selfie's placement) turns Vuforia off: its tracker stops before the AR camera goes; back in
+	// AR, pages are found again.
 	[Fact]
-	public void Vision4DStopsVuforiasTracker()
+	public void Vision4DStopsVuforiaAndARStartsItAgain()
 	{
 		ScanBook();
 		ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
@@ -142,6 +143,10 @@ public class ARTests : IDisposable
 		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.Vision4D);
 		Assert.False(tracker.IsActive);
 		Assert.False(ApplicationManager.ARCamera.gameObject.activeSelf);
+
+		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.AR);
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
 	}
 
 	const string Menu = "AR Menu(Clone)/";

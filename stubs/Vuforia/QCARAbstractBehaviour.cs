@@ -1,6 +1,7 @@
 // Stand-in for Vuforia 4 (QCAR): the AR camera's behaviour. On Start it makes the object and marker trackers
-// and calls the QCAR-initialized callbacks; each frame it runs the tracking step (CameraStandIn). Also the
-// Unity player holders and the behaviour component factory. Written from the callers in src/; see README.
+// and calls the QCAR-initialized callbacks; each frame it runs the tracking step (CameraStandIn); disabled, it
+// stops the camera, and enabled again, starts it. Also the Unity player holders and the behaviour component
+// factory. Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace Vuforia
 		readonly List<Action> initializedCallbacks = new List<Action>();
 		IUnityPlayer unityPlayer;
 		bool initialized;
+		bool cameraWasStarted;
 
 		public void SetUnityPlayerImplementation(IUnityPlayer implementation)
 		{
@@ -42,6 +44,22 @@ namespace Vuforia
 			foreach (Action callback in initializedCallbacks.ToList())
 			{
 				callback();
+			}
+		}
+
+		// Turning the AR camera's object off stops the camera; turning it on again starts it, as it was.
+		void OnDisable()
+		{
+			cameraWasStarted = CameraDevice.Instance.IsStarted;
+			CameraDevice.Instance.Stop();
+		}
+
+		void OnEnable()
+		{
+			if (cameraWasStarted)
+			{
+				CameraDevice.Instance.Init(CameraDevice.CameraDirection.CAMERA_DEFAULT);
+				CameraDevice.Instance.Start();
 			}
 		}
 
