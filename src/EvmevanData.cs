@@ -273,6 +273,7 @@ public class EvmevanData : ManagerDataBase
     float targetTimeOut;
     private ContentManagerSettings contentManagerSettings;
     private ExtractionSettings extractionSettings;
+    private EvmevanManifest manifest;
 
 
 	#region Overrides of ManagerDataBase
@@ -292,7 +293,7 @@ public class EvmevanData : ManagerDataBase
 		{
 			EvmevanManager newEvmevanManager = container.gameObject.AddComponent<EvmevanManager>();
 
-			newEvmevanManager.Initialize(extractionSettings, contentManagerSettings);
+			newEvmevanManager.Initialize(extractionSettings, contentManagerSettings, manifest);
 
 			ConfigurationBase config = newEvmevanManager as ConfigurationBase;
 
@@ -300,7 +301,7 @@ public class EvmevanData : ManagerDataBase
 			return config;
 		}
 			
-		EvmevanManager.Instance.Initialize(extractionSettings, contentManagerSettings);
+		EvmevanManager.Instance.Initialize(extractionSettings, contentManagerSettings, manifest);
 		ConfigurationBase existingConfig = EvmevanManager.Instance as ConfigurationBase;
 
         container.RegisterChangedApplicationState(EvmevanManager.Instance.HandleChangedApplicationState);

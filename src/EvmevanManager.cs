@@ -208,8 +208,10 @@ public class EvmevanManager : ConfigurationBase
 	/// Order matters: the manifest must be loaded before the colour overrides are copied onto its
 	/// crayons and it is saved again.
 	/// </summary>
-	public void Initialize(ExtractionSettings _extractionSettings,ContentManagerSettings _saveSettings)
+	public void Initialize(ExtractionSettings _extractionSettings,ContentManagerSettings _saveSettings,EvmevanManifest _stockManifest)
 	{
+		if(_stockManifest != null)
+			Manifest = _stockManifest;
 		ContentManager = new ContentManager(_saveSettings);
 		PromptManager = new PromptManager();
 		ExtractionSettings = _extractionSettings;
