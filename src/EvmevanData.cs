@@ -128,16 +128,17 @@ public class CharacterSaveData
     }
 
     /// <summary>
-    /// This deletes the stored fields directly, so a path that was never read through its getter is
-    /// still in its saved form. The bundle is kept unless asked for.
+    /// The saved paths are relative to the save directory (ContentManager.ProcessTargetData), so
+    /// they are joined to it. The bundle is kept unless asked for.
     /// </summary>
     public void Destroy(bool deleteBundle)
     {
-        EvmevanUtilities.DeleteFile(thumbnailSavePath);
-        EvmevanUtilities.DeleteFile(characterTexturePath);
+        string directory = EvmevanManager.Instance.ContentManager.UnityDirectory;
+        EvmevanUtilities.DeleteFile(directory + ThumbnailSavePath);
+        EvmevanUtilities.DeleteFile(directory + TexturePath);
         if (deleteBundle)
         {
-            EvmevanUtilities.DeleteFile(bundlePath);
+            EvmevanUtilities.DeleteFile(directory + BundlePath);
         }
     }
 }

@@ -574,7 +574,7 @@ public class FileDownloader : IDisposable
                     DateTime modifiedTime;
                     // When parsing fails, modifiedTime is left as DateTime.MinValue and is still
                     // stored in the cache data.
-                    if (!DateTime.TryParse(client.ResponseHeaders[HttpRequestHeader.LastModified], out modifiedTime))
+                    if (!DateTime.TryParse(client.ResponseHeaders.Get("Last-Modified"), out modifiedTime))
                     {
                         Utilities.Log.Warning(string.Format("File Download: Handle Client Download File Completed: Could not get the last modified date from the file \"{0}\".", url));
                     }

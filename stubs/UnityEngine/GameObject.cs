@@ -112,6 +112,9 @@ namespace UnityEngine
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed)
 					continue;
+				// An Awake that deactivated the object leaves the later components waiting, as in Unity.
+				if (nowActive && !activeInHierarchy)
+					return;
 				if (nowActive)
 					mb.Activate();
 				else
