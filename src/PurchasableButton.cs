@@ -196,10 +196,6 @@ public class PurchasableButton : MonoBehaviour, IHasOnClick
 	
 	private void UpdatePurchaseGUIButton()
 	{
-		// Unsubscribes after the first update, so later purchase updates do not refresh this
-		// button.
-		PurchasableManager.UpdatePurchaseGUI -= this.UpdatePurchaseGUIButton;
-		
 		PurchasableItem[] purchasedItems = PurchasableManager.Instance.Items;
 		if(purchasedItems != null)
 		{
