@@ -22,7 +22,7 @@ public static class AppScene
 	static readonly TextWriter console = Console.Out;
 
 	// The app's statics that a new process starts afresh; add a type whose statics break the next run.
-	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem), typeof(ViewElementLoadingStatus), typeof(View), typeof(InputController), typeof(UI.AppMenu.CancelButton) };
+	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem), typeof(ViewElementLoadingStatus), typeof(View), typeof(InputController), typeof(UI.AppMenu.CancelButton), typeof(Unibiller), typeof(PurchasableManager) };
 
 	static string FindRepo()
 	{
