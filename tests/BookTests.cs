@@ -139,12 +139,18 @@ public class BookTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.Manifest.SavedCharacters.Count == 1, 5f));
 	}
 
-	// My Stuff, the Enchanted Forest: its saved characters; a click on Fox offers play or delete.
-	static void ClickFox()
+	// My Stuff's Enchanted Forest.
+	static void OpenForestStuff()
 	{
 		Menu("MyStuffScreen");
 		Click("My Stuff(Clone)/EnchantedForest Button");
 		Assert.True(Shows("SavedCharacters"));
+	}
+
+	// My Stuff of the book opens on its saved characters; a click on Fox offers play or delete.
+	static void ClickFox()
+	{
+		OpenForestStuff();
 		Assert.Equal(OrganizerState.Characters, Find<MySavedStuffOrganizer>(o => true).State);
 		SetCharacter fox = Find<SetCharacter>(c => c.labelComp.text == "Fox");
 		Click(() => fox.gameObject, "Fox");
@@ -182,9 +188,7 @@ public class BookTests : IDisposable
 	// My Stuff for a book with pages and no characters opens on its pages; a click on one.
 	static PrintableThumbnails ClickPage(string itemID)
 	{
-		Menu("MyStuffScreen");
-		Click("My Stuff(Clone)/EnchantedForest Button");
-		Assert.True(Shows("SavedCharacters"));
+		OpenForestStuff();
 		PrintableThumbnails page = Find<PrintableThumbnails>(p => p.labelComp.text == Page("EnchantedForest", itemID).CPIName && p.buttonComp.isEnabled);
 		Assert.Equal(OrganizerState.Pages, Find<MySavedStuffOrganizer>(o => true).State);
 		Click(() => page.gameObject, itemID);
