@@ -112,9 +112,9 @@ namespace UnityEngine
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed)
 					continue;
-				// An Awake that deactivated the object leaves the later components waiting, as in Unity.
+				// A component's Awake that deactivates the object leaves the others for its next activation.
 				if (nowActive && !activeInHierarchy)
-					return;
+					break;
 				if (nowActive)
 					mb.Activate();
 				else
