@@ -22,7 +22,7 @@ public static class AppScene
 	static readonly TextWriter console = Console.Out;
 
 	// The app's statics that a new process starts afresh; add a type whose statics break the next run.
-	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem) };
+	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem), typeof(Targets.TargetManager), typeof(ViewElementLoadingStatus) };
 
 	static string FindRepo()
 	{
@@ -114,12 +114,10 @@ public sealed class Backend : IDisposable
 	// The request lines it logged, e.g. "GET /configuration/1 HTTP/1.1" 200 -.
 	public readonly List<string> Requests = new List<string>();
 
-	public Backend()
+	// On the given port (one that FreePort gave), or on a free one.
+	public Backend(int port = 0)
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		Port = port != 0 ? port : FreePort();
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Data = Path.Combine(dir, "data");
 		AppScene.CopyWithPort(Path.Combine(AppScene.Repo, "stubs", "server", "data"), Data, Port);
@@ -140,6 +138,15 @@ public sealed class Backend : IDisposable
 		string line = process.StandardOutput.ReadLine();
 		if (line == null || !line.Contains("serving"))
 			throw new InvalidOperationException("The backend stand-in did not start: " + line);
+	}
+
+	public static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
 	}
 
 	public string Url(string path)
