@@ -27,12 +27,14 @@ public class AnalyticsTests : IDisposable
 	}
 
 	// A run of the app to its menu; before it starts, what a run before it would have left.
-	static ApplicationManager Boot(int port, Action left = null)
+	static ApplicationManager Boot(int port, Action left = null, bool ui = false)
 	{
 		AppScene.Prepare(port);
 		if (left != null)
 			left();
 		ApplicationManager app = AppScene.Create(true);
+		if (ui)
+			UIScene.Create();
 		// The AR camera's own Camera, which the 4D samplers follow.
 		ApplicationManager.ARCamera.gameObject.AddComponent<Camera>();
 		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
@@ -117,18 +119,17 @@ public class AnalyticsTests : IDisposable
 	}
 
 	[Fact]
-	public void AClickOnAButtonOfALoadedViewLogsAMenuButtonPress()
+	public void ClicksOnTheMenusButtonsLogTheirPresses()
 	{
-		Boot(Up().Port);
-		var template = new GameObject("Menu");
-		new GameObject("PlayButton").AddComponent<UIButton>().transform.parent = template.transform;
-		ViewElement view = ViewElement.Load(template, "Element Root");
-		view.gameObject.SetActive(true);
+		Boot(Up().Port, () => PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1), true);
+		Func<string, GameObject> shown = path => EngineLoop.RunUntil(() => GameObject.Find(path) != null
+			&& ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 10f) ? GameObject.Find(path) : null;
+		Assert.True(UICamera.Click(shown("Element Root/Splash(Clone)/Start Button")));
+		Assert.True(UICamera.Click(shown("Element Root/StandardMenu(Clone)/Books Button")));
 
-		UICamera.Click(view.transform.Find("PlayButton").gameObject);
-		JObject pressed = First(SentAtPause(), "menu_button_pressed");
-		Assert.Equal("Button", (string)pressed["button_type"]);
-		Assert.Equal("PlayButton", (string)pressed["button_name"]);
+		List<JObject> pressed = SentAtPause().Where(e => (string)e["event"] == "menu_button_pressed").ToList();
+		Assert.Equal(new[] { "Start Button", "Books Button" }, pressed.Select(e => (string)e["properties"]["button_name"]));
+		Assert.All(pressed, e => Assert.Equal("Button", (string)e["properties"]["button_type"]));
 	}
 
 	[Fact]
