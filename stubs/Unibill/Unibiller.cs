@@ -1,7 +1,8 @@
 // Stand-in for Unibill (the purchase library): Unibiller, the store. It answers unpaid: every purchase
-// fails as declined unless a test's own call sets StandInApprovesPurchases. The inventory is the plain
-// list the host gives; restoreTransactions gives back what was bought through it since the inventory was
-// set. Written from the callers in src/; see README.
+// fails as declined unless a test's own call sets StandInApprovesPurchases. The inventory is the app's
+// Resources/unibillInventory (a JSON list of {"id", "price"}), or the plain list the host gives;
+// restoreTransactions gives back what was bought through it since the inventory was set.
+// Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ using UnityEngine;
 
 public static class Unibiller
 {
-	static PurchasableItem[] inventory = new PurchasableItem[0];
+	static PurchasableItem[] inventory;
 	static readonly List<PurchasableItem> bought = new List<PurchasableItem>();
 
 	// Host side, not Unibill's API: off by default, so no purchase succeeds.
@@ -21,13 +22,22 @@ public static class Unibiller
 
 	public static PurchasableItem[] AllPurchasableItems
 	{
-		get { return inventory; }
+		get
+		{
+			if (inventory == null)
+			{
+				TextAsset file = Resources.Load<TextAsset>("unibillInventory");
+				inventory = file == null ? new PurchasableItem[0] : Newtonsoft.Json.Linq.JArray.Parse(file.text)
+					.Select(i => new PurchasableItem((string)i["id"], (string)i["price"])).ToArray();
+			}
+			return inventory;
+		}
 	}
 
 	// Host side, not Unibill's API: the items the store sells.
 	public static void StandInSetInventory(params PurchasableItem[] items)
 	{
-		inventory = items ?? new PurchasableItem[0];
+		inventory = items;
 		bought.Clear();
 	}
 
@@ -45,7 +55,7 @@ public static class Unibiller
 
 	public static PurchasableItem GetPurchasableItemById(string id)
 	{
-		return inventory.FirstOrDefault(item => item.Id == id);
+		return AllPurchasableItems.FirstOrDefault(item => item.Id == id);
 	}
 
 	public static void initiatePurchase(PurchasableItem item, string developerPayload)
