@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Vuforia;
+using Xunit;
+
+// Issue 14: selfie mode from a page and from My Stuff, its touches and camera flip, photos and their review
+// (save, print, share, retake, cancel), the fail-safe capture and the bundled PDF, through the booted app on
+// the backend stand-in, with clicks on the views' buttons and touches through TouchStandIn.
+public class SelfieTests : IDisposable
+{
+	readonly Backend backend = new Backend();
+
+	public void Dispose()
+	{
+		AppScene.End();
+		backend.Dispose();
+	}
+
+	// The app on the main menu, with the AR camera's camera (tagged MainCamera) and its background plane as the
+	// scene holds them; before runs on the fresh folders.
+	void Start(Action before = null)
+	{
+		AppScene.Prepare(backend.Port);
+		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+		if (before != null)
+			before();
+		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
+		AppScene.Create(false);
+		var camera = new GameObject("Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.transform.parent = ApplicationManager.ARCamera.transform;
+		new GameObject("BackgroundPlane").transform.parent = camera.transform;
+		UIScene.Create();
+		Assert.True(Shows("Splash"));
+		Click("Splash(Clone)/Start Button");
+		Assert.True(Shows("StandardMenu"));
+	}
+
+	// Runs until the menu shows the state and takes input again.
+	static bool Shows(string state)
+	{
+		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
+	}
+
+	// Clicks the object (a path under the views' root, or any object) once it is there and takes input.
+	static void Click(string path)
+	{
+		Click(() => GameObject.Find("Element Root/" + path), path);
+	}
+
+	static void Click(Func<GameObject> target, string what)
+	{
+		GameObject go;
+		Assert.True(EngineLoop.RunUntil(() => (go = target()) != null && UICamera.Click(go), 10), what);
+	}
+
+	static string Saved(string file)
+	{
+		return Path.Combine(Application.persistentDataPath, "EvmevanBook", file);
+	}
+
+	static string Log
+	{
+		get { return AppScene.Log.ToString(); }
+	}
+
+	// The character that selfie mode shows, once it is shown.
+	static GameObject Holder()
+	{
+		GameObject holder = null;
+		Assert.True(EngineLoop.RunUntil(() => (holder = GameObject.Find("Selfie Experience Holder")) != null && holder.activeSelf, 10));
+		return holder;
+	}
+
+	// The selfie camera looks down on the character from 50 units behind it: the character is 180 pixels
+	// below the screen's centre.
+	static readonly Vector2 onCharacter = new Vector2(640f, 180f);
+	static readonly Vector2 aside = new Vector2(100f, 600f);
+
+	// Fox, a character coloured on page 1 of the Enchanted Forest, played from My Stuff.
+	void PlayFox()
+	{
+		Start(() =>
+		{
+			foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
+				Directory.CreateDirectory(Saved(folder));
+			byte[] png = new Texture2D(2, 2).EncodeToPNG();
+			File.WriteAllBytes(Saved("Thumbnails/Fox.png"), png);
+			File.WriteAllBytes(Saved("CharacterTextures/Fox.png"), png);
+			File.WriteAllText(Saved("Bundles/EnchantedForest_p1.bundle"), "{\"name\": \"Fox\", \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [40, 40, 40]}}]}");
+			File.WriteAllText(Saved("manifest.json"), "{\"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\", " +
+				"\"thumbnailSavePath\": \"/EvmevanBook/Thumbnails/Fox.png\", \"characterTexturePath\": \"/EvmevanBook/CharacterTextures/Fox.png\", \"bundlePath\": \"/EvmevanBook/Bundles/EnchantedForest_p1.bundle\"}]}");
+		});
+		UIManager.ChangeMenuState("MyStuffScreen");
+		Assert.True(Shows("MyStuffScreen"));
+		Click("My Stuff(Clone)/EnchantedForest Button");
+		Assert.True(Shows("SavedCharacters"));
+		Click(() => UnityEngine.Object.FindObjectsOfType<SetCharacter>().Select(c => c.gameObject).FirstOrDefault(), "Fox");
+		Click(() => EvmevanManager.Instance.PromptManager.CurrentController.buttonComp1.gameObject, "Play");
+		Assert.True(Shows("SelfieMode"));
+	}
+
+	[Fact]
+	public void ASavedCharacterInSelfieModeIsMovedScaledAndTurnedByTouches()
+	{
+		PlayFox();
+		GameObject fox = Holder();
+		Assert.Equal(11, fox.layer);
+		Assert.Equal("SelfieCam", Camera.main.name);
+
+		// A drag on the character moves it, a drag beside it turns it; a pinch scales it.
+		TouchStandIn.Drag(onCharacter, onCharacter + new Vector2(100f, 0f), 4);
+		// 100 pixels of a view 720 pixels and 200 units high.
+		Assert.InRange(fox.transform.position.x, -972.3f, -972.1f);
+		Assert.Equal(90f, fox.transform.eulerAngles.x, 1);
+		Quaternion facing = fox.transform.rotation;
+		TouchStandIn.Drag(aside, aside + new Vector2(50f, 0f), 10);
+		Assert.Equal(50f, Quaternion.Angle(facing, fox.transform.rotation), 1);
+		Assert.True(Vector3.Angle(facing * Vector3.up, fox.transform.rotation * Vector3.up) < 0.1f);
+		TouchStandIn.Pinch(onCharacter + new Vector2(100f, 0f), 30f, 4);
+		Assert.Equal(1.45f, fox.transform.localScale.x, 3);
+
+		// Home leaves for the splash menu and gives the AR camera its tag back.
+		Click("Selfie(Clone)/Home Button");
+		Assert.True(Shows("Splash"));
+		Assert.Null(GameObject.Find("Selfie Experience Holder"));
+		Assert.Equal("Camera", Camera.main.name);
+	}
+
+	// Picks the book and shows the page to the camera; its 4D button brings the character to life (chapter 1).
+	static void BringPageToLife(string page)
+	{
+		Click("StandardMenu(Clone)/Books Button");
+		Assert.True(Shows("BookSelect"));
+		Click("BookSelect(Clone)/EnchantedForest Button");
+		Assert.True(Shows("AR"));
+		CameraStandIn.ShowTarget(page);
+		Click(() => GameObject.Find(page + "/ExperienceHolder_4DUI(Clone)/4D Button"), "4D button");
+		Assert.True(Shows("TextureExtractionMode"));
+	}
+
+	[Fact]
+	public void APageTakenIntoSelfieModeFlipsTheCameraAndLeavesToThePreviousMenu()
+	{
+		Start();
+		BringPageToLife("EnchantedForest_p2");
+		// The swap button shows enabled once the character is there; the front camera no longer sees the page.
+		Click(() => GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button").GetComponent<UIButton>().state == UIButtonColor.State.Normal ? GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button") : null, "Camera Swap");
+		CameraStandIn.HideTarget("EnchantedForest_p2");
+		Assert.True(Shows("SelfieMode"));
+		GameObject character = Holder();
+		Assert.Equal(CameraDevice.CameraDirection.CAMERA_FRONT, CameraDevice.Instance.GetCameraDirection());
+		Assert.Equal(-1f, GameObject.Find("BackgroundPlane").transform.localScale.x);
+
+		Click("Selfie Camera Swap(Clone)/Camera Swap Button");
+		Assert.True(Shows("AR"));
+		Assert.True(EngineLoop.RunUntil(() => CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_BACK, 5));
+		Assert.True(character == null);
+		Assert.Equal("Camera", Camera.main.name);
+	}
+
+	// With no page found in time, the help picks page 2 of the Enchanted Forest and its outline; the capture
+	// of the camera's image colours the page's character, shown in fail-safe mode.
+	[Fact]
+	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
+	{
+		Start();
+		var page = new Texture2D(64, 36);
+		page.SetPixels32(Enumerable.Repeat(new Color32(200, 40, 40, 255), 64 * 36).ToArray());
+		string image = Path.Combine(Application.temporaryCachePath, "page.png");
+		File.WriteAllBytes(image, page.EncodeToPNG());
+		Assert.True(CameraStandIn.SetCameraImage(image));
+		Click("StandardMenu(Clone)/Books Button");
+		Assert.True(Shows("BookSelect"));
+		Click("BookSelect(Clone)/EnchantedForest Button");
+		Assert.True(Shows("AR"));
+		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController != null, 40, 1f));
+		Click(() => EvmevanManager.Instance.PromptManager.CurrentController.buttonComp2.gameObject, "No");
+		Assert.True(Shows("HelpSelectBook"));
+		Click("Help Select Book(Clone)/EnchantedForest Button");
+		Assert.True(Shows("HelpSelectPage"));
+		Click(() => UnityEngine.Object.FindObjectsOfType<HelpPageThumbnails>().Where(p => p.name == "EnchantedForest_p2").Select(p => p.gameObject).FirstOrDefault(), "page");
+		Assert.True(Shows("HelpTutorial"));
+		Click("Help Tutorial(Clone)/Next Button");
+		Assert.True(Shows("HelpAlignPicture"));
+
+		Click("Help Align Picture(Clone)/Capture Button");
+		Assert.True(Shows("FailSafeExperienceMode"));
+		GameObject character = null;
+		Assert.True(EngineLoop.RunUntil(() => (character = GameObject.Find("Fail Safe Experience Holder")) != null && character.activeSelf, 10));
+		var texture = (Texture2D)character.renderer.sharedMaterial.mainTexture;
+		Assert.Equal(512, texture.width);
+		Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[256 * 512 + 256]);
+		Assert.Equal(11, character.layer);
+	}
+
+	// The AR menu's photo button, then the review of the photo; returns the photo's file.
+	static string TakeARPhoto()
+	{
+		Click("AR Menu(Clone)/Closed/Closed(Clone)/AR Menu Button");
+		Click("AR Menu(Clone)/Tier1/Tier1(Clone)/Tier/Photo Button/Tier Button Photo(Clone)/Button");
+		Assert.True(Shows("ShowPhoto"));
+		Assert.NotNull(GameObject.Find("Element Root/Show Image(Clone)/Image").GetComponent<UITexture>().mainTexture);
+		return ReviewManager.PathToImageFile;
+	}
+
+	static string Kept(string folder)
+	{
+		return Directory.GetFiles(Path.Combine(Application.persistentDataPath, folder)).Single();
+	}
+
+	[Fact]
+	public void AnARPhotoIsReviewedThenSavedPrintedOrCancelled()
+	{
+		Start();
+		Click("StandardMenu(Clone)/Books Button");
+		Assert.True(Shows("BookSelect"));
+		Click("BookSelect(Clone)/EnchantedForest Button");
+		Assert.True(Shows("AR"));
+
+		string photo = TakeARPhoto();
+		Click("Review Save(Clone)/Anchor/Button");
+		Assert.True(Shows("AR"));
+		Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(Kept("CameraRoll")));
+
+		photo = TakeARPhoto();
+		Click("Review Print(Clone)/Anchor/Button");
+		Assert.True(Shows("AR"));
+		Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(Kept("Printed")));
+
+		TakeARPhoto();
+		Click("Review Cancel(Clone)/Anchor/Button");
+		Assert.True(Shows("AR"));
+		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "CameraRoll")));
+		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Printed")));
+	}
+
+	[Fact]
+	public void ASelfiePhotoIsSharedThroughAnUploadedLinkAndRetaken()
+	{
+		PlayFox();
+		GameObject fox = Holder();
+		Click("Selfie(Clone)/Snap Button");
+		Assert.True(Shows("ShowPhoto"));
+		string photo = ReviewManager.PathToImageFile;
+
+		Click("Review Share(Clone)/Anchor/Button");
+		string line = null;
+		Assert.True(EngineLoop.RunUntil(() => (line = Log.Split('\n').FirstOrDefault(l => l.StartsWith("Device: Share"))) != null, 10));
+		string kept = Path.Combine(backend.Data, "..", "received", "screenshots");
+		string upload = Directory.GetFiles(kept, "*.png").Single();
+		Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(upload));
+		Assert.Contains(backend.Url("received/screenshots/" + Path.GetFileNameWithoutExtension(upload) + ".json"), line);
+
+		Click("Review Retake(Clone)/Anchor/Button");
+		Assert.True(Shows("SelfieMode"));
+		Assert.True(fox != null && fox.activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheShopPrintsTheBundledPDF()
+	{
+		Start();
+		Click("StandardMenu(Clone)/Get More Stuff Button");
+		Assert.True(Shows("Get More Stuff"));
+		Click("Get More Stuff(Clone)/Print Button");
+		string printed = null;
+		Assert.True(EngineLoop.RunUntil(() => Directory.Exists(Path.Combine(Application.persistentDataPath, "Printed")) && (printed = Kept("Printed")) != null, 5));
+		Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "CCA_Print4Pages_Opt.pdf")), File.ReadAllBytes(printed));
+	}
+}
