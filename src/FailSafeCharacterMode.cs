@@ -63,8 +63,9 @@ public class FailSafeCharacterMode :  MonoBehaviour
         SelfieMode.Instance.UseFrontCam = true;
         SelfieMode.Instance.EnableSelfieFromFailSafe(failSafeExperienceHolder, mainCamera, failSafeCameraObject);
 
-        // Ownership of the holder and both cameras passes to SelfieMode; clearing them stops
-        // DisableFailSafeMode from destroying or reactivating them afterwards.
+        // Ownership of the holder and both cameras passes to SelfieMode and fail-safe mode ends;
+        // clearing them stops DisableFailSafeMode from destroying or reactivating them afterwards.
+        failsafeActive = false;
         failSafeExperienceHolder = null;
         failSafeCameraObject = null;
         mainCamera = null;

@@ -402,8 +402,6 @@ public class SelfieMode : MonoBehaviour
 
 	public void Disable(bool toHomeMenu)
 	{
-		// Disable(bool) never unsubscribes the pause handler. When called from that handler, the
-		// handler unsubscribes afterwards.
 		Destroy(cam);
 
 			if (experienceHolder != null)
@@ -411,6 +409,8 @@ public class SelfieMode : MonoBehaviour
 				Destroy(experienceHolder);
 				experienceHolder = null;
 			}
+
+		ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
 
 		if (mainCamera != null)
 		{

@@ -10,12 +10,13 @@ using Xunit;
 // the backend stand-in, with clicks on the views' buttons and touches through TouchStandIn.
 public class SelfieTests : IDisposable
 {
-	readonly Backend backend = new Backend();
+	Backend backend = new Backend();
 
 	public void Dispose()
 	{
 		AppScene.End();
-		backend.Dispose();
+		if (backend != null)
+			backend.Dispose();
 	}
 
 	// The app on the main menu, with the AR camera's camera (tagged MainCamera) and its background plane as the
@@ -79,20 +80,22 @@ public class SelfieTests : IDisposable
 	static readonly Vector2 onCharacter = new Vector2(640f, 180f);
 	static readonly Vector2 aside = new Vector2(100f, 600f);
 
-	// Fox, a character coloured on page 1 of the Enchanted Forest, played from My Stuff.
-	void PlayFox()
+	// Fox, a character coloured on page 1 of the Enchanted Forest, in My Stuff.
+	static void SaveFox()
 	{
-		Start(() =>
-		{
-			foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
-				Directory.CreateDirectory(Saved(folder));
-			byte[] png = new Texture2D(2, 2).EncodeToPNG();
-			File.WriteAllBytes(Saved("Thumbnails/Fox.png"), png);
-			File.WriteAllBytes(Saved("CharacterTextures/Fox.png"), png);
-			File.WriteAllText(Saved("Bundles/EnchantedForest_p1.bundle"), "{\"name\": \"Fox\", \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [40, 40, 40]}}]}");
-			File.WriteAllText(Saved("manifest.json"), "{\"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\", " +
-				"\"thumbnailSavePath\": \"/EvmevanBook/Thumbnails/Fox.png\", \"characterTexturePath\": \"/EvmevanBook/CharacterTextures/Fox.png\", \"bundlePath\": \"/EvmevanBook/Bundles/EnchantedForest_p1.bundle\"}]}");
-		});
+		foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
+			Directory.CreateDirectory(Saved(folder));
+		byte[] png = new Texture2D(2, 2).EncodeToPNG();
+		File.WriteAllBytes(Saved("Thumbnails/Fox.png"), png);
+		File.WriteAllBytes(Saved("CharacterTextures/Fox.png"), png);
+		File.WriteAllText(Saved("Bundles/EnchantedForest_p1.bundle"), "{\"name\": \"Fox\", \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [40, 40, 40]}}]}");
+		File.WriteAllText(Saved("manifest.json"), "{\"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\", " +
+			"\"thumbnailSavePath\": \"/EvmevanBook/Thumbnails/Fox.png\", \"characterTexturePath\": \"/EvmevanBook/CharacterTextures/Fox.png\", \"bundlePath\": \"/EvmevanBook/Bundles/EnchantedForest_p1.bundle\"}]}");
+	}
+
+	// Fox played from My Stuff.
+	static void PlayFox()
+	{
 		UIManager.ChangeMenuState("MyStuffScreen");
 		Assert.True(Shows("MyStuffScreen"));
 		Click("My Stuff(Clone)/EnchantedForest Button");
@@ -105,6 +108,7 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void ASavedCharacterInSelfieModeIsMovedScaledAndTurnedByTouches()
 	{
+		Start(SaveFox);
 		PlayFox();
 		GameObject fox = Holder();
 		Assert.Equal(11, fox.layer);
@@ -159,6 +163,14 @@ public class SelfieTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_BACK, 5));
 		Assert.True(character == null);
 		Assert.Equal("Camera", Camera.main.name);
+
+		// Selfie mode left, a later resume leaves the menus alone.
+		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
+		Assert.True(Shows("StandardMenu"));
+		EngineLoop.SendApplicationPause(true);
+		EngineLoop.SendApplicationPause(false);
+		EngineLoop.RunFrames(30);
+		Assert.Equal("StandardMenu", UIManager.CurrentState);
 	}
 
 	// With no page found in time, the help picks page 2 of the Enchanted Forest and its outline; the capture
@@ -166,7 +178,7 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
 	{
-		Start();
+		Start(SaveFox);
 		var page = new Texture2D(64, 36);
 		page.SetPixels32(Enumerable.Repeat(new Color32(200, 40, 40, 255), 64 * 36).ToArray());
 		string image = Path.Combine(Application.temporaryCachePath, "page.png");
@@ -194,6 +206,17 @@ public class SelfieTests : IDisposable
 		Assert.Equal(512, texture.width);
 		Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[256 * 512 + 256]);
 		Assert.Equal(11, character.layer);
+
+		// The character goes on into selfie mode; after it, a saved character plays in selfie mode too.
+		Click("Fail Safe(Clone)/Selfie Button");
+		Assert.True(Shows("SelfieMode"));
+		Assert.Same(character, Holder());
+		Click("Selfie(Clone)/Home Button");
+		Assert.True(Shows("Splash"));
+		Click("Splash(Clone)/Start Button");
+		Assert.True(Shows("StandardMenu"));
+		PlayFox();
+		Assert.True(Holder().GetComponent<DragObjectTrigger>() != null);
 	}
 
 	// The AR menu's photo button, then the review of the photo; returns the photo's file.
@@ -240,6 +263,7 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void ASelfiePhotoIsSharedThroughAnUploadedLinkAndRetaken()
 	{
+		Start(SaveFox);
 		PlayFox();
 		GameObject fox = Holder();
 		Click("Selfie(Clone)/Snap Button");
@@ -269,5 +293,30 @@ public class SelfieTests : IDisposable
 		string printed = null;
 		Assert.True(EngineLoop.RunUntil(() => Directory.Exists(Path.Combine(Application.persistentDataPath, "Printed")) && (printed = Kept("Printed")) != null, 5));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "CCA_Print4Pages_Opt.pdf")), File.ReadAllBytes(printed));
+	}
+
+	// With the backend gone the upload fails: no link is shared, and the review's buttons come back after
+	// the upload's time is up.
+	[Fact]
+	public void AFailedUploadSharesNothing()
+	{
+		Start();
+		Click("StandardMenu(Clone)/Books Button");
+		Assert.True(Shows("BookSelect"));
+		Click("BookSelect(Clone)/EnchantedForest Button");
+		Assert.True(Shows("AR"));
+		TakeARPhoto();
+		backend.Dispose();
+		backend = null;
+
+		// The failure comes back before the upload's time runs (frames of no time).
+		Click("Review Share(Clone)/Anchor/Button");
+		UIButton save = GameObject.Find("Element Root/Review Save(Clone)/Anchor/Button").GetComponent<UIButton>();
+		Assert.True(EngineLoop.RunUntil(() => Log.Contains("Upload Screenshot At Path: Upload Failed!"), 10, 0f));
+		EngineLoop.RunFrames(2, 0f);
+		Assert.DoesNotContain("Device: Share", Log);
+		Assert.False(save.isEnabled);
+		Assert.True(EngineLoop.RunUntil(() => save.isEnabled, 15, 0.5f));
+		Assert.Equal("ShowPhoto", UIManager.CurrentState);
 	}
 }
