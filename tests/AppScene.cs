@@ -12,8 +12,6 @@ using UnityEngine;
 // repo's views (src/Resources) and a copy of its settings (src/StreamingAssets) pointed at the backend's port.
 public static class AppScene
 {
-	public const int BackgroundCameraLayer = 8;
-
 	public static readonly string Repo = FindRepo();
 
 	// What the run logged (the app's logs and the device stand-in's lines), from Prepare to End.
@@ -39,28 +37,16 @@ public static class AppScene
 		Resources.root = Path.Combine(Repo, "src", "Resources");
 		Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
 		CopyWithPort(Path.Combine(Repo, "src", "StreamingAssets"), Application.streamingAssetsPath, port);
-		LayerMask.SetLayerName(BackgroundCameraLayer, "BackgroundCamera");
+		Scene.SetLayerNames();
 		Log = new StringWriter();
 		Console.SetOut(TextWriter.Synchronized(Log));
 		return dir;
 	}
 
-	// The ApplicationManager object as the scene holds it, made active (Awake runs); frames start it.
+	// The ApplicationManager object as the scene holds it (example/Scene.cs), made active (Awake runs); frames start it.
 	public static ApplicationManager Create(bool useLocalConfig, params string[] preloadUI)
 	{
-		var go = new GameObject("ApplicationManager");
-		go.SetActive(false);
-		ApplicationManager app = go.AddComponent<ApplicationManager>();
-		var objectCamera = new GameObject("BackgroundCamera").AddComponent<Camera>();
-		objectCamera.gameObject.layer = BackgroundCameraLayer;
-		Set(app, "objectCamera", objectCamera);
-		Set(app, "guiCamera", new GameObject("GUI Camera").AddComponent<Camera>());
-		Set(app, "defaultLight", new GameObject("Directional light").AddComponent<Light>());
-		Set(app, "arCamera", new GameObject("ARCamera").AddComponent<Vuforia.QCARBehaviour>());
-		Set(app, "preloadUI", preloadUI);
-		Set(app, "useLocalConfig", useLocalConfig);
-		go.SetActive(true);
-		return app;
+		return Scene.CreateApplicationManager(useLocalConfig, preloadUI);
 	}
 
 	// Copies the folder; its JSON files name the given port for the backend's.
@@ -75,11 +61,6 @@ public static class AppScene
 			else
 				File.Copy(file, copy);
 		}
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	// Ends the run as the engine does when the app quits (Quit() itself kills the process), drops the scene, and

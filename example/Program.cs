@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+// The engine's part for the app: sets the app's folders, builds the scene (Scene.cs) and runs frames, about thirty
+// a second, until told to quit. Lines typed on standard input stand for the user and the camera (README, "Start").
+public static class Program
+{
+	const float FrameTime = 1f / 30f;
+	static readonly string[] uiRoots = { "Element Root", "Experience UI Root", "PopUpHolder" };
+	static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
+	static readonly Stopwatch clock = Stopwatch.StartNew();
+	static double waitUntil;
+
+	// Optional arguments: the folder for the app's own data (example/data by default) and the app's settings
+	// folder (src/StreamingAssets by default).
+	public static int Main(string[] args)
+	{
+		string repo = AppDomain.CurrentDomain.BaseDirectory;
+		while (!File.Exists(Path.Combine(repo, "Game.csproj")))
+			repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+		string data = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(repo, "example", "data"));
+		Application.dataPath = data;
+		Application.persistentDataPath = Path.Combine(data, "persistent");
+		Application.temporaryCachePath = Path.Combine(data, "cache");
+		Application.streamingAssetsPath = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(repo, "src", "StreamingAssets"));
+		Resources.root = Path.Combine(repo, "src", "Resources");
+		Directory.CreateDirectory(Application.persistentDataPath);
+		Directory.CreateDirectory(Application.temporaryCachePath);
+
+		Scene.Create(false);
+		new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null)
+				commands.Enqueue(line);
+			commands.Enqueue("quit");
+		}) { IsBackground = true }.Start();
+
+		double next = 0;
+		while (true)
+		{
+			EngineLoop.Frame(FrameTime);
+			string command;
+			while (clock.Elapsed.TotalSeconds >= waitUntil && commands.TryDequeue(out command))
+			{
+				if (command.Trim() == "quit")
+				{
+					EngineLoop.SendApplicationQuit();
+					Console.Out.Flush();
+					Environment.Exit(0);
+				}
+				try
+				{
+					Run(command.Trim());
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("Command failed: " + command + ": " + e);
+				}
+			}
+			next += FrameTime;
+			double ahead = next - clock.Elapsed.TotalSeconds;
+			if (ahead > 0)
+				Thread.Sleep(TimeSpan.FromSeconds(ahead));
+		}
+	}
+
+	static void Run(string command)
+	{
+		int space = command.IndexOf(' ');
+		string verb = space < 0 ? command : command.Substring(0, space);
+		string rest = space < 0 ? "" : command.Substring(space + 1).Trim();
+		float[] n = rest.Split(' ').Select(s => { float f; return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : float.NaN; }).ToArray();
+		switch (verb)
+		{
+			case "":
+				break;
+			case "screen":
+				PrintScreen();
+				break;
+			case "click":
+				if (Found(rest) && !UICamera.Click(GameObject.Find(rest)))
+					Console.WriteLine("Not clickable now: " + rest);
+				break;
+			case "scroll":
+				string path = string.Join(" ", rest.Split(' ').Skip(2).ToArray());
+				if (Found(path) && !UICamera.Drag(GameObject.Find(path), new Vector2(n[0], n[1])))
+					Console.WriteLine("Not draggable now: " + path);
+				break;
+			case "type":
+				UIInput input = uiRoots.Select(GameObject.Find).Where(r => r != null).SelectMany(r => r.GetComponentsInChildren<UIInput>()).FirstOrDefault();
+				if (input == null)
+					Console.WriteLine("No text field on screen");
+				else
+					input.value = rest;
+				break;
+			case "tap":
+				TouchStandIn.Tap(new Vector2(n[0], n[1]));
+				break;
+			case "drag":
+				TouchStandIn.Drag(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), n.Length > 4 ? (int)n[4] : 10);
+				break;
+			case "swipe":
+				TouchStandIn.Swipe(new Vector2(n[0], n[1]), (FingerGestures.SwipeDirection)Enum.Parse(typeof(FingerGestures.SwipeDirection), rest.Split(' ')[2], true));
+				break;
+			case "pinch":
+				TouchStandIn.Pinch(new Vector2(n[0], n[1]), n[2], n.Length > 3 ? (int)n[3] : 10);
+				break;
+			case "show":
+				Vuforia.CameraStandIn.ShowTarget(rest);
+				break;
+			case "hide":
+				if (rest == "")
+					Vuforia.CameraStandIn.HideAllTargets();
+				else
+					Vuforia.CameraStandIn.HideTarget(rest);
+				break;
+			case "image":
+				if (!Vuforia.CameraStandIn.SetCameraImage(rest == "" ? null : Path.GetFullPath(rest)))
+					Console.WriteLine("Not a readable image: " + rest);
+				break;
+			case "pause":
+				EngineLoop.SendApplicationPause(true);
+				break;
+			case "resume":
+				EngineLoop.SendApplicationPause(false);
+				break;
+			case "back":
+				Input.PressKey(KeyCode.Escape);
+				break;
+			case "button":
+				GUI.PressButton(rest);
+				break;
+			case "wait":
+				waitUntil = clock.Elapsed.TotalSeconds + n[0];
+				break;
+			default:
+				Console.WriteLine("Unknown command: " + command + " (see README, \"Start\")");
+				break;
+		}
+	}
+
+	static bool Found(string path)
+	{
+		if (GameObject.Find(path) != null)
+			return true;
+		Console.WriteLine("No such object on screen: " + path);
+		return false;
+	}
+
+	// The active objects under the UI roots, one a line by path, with their labels' texts and their buttons' state;
+	// then what OnGUI drew.
+	static void PrintScreen()
+	{
+		Console.WriteLine("== screen (menu " + UIManager.CurrentState + ")");
+		foreach (string root in uiRoots)
+		{
+			GameObject go = GameObject.Find(root);
+			if (go != null)
+				Print(go.transform, root);
+		}
+		foreach (string drawn in GUI.LastFrame)
+			Console.WriteLine("OnGUI " + drawn);
+		Console.WriteLine("== end of screen");
+	}
+
+	static void Print(Transform t, string path)
+	{
+		string line = path;
+		UILabel label = t.GetComponent<UILabel>();
+		if (label != null)
+			line += " \"" + label.text + "\"";
+		UIButton button = t.GetComponent<UIButton>();
+		if (button != null)
+			line += button.isEnabled ? " [button]" : " [button, disabled]";
+		Console.WriteLine(line);
+		for (int i = 0; i < t.childCount; i++)
+			if (t.GetChild(i).gameObject.activeSelf)
+				Print(t.GetChild(i), path + "/" + t.GetChild(i).name);
+	}
+}

@@ -1,0 +1,97 @@
+using System.Reflection;
+using UnityEngine;
+
+// What the app's scene holds and no code creates: the layers the code names, the ApplicationManager object with
+// its cameras, light and AR camera, and the scene-only objects and behaviours. Shared with the tests (tests/AppScene.cs).
+public static class Scene
+{
+	public const int GUILayer = 8;
+	public const int GUI3DLayer = 9;
+	public const int BackgroundCameraLayer = 10;
+
+	public static void SetLayerNames()
+	{
+		LayerMask.SetLayerName(GUILayer, "GUI");
+		LayerMask.SetLayerName(GUI3DLayer, "GUI (3D)");
+		LayerMask.SetLayerName(BackgroundCameraLayer, GlobalDataKeys.Layers.BACKGROUND_CAMERA_LAYER);
+	}
+
+	// The ApplicationManager object with the fields the scene gives it, made active (Awake runs); frames start it.
+	public static ApplicationManager CreateApplicationManager(bool useLocalConfig, params string[] preloadUI)
+	{
+		var go = new GameObject("ApplicationManager");
+		go.SetActive(false);
+		ApplicationManager app = go.AddComponent<ApplicationManager>();
+		var objectCamera = new GameObject("BackgroundCamera").AddComponent<Camera>();
+		objectCamera.tag = "MainCamera";
+		var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
+		guiCamera.cullingMask = (1 << GUILayer) | (1 << GUI3DLayer);
+		guiCamera.depth = 10f;
+		Set(app, "objectCamera", objectCamera);
+		Set(app, "guiCamera", guiCamera);
+		Set(app, "defaultLight", new GameObject("Directional light").AddComponent<Light>());
+		Set(app, "arCamera", new GameObject("BasicARCamera").AddComponent<Vuforia.QCARBehaviour>());
+		Set(app, "preloadUI", preloadUI);
+		Set(app, "useLocalConfig", useLocalConfig);
+		go.SetActive(true);
+		return app;
+	}
+
+	// The whole scene: the ApplicationManager object, then the video background, the GUI camera's input, the
+	// splash covers and the scene-only behaviours.
+	public static ApplicationManager Create(bool useLocalConfig, params string[] preloadUI)
+	{
+		SetLayerNames();
+		var scene = new GameObject("Scene Behaviours");
+		scene.SetActive(false);
+		ApplicationManager app = CreateApplicationManager(useLocalConfig, preloadUI);
+
+		Camera objectCamera = ApplicationManager.ObjectCamera;
+		var backgroundPlane = new GameObject("BackgroundPlane");
+		backgroundPlane.layer = BackgroundCameraLayer;
+		backgroundPlane.transform.parent = objectCamera.transform;
+		Set(objectCamera.gameObject.AddComponent<__App._AR._Scanner.RenderCamera>(), "backgroundPlane", backgroundPlane.AddComponent<MeshRenderer>());
+
+		var viewManager = new GameObject("View Manager");
+		viewManager.SetActive(false);
+		Camera guiCamera = ApplicationManager.GUICamera;
+		guiCamera.gameObject.layer = GUILayer;
+		guiCamera.gameObject.AddComponent<UICamera>();
+		guiCamera.transform.parent = viewManager.transform;
+		viewManager.AddComponent<InputController>();
+		Set(Cover(viewManager, "Splash Screen").AddComponent<UI.AppMenu.SplashUI>(), "guiCamera", guiCamera);
+		GameObject selfieCover = Cover(viewManager, "Selfie Splash Screen");
+		selfieCover.SetActive(false);
+
+		// Not public in the app: added by name, as the scene names its scripts.
+		scene.AddComponent(typeof(ApplicationManager).Assembly.GetType("AndroidBackButtonHandler"));
+		SelfieMode selfie = scene.AddComponent<SelfieMode>();
+		selfie.SplashScreen = selfieCover.GetComponent<UIPanel>();
+		Set(selfie, "fadeTime", 0.5f);
+		scene.AddComponent<FailSafeCharacterMode>();
+		scene.AddComponent<FailSafeManifest>();
+		viewManager.SetActive(true);
+		scene.SetActive(true);
+		return app;
+	}
+
+	// A panel over the screen whose picture (its first child) is hidden until it covers.
+	static GameObject Cover(GameObject parent, string name)
+	{
+		var cover = new GameObject(name);
+		cover.layer = GUILayer;
+		cover.transform.parent = parent.transform;
+		cover.AddComponent<UIPanel>();
+		var picture = new GameObject("Splash Image");
+		picture.layer = GUILayer;
+		picture.transform.parent = cover.transform;
+		picture.AddComponent<UITexture>();
+		picture.SetActive(false);
+		return cover;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}
