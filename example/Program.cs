@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -33,7 +34,9 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Directory.CreateDirectory(Application.temporaryCachePath);
 
-		Scene.Create(false);
+		Scene.SetLayerNames();
+		Scene.CreateApplicationManager(false);
+		Scene.CreateSceneObjects();
 		new Thread(() =>
 		{
 			string line;
@@ -154,11 +157,12 @@ public static class Program
 		return false;
 	}
 
-	// The active objects under the UI roots, one a line by path, with their labels' texts and their buttons' state;
+	// The active objects under the UI roots, one a line by path, with their labels' texts and whether they take a
+	// click (a button, enabled or not);
 	// then what OnGUI drew.
 	static void PrintScreen()
 	{
-		Console.WriteLine("== screen (menu " + UIManager.CurrentState + ")");
+		Console.WriteLine("== screen (menu " + UIManager.CurrentState + (UIManager.Transitioning ? ", changing" : "") + ")");
 		foreach (string root in uiRoots)
 		{
 			GameObject go = GameObject.Find(root);
@@ -177,8 +181,9 @@ public static class Program
 		if (label != null)
 			line += " \"" + label.text + "\"";
 		UIButton button = t.GetComponent<UIButton>();
-		if (button != null)
-			line += button.isEnabled ? " [button]" : " [button, disabled]";
+		Collider collider = t.GetComponent<Collider>();
+		if (button != null || t.gameObject.GetComponents<MonoBehaviour>().Any(b => b.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+			line += (button != null && !button.isEnabled) || (collider != null && !collider.enabled) ? " [button, disabled]" : " [button]";
 		Console.WriteLine(line);
 		for (int i = 0; i < t.childCount; i++)
 			if (t.GetChild(i).gameObject.activeSelf)

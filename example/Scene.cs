@@ -5,9 +5,9 @@ using UnityEngine;
 // its cameras, light and AR camera, and the scene-only objects and behaviours. Shared with the tests (tests/AppScene.cs).
 public static class Scene
 {
-	public const int GUILayer = 8;
-	public const int GUI3DLayer = 9;
-	public const int BackgroundCameraLayer = 10;
+	public const int BackgroundCameraLayer = 8;
+	public const int GUILayer = 9;
+	public const int GUI3DLayer = 10;
 
 	public static void SetLayerNames()
 	{
@@ -37,15 +37,12 @@ public static class Scene
 		return app;
 	}
 
-	// The whole scene: the ApplicationManager object, then the video background, the GUI camera's input, the
-	// splash covers and the scene-only behaviours.
-	public static ApplicationManager Create(bool useLocalConfig, params string[] preloadUI)
+	// The rest of the scene, beside the ApplicationManager object: the video background, the GUI camera's input,
+	// the splash covers and the scene-only behaviours.
+	public static void CreateSceneObjects()
 	{
-		SetLayerNames();
 		var scene = new GameObject("Scene Behaviours");
 		scene.SetActive(false);
-		ApplicationManager app = CreateApplicationManager(useLocalConfig, preloadUI);
-
 		Camera objectCamera = ApplicationManager.ObjectCamera;
 		var backgroundPlane = new GameObject("BackgroundPlane");
 		backgroundPlane.layer = BackgroundCameraLayer;
@@ -59,7 +56,7 @@ public static class Scene
 		guiCamera.gameObject.AddComponent<UICamera>();
 		guiCamera.transform.parent = viewManager.transform;
 		viewManager.AddComponent<InputController>();
-		Set(Cover(viewManager, "Splash Screen").AddComponent<UI.AppMenu.SplashUI>(), "guiCamera", guiCamera);
+		Set(Cover(viewManager, "SplashUI").AddComponent<UI.AppMenu.SplashUI>(), "guiCamera", guiCamera);
 		GameObject selfieCover = Cover(viewManager, "Selfie Splash Screen");
 		selfieCover.SetActive(false);
 
@@ -72,7 +69,6 @@ public static class Scene
 		scene.AddComponent<FailSafeManifest>();
 		viewManager.SetActive(true);
 		scene.SetActive(true);
-		return app;
 	}
 
 	// A panel over the screen whose picture (its first child) is hidden until it covers.

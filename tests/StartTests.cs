@@ -66,10 +66,10 @@ public class StartTests
 			return null;
 		}
 
-		public bool Quit()
+		// True if the program ends within ten seconds with the given exit code.
+		public bool Ends(int code)
 		{
-			Type("quit");
-			return process.WaitForExit(10000) && process.ExitCode == 0;
+			return process.WaitForExit(10000) && process.ExitCode == code;
 		}
 
 		public void Dispose()
@@ -82,7 +82,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void TheProgramBootsToTheIntroThenToTheMainMenuAndTakesTypedCommands()
+	public void TheProgramBootsToTheIntroThenToTheSplashAndTypedCommandsGoThroughTheMenus()
 	{
 		using (var backend = new Backend())
 		{
@@ -91,18 +91,27 @@ public class StartTests
 			AppScene.CopyWithPort(Path.Combine(AppScene.Repo, "src", "StreamingAssets"), settings, backend.Port);
 			using (var program = new Started(Path.Combine(dir, "data"), settings))
 			{
-				string[] screen = program.Screen("StandardMenu");
-				Assert.NotNull(screen);
+				Assert.Contains("Element Root/Intro(Clone)/Skip Button [button]", program.Screen("Intro"));
 				program.Type("dance");
 				Assert.NotNull(program.Read("Unknown command: dance"));
 				program.Type("click Element Root/Nothing");
 				Assert.NotNull(program.Read("No such object on screen: Element Root/Nothing"));
-				Assert.True(program.Quit());
+				program.Type("click Element Root/Intro(Clone)/Skip Button");
+				Assert.NotNull(program.Screen("Splash"));
+				program.Type("quit");
+				Assert.True(program.Ends(0));
 			}
+			// The next run shows the splash; its start button opens the main menu; back returns to the splash, where
+			// back quits the app (ApplicationManager.Quit kills the process).
 			using (var program = new Started(Path.Combine(dir, "data"), settings))
 			{
-				Assert.NotNull(program.Screen("StandardMenu"));
-				Assert.True(program.Quit());
+				Assert.Contains("Element Root/Splash(Clone)/Start Button [button]", program.Screen("Splash"));
+				program.Type("click Element Root/Splash(Clone)/Start Button");
+				Assert.Contains("Element Root/StandardMenu(Clone)/Books Button [button]", program.Screen("StandardMenu"));
+				program.Type("back");
+				Assert.NotNull(program.Screen("Splash"));
+				program.Type("back");
+				Assert.True(program.Ends(137));
 			}
 		}
 	}
