@@ -48,8 +48,9 @@ public class StartTests
 			return null;
 		}
 
-		// The screen, asked for every second until its menu is the given one; null if it never is.
-		public string[] Screen(string menu)
+		// The screen, asked for every second until its menu is the given one and it shows the given object (a path);
+		// null if it never does.
+		public string[] Screen(string menu, string shows = "")
 		{
 			for (int i = 0; i < 30; i++)
 			{
@@ -59,7 +60,7 @@ public class StartTests
 				string line;
 				while (lines.TryTake(out line, TimeSpan.FromSeconds(10)) && line != "== end of screen")
 					screen.Add(line);
-				if (header == "== screen (menu " + menu + ")")
+				if (header == "== screen (menu " + menu + ")" && screen.Any(l => l.StartsWith(shows)))
 					return screen.ToArray();
 				Type("wait 1");
 			}
@@ -91,13 +92,13 @@ public class StartTests
 			AppScene.CopyWithPort(Path.Combine(AppScene.Repo, "src", "StreamingAssets"), settings, backend.Port);
 			using (var program = new Started(Path.Combine(dir, "data"), settings))
 			{
-				Assert.Contains("Element Root/Intro(Clone)/Skip Button [button]", program.Screen("Intro"));
+				Assert.Contains("Element Root/Intro(Clone)/Skip Button [button]", program.Screen("Intro", "Element Root/Intro Page 2(Clone)"));
 				program.Type("dance");
 				Assert.NotNull(program.Read("Unknown command: dance"));
 				program.Type("click Element Root/Nothing");
 				Assert.NotNull(program.Read("No such object on screen: Element Root/Nothing"));
 				program.Type("click Element Root/Intro(Clone)/Skip Button");
-				Assert.NotNull(program.Screen("Splash"));
+				Assert.NotNull(program.Screen("Splash", "Element Root/Splash(Clone)/Start Button [button]"));
 				program.Type("quit");
 				Assert.True(program.Ends(0));
 			}
@@ -105,11 +106,11 @@ public class StartTests
 			// back quits the app (ApplicationManager.Quit kills the process).
 			using (var program = new Started(Path.Combine(dir, "data"), settings))
 			{
-				Assert.Contains("Element Root/Splash(Clone)/Start Button [button]", program.Screen("Splash"));
+				Assert.NotNull(program.Screen("Splash", "Element Root/Splash(Clone)/Start Button [button]"));
 				program.Type("click Element Root/Splash(Clone)/Start Button");
-				Assert.Contains("Element Root/StandardMenu(Clone)/Books Button [button]", program.Screen("StandardMenu"));
+				Assert.NotNull(program.Screen("StandardMenu", "Element Root/StandardMenu(Clone)/Books Button [button]"));
 				program.Type("back");
-				Assert.NotNull(program.Screen("Splash"));
+				Assert.NotNull(program.Screen("Splash", "Element Root/Splash(Clone)"));
 				program.Type("back");
 				Assert.True(program.Ends(137));
 			}
