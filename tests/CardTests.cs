@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UI.Cards;
+using UnityEngine;
+using Xunit;
+using State = ApplicationManager.ApplicationState;
+
+// The cards (CardManager as UIData configures it from the configuration), on the backend stand-in's card stream.
+public class CardTests
+{
+	static ApplicationManager Boot()
+	{
+		ApplicationManager app = AppScene.Create(false);
+		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
+		return app;
+	}
+
+	// As content's "add to favourites" reactor does it, for the backend's card of that ID.
+	static void AddFavourite(int id)
+	{
+		var reactor = new GameObject("Favourite").AddComponent<AddToFavoritesReactor>();
+		reactor.optionalCardID = id;
+		EngineLoop.RunFrames(1);
+		reactor.Fire();
+		Assert.True(EngineLoop.RunUntil(() => CardManager.favorites.cards.Any(card => card.ID == id), 10f));
+	}
+
+	static int[] Ids(UI.Cards.Columns.ColumnData column)
+	{
+		return column.cards.Select(card => card.ID).ToArray();
+	}
+
+	[Fact]
+	public void TheStreamFromTheBackendSplitsIntoItsColumns()
+	{
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			Boot();
+			Assert.True(EngineLoop.RunUntil(() => CardManager.offers.cards.Count > 0, 10f));
+
+			Assert.Equal(new[] { 1, 3 }, Ids(CardManager.discover));
+			Assert.Equal(new[] { 2 }, Ids(CardManager.offers));
+			Assert.IsType<OfferCard>(CardManager.offers.cards[0]);
+			Assert.Empty(CardManager.favorites.cards);
+			Assert.Empty(CardManager.experiences.cards);
+			AppScene.End();
+		}
+	}
+
+	[Fact]
+	public void ACardAddedToTheFavouritesIsLoggedAndStaysAfterARestart()
+	{
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			Boot();
+			AddFavourite(3);
+			string received = Path.Combine(Path.GetDirectoryName(backend.Data), "received", "analytics");
+			Func<bool> logged = () => Directory.Exists(received) && Directory.GetFiles(received).SelectMany(f => JArray.Parse(File.ReadAllText(f)))
+				.Any(e => (string)e["event"] == "favorite" && (string)e["properties"]["card_id"] == "3");
+			Assert.True(EngineLoop.RunUntil(logged, 10f));
+			AppScene.End();
+
+			Boot();
+			Assert.Equal(new[] { 3 }, Ids(CardManager.favorites));
+			Assert.Equal("Colour the dragon", CardManager.favorites.cards[0].Title);
+			AppScene.End();
+		}
+	}
+
+	[Fact]
+	public void TheStreamIsFetchedAgainWhenConnectivityComesBack()
+	{
+		using (var backend = new Backend())
+		{
+			string stream = Path.Combine(backend.Data, "cards", "mobile_app", "1.json");
+			File.Move(stream, stream + ".off");
+			Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", "none");
+			try
+			{
+				AppScene.Prepare(backend.Port);
+				Boot();
+				Assert.True(EngineLoop.RunUntil(() => AppScene.Log.ToString().Contains("Card Manager: Cards Returned"), 10f));
+				Assert.Empty(CardManager.discover.cards);
+
+				File.Move(stream + ".off", stream);
+				Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", null);
+				Assert.True(EngineLoop.RunUntil(() => CardManager.discover.cards.Count > 0, 10f));
+				Assert.Equal(new[] { 1, 3 }, Ids(CardManager.discover));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", null);
+				AppScene.End();
+			}
+		}
+	}
+
+	[Fact]
+	public void AResumeFetchesTheStreamAgainAndTheColumnsFollowIt()
+	{
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			Boot();
+			Assert.True(EngineLoop.RunUntil(() => CardManager.discover.cards.Count > 0, 10f));
+			string removed = null, added = null;
+			CardManager.discover.cardRemovedEvent += card => removed += card.ID;
+			CardManager.discover.cardAddedEvent += card => added += card.ID;
+			string stream = Path.Combine(backend.Data, "cards", "mobile_app", "1.json");
+			File.WriteAllText(stream, File.ReadAllText(stream).Replace("\"id\": 1,", "\"id\": 4,"));
+			File.SetLastWriteTimeUtc(stream, DateTime.UtcNow.AddMinutes(1));
+
+			EngineLoop.SendApplicationPause(true);
+			EngineLoop.SendApplicationPause(false);
+			Assert.True(EngineLoop.RunUntil(() => added != null, 10f));
+			Assert.Equal(new[] { 3, 4 }, Ids(CardManager.discover));
+			Assert.Equal("1", removed);
+			Assert.Equal("4", added);
+			AppScene.End();
+		}
+	}
+
+	static string[] Shown(CardColumn column)
+	{
+		Transform grid = column.grid.transform;
+		return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponentInChildren<UILabel>()).Select(label => label == null ? null : label.text).ToArray();
+	}
+
+	[Fact]
+	public void TheCarouselHoldsOneColumnPerConfiguredColumnShowingItsCards()
+	{
+		using (var backend = new Backend())
+		{
+			AppScene.Prepare(backend.Port);
+			PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+			AppScene.Create(false);
+			UIScene.Create();
+			Assert.True(EngineLoop.RunUntil(() => CardManager.offers != null && CardManager.offers.cards.Count > 0 && UIManager.CurrentState == "Splash", 15f));
+			// The carousel menu: its spawner loads one column element per column CardManager has.
+			UIManager.ChangeMenuState(UIManager.MENU_STATE_CAROUSEL);
+			CardColumn[] columns = null;
+			Assert.True(EngineLoop.RunUntil(() => (columns = GameObject.Find("Element Root/Carousel(Clone)").GetComponentsInChildren<CardColumn>()).Length == 3, 10f));
+
+			Assert.Equal(new[] { "0 Spawner Discover", "1 Spawner Favorites", "2 Spawner Offers" }, columns.Select(c => c.id).OrderBy(id => id));
+			CardColumn discover = columns.Single(c => c.id.EndsWith("Discover")), favorites = columns.Single(c => c.id.EndsWith("Favorites"));
+			Assert.Equal(new[] { "Meet the fox", "Colour the dragon" }, Shown(discover));
+			Assert.Equal(new[] { "The garden book" }, Shown(columns.Single(c => c.id.EndsWith("Offers"))));
+			Assert.Empty(Shown(favorites));
+			Assert.Equal("Cards you add to your favourites show here.", favorites.emptyLabel.text);
+
+			// The column shows its cards anew on each change; the old card views leave the grid.
+			AddFavourite(3);
+			AddFavourite(1);
+			EngineLoop.RunFrames(2);
+			Assert.Equal(new[] { "Colour the dragon", "Meet the fox" }, Shown(favorites));
+			Assert.False(favorites.emptyLabel.gameObject.activeSelf);
+			AppScene.End();
+		}
+	}
+}
