@@ -20,7 +20,7 @@ public static class Program
 
 	// Optional arguments: the folder for the app's own data (example/data by default) and the app's settings
 	// folder (src/StreamingAssets by default).
-	public static int Main(string[] args)
+	public static void Main(string[] args)
 	{
 		string repo = AppDomain.CurrentDomain.BaseDirectory;
 		while (!File.Exists(Path.Combine(repo, "Game.csproj")))
@@ -64,7 +64,7 @@ public static class Program
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("Command failed: " + command + ": " + e);
+					Console.WriteLine("Command failed: " + command + " (" + e.Message + ")");
 				}
 			}
 			next += FrameTime;
@@ -79,7 +79,8 @@ public static class Program
 		int space = command.IndexOf(' ');
 		string verb = space < 0 ? command : command.Substring(0, space);
 		string rest = space < 0 ? "" : command.Substring(space + 1).Trim();
-		float[] n = rest.Split(' ').Select(s => { float f; return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : float.NaN; }).ToArray();
+		string[] words = rest.Split(' ');
+		Func<int, float> n = i => float.Parse(words[i], CultureInfo.InvariantCulture);
 		switch (verb)
 		{
 			case "":
@@ -92,8 +93,8 @@ public static class Program
 					Console.WriteLine("Not clickable now: " + rest);
 				break;
 			case "scroll":
-				string path = string.Join(" ", rest.Split(' ').Skip(2).ToArray());
-				if (Found(path) && !UICamera.Drag(GameObject.Find(path), new Vector2(n[0], n[1])))
+				string path = string.Join(" ", words.Skip(2).ToArray());
+				if (Found(path) && !UICamera.Drag(GameObject.Find(path), new Vector2(n(0), n(1))))
 					Console.WriteLine("Not draggable now: " + path);
 				break;
 			case "type":
@@ -104,16 +105,16 @@ public static class Program
 					input.value = rest;
 				break;
 			case "tap":
-				TouchStandIn.Tap(new Vector2(n[0], n[1]));
+				TouchStandIn.Tap(new Vector2(n(0), n(1)));
 				break;
 			case "drag":
-				TouchStandIn.Drag(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), n.Length > 4 ? (int)n[4] : 10);
+				TouchStandIn.Drag(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)), words.Length > 4 ? (int)n(4) : 10);
 				break;
 			case "swipe":
-				TouchStandIn.Swipe(new Vector2(n[0], n[1]), (FingerGestures.SwipeDirection)Enum.Parse(typeof(FingerGestures.SwipeDirection), rest.Split(' ')[2], true));
+				TouchStandIn.Swipe(new Vector2(n(0), n(1)), (FingerGestures.SwipeDirection)Enum.Parse(typeof(FingerGestures.SwipeDirection), words[2], true));
 				break;
 			case "pinch":
-				TouchStandIn.Pinch(new Vector2(n[0], n[1]), n[2], n.Length > 3 ? (int)n[3] : 10);
+				TouchStandIn.Pinch(new Vector2(n(0), n(1)), n(2), words.Length > 3 ? (int)n(3) : 10);
 				break;
 			case "show":
 				Vuforia.CameraStandIn.ShowTarget(rest);
@@ -141,7 +142,7 @@ public static class Program
 				GUI.PressButton(rest);
 				break;
 			case "wait":
-				waitUntil = clock.Elapsed.TotalSeconds + n[0];
+				waitUntil = clock.Elapsed.TotalSeconds + n(0);
 				break;
 			default:
 				Console.WriteLine("Unknown command: " + command + " (see README, \"Start\")");
