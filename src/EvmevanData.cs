@@ -128,16 +128,17 @@ public class CharacterSaveData
     }
 
     /// <summary>
-    /// This deletes the stored fields directly, so a path that was never read through its getter is
-    /// still in its saved form. The bundle is kept unless asked for.
+    /// The saved paths are relative to the save directory (ContentManager.ProcessTargetData), so
+    /// they are joined to it. The bundle is kept unless asked for.
     /// </summary>
     public void Destroy(bool deleteBundle)
     {
-        EvmevanUtilities.DeleteFile(thumbnailSavePath);
-        EvmevanUtilities.DeleteFile(characterTexturePath);
+        string directory = EvmevanManager.Instance.ContentManager.UnityDirectory;
+        EvmevanUtilities.DeleteFile(directory + ThumbnailSavePath);
+        EvmevanUtilities.DeleteFile(directory + TexturePath);
         if (deleteBundle)
         {
-            EvmevanUtilities.DeleteFile(bundlePath);
+            EvmevanUtilities.DeleteFile(directory + BundlePath);
         }
     }
 }
@@ -273,6 +274,7 @@ public class EvmevanData : ManagerDataBase
     float targetTimeOut;
     private ContentManagerSettings contentManagerSettings;
     private ExtractionSettings extractionSettings;
+    private EvmevanManifest manifest;
 
 
 	#region Overrides of ManagerDataBase
@@ -292,7 +294,7 @@ public class EvmevanData : ManagerDataBase
 		{
 			EvmevanManager newEvmevanManager = container.gameObject.AddComponent<EvmevanManager>();
 
-			newEvmevanManager.Initialize(extractionSettings, contentManagerSettings);
+			newEvmevanManager.Initialize(extractionSettings, contentManagerSettings, manifest);
 
 			ConfigurationBase config = newEvmevanManager as ConfigurationBase;
 
@@ -300,7 +302,7 @@ public class EvmevanData : ManagerDataBase
 			return config;
 		}
 			
-		EvmevanManager.Instance.Initialize(extractionSettings, contentManagerSettings);
+		EvmevanManager.Instance.Initialize(extractionSettings, contentManagerSettings, manifest);
 		ConfigurationBase existingConfig = EvmevanManager.Instance as ConfigurationBase;
 
         container.RegisterChangedApplicationState(EvmevanManager.Instance.HandleChangedApplicationState);
