@@ -30,7 +30,6 @@ public class BookTests : IDisposable
 
 	static void Boot()
 	{
-		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		ApplicationManager app = AppScene.Create(false);
 		UIScene.Create();
 		Assert.True(EngineLoop.RunUntil(() => app.State == ApplicationManager.ApplicationState.Menu, 15f));
