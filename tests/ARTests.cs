@@ -1,0 +1,221 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Vuforia;
+using Xunit;
+
+// Printed pages found through Vuforia (the dataset of the chosen book, and the cloud for other pages), their
+// chapters and the tracking effects, on the Vuforia stand-in with the pages the host shows the camera.
+public class ARTests : IDisposable
+{
+	readonly Backend backend = new Backend();
+	ApplicationManager app;
+
+	public void Dispose()
+	{
+		AppScene.End();
+		backend.Dispose();
+	}
+
+	// Runs until the menu shows the state and takes input again.
+	static bool Shows(string state)
+	{
+		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
+	}
+
+	static bool Click(string path)
+	{
+		return UICamera.Click(GameObject.Find("Element Root/" + path));
+	}
+
+	// Starts the app and picks the book with its button on the book menu, which opens the camera.
+	void ScanBook()
+	{
+		AppScene.Prepare(backend.Port);
+		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
+		app = AppScene.Create(false);
+		UIScene.Create();
+		Assert.True(Shows("Splash"));
+		Assert.True(Click("Splash(Clone)/Start Button") && Shows("StandardMenu"));
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/EnchantedForest Button") && Shows("AR"));
+		Assert.Equal(EvmevanDataSet.EnchantedForest, EvmevanManager.Instance.ActiveEvmevanSet);
+	}
+
+	static bool Shown(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null && go.activeInHierarchy;
+	}
+
+	static Target TargetOf(string page)
+	{
+		return EvmevanManager.Instance.CurrentTarget != null && EvmevanManager.Instance.CurrentTarget.Name == page ? EvmevanManager.Instance.CurrentTarget : null;
+	}
+
+	[Fact]
+	public void ScanningAPageShowsItsFirstChapterAndFindsItAgain()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		Assert.Equal("EnchantedForest_p1", GameObject.Find("Forest Friend").transform.parent.name);
+		Assert.Equal(0, TargetOf("EnchantedForest_p1").CurrentChapter);
+
+		CameraStandIn.HideTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => !Shown("Forest Friend"), 5));
+		Assert.Null(EvmevanManager.Instance.CurrentTarget);
+
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
+	}
+
+	[Fact]
+	public void LaunchButtonsChangeTheChapterAndGoBack()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		Func<string, GameObject> button = image => UnityEngine.Object.FindObjectsOfType<ExperienceButton>().Where(b => b.name.Contains(image)).Select(b => b.gameObject).FirstOrDefault();
+
+		UICamera.Click(button("Next"));
+		Assert.True(EngineLoop.RunUntil(() => TargetOf("EnchantedForest_p1").CurrentChapter == 1 && button("Back") != null, 5));
+		Assert.False(Shown("Forest Friend"));
+
+		UICamera.Click(button("Back"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
+		Assert.Equal(0, TargetOf("EnchantedForest_p1").CurrentChapter);
+		Assert.False(TargetOf("EnchantedForest_p1").CanGoBack());
+	}
+
+	[Fact]
+	public void TrackingEffectsShowScanningThenLoading()
+	{
+		ScanBook();
+		Func<TrackingEffects.TrackingEffectBase> effect = () => UnityEngine.Object.FindObjectOfType<TrackingEffects.TrackingEffectBase>();
+		Func<TrackingEffects.EffectBehaviors.EffectBehaviorBase> bar = () => UnityEngine.Object.FindObjectOfType<TrackingEffects.Galdarix.BarEffectBehavior>();
+		Assert.True(EngineLoop.RunUntil(() => bar() != null && bar().IsActivated, 5));
+		Assert.Equal(TrackingEffects.TrackingEffectBase.State.Scanning, effect().state);
+
+		// While the chapter downloads, the effect moves onto the page and on to loading.
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state != TrackingEffects.TrackingEffectBase.State.Scanning, 5));
+		Assert.Equal("EnchantedForest_p1", effect().transform.parent.name);
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
+		Assert.Null(effect());
+
+		CameraStandIn.HideTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state == TrackingEffects.TrackingEffectBase.State.Scanning, 5));
+	}
+
+	// The cloud finds a page outside the dataset beside a page of the dataset, which leaves cloud recognition
+	// running (its limit is -1, unlimited); the cloud page stops it while in view, and losing it starts it again.
+	[Fact]
+	public void CloudRecognitionFindsAPageOutsideTheDataSetBesideADataSetPage()
+	{
+		ScanBook();
+		var trackers = TrackerManagerTools.TrackerManager;
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		Assert.True(trackers.IsCloudRecognitionActive);
+
+		CameraStandIn.ShowTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend 3"), 10));
+		Assert.Equal("EnchantedForest_p3", EvmevanManager.Instance.CurrentTarget.TargetID);
+		Assert.False(trackers.IsCloudRecognitionActive);
+
+		CameraStandIn.HideTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => !Shown("Forest Friend 3"), 5));
+		Assert.True(trackers.IsCloudRecognitionActive);
+		Assert.True(Shown("Forest Friend"));
+	}
+
+	// Vision4D (the selfie's placement) turns Vuforia off: its tracker stops before the AR camera goes; back in
+	// AR, pages are found again.
+	[Fact]
+	public void Vision4DStopsVuforiaAndARStartsItAgain()
+	{
+		ScanBook();
+		ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
+		Assert.True(EngineLoop.RunUntil(() => tracker.IsActive, 5));
+
+		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.Vision4D);
+		Assert.False(tracker.IsActive);
+		Assert.False(ApplicationManager.ARCamera.gameObject.activeSelf);
+
+		UIManager.ChangeApplicationState(ApplicationManager.ApplicationState.AR);
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+	}
+
+	const string Menu = "AR Menu(Clone)/";
+	const string Tier1 = Menu + "Tier1/Tier1(Clone)/Tier/";
+
+	// Clicks a tier button (its "Button" child forwards the click) once the tier shows it and the menu takes input.
+	static void ClickTierButton(string path)
+	{
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && Click(path + "/Button"), 5));
+	}
+
+	[Fact]
+	public void TheARMenusFlashlightTurnsTheTorchOnAndAPauseTurnsItOff()
+	{
+		ScanBook();
+		Assert.True(Click(Menu + "Closed/Closed(Clone)/AR Menu Button"));
+		ClickTierButton(Tier1 + "Flashlight Button/Tier Button Flashlight(Clone)");
+		Assert.True(CameraStandIn.FlashTorchOn);
+		Assert.Equal("iconFlashlightActive", GameObject.Find("Element Root/" + Tier1 + "Flashlight Button/Tier Button Flashlight(Clone)/Icon").GetComponent<UISprite>().spriteName);
+
+		EngineLoop.SendApplicationPause(true);
+		Assert.False(CameraStandIn.FlashTorchOn);
+	}
+
+	// Two pages in view give the menu two experience cards: Tier1 has the flashlight, share and photo buttons,
+	// share opens Tier2 with a button per card, and the photo goes to its review.
+	[Fact]
+	public void TheARMenuHasItsTier1ButtonsAndACardButtonPerExperienceCard()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		CameraStandIn.ShowTarget("EnchantedForest_p2");
+		Assert.True(EngineLoop.RunUntil(() => UI.Cards.CardManager.experiences.cards.Count == 2, 10));
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "Tracking" && Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 15));
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + Tier1 + "Photo Button") != null, 5));
+		Assert.NotNull(GameObject.Find("Element Root/" + Tier1 + "Flashlight Button"));
+
+		ClickTierButton(Tier1 + "Sharing Button/Tier Button Share(Clone)");
+		string tier2 = Menu + "Tier2/Tier2(Clone)/Tier/";
+		Func<string, string> label = title =>
+		{
+			GameObject go = GameObject.Find("Element Root/" + tier2 + title + "/" + title + "/Label");
+			return go != null ? go.GetComponent<UILabel>().text : null;
+		};
+		Assert.True(EngineLoop.RunUntil(() => label("Meet the Friend") == "Meet the Friend" && label("Meet the Second Friend") == "Meet the Second Friend", 5));
+
+		ClickTierButton(Tier1 + "Photo Button/Tier Button Photo(Clone)");
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));
+	}
+
+	// A configuration changed on the backend rebuilds the managers on resume; the book picked again is scanned
+	// by the new scanners alone.
+	[Fact]
+	public void AfterTheConfigurationChangesTheBookIsPickedAndScannedAgain()
+	{
+		ScanBook();
+		string configuration = System.IO.Path.Combine(backend.Data, "configuration", "1.json");
+		System.IO.File.WriteAllText(configuration, System.IO.File.ReadAllText(configuration).Replace("\"pingInterval\": 5", "\"pingInterval\": 4"));
+		System.IO.File.SetLastWriteTimeUtc(configuration, DateTime.UtcNow.AddMinutes(1));
+		ARManager before = app.GetComponent<ARManager>();
+		EngineLoop.SendApplicationPause(true);
+		EngineLoop.SendApplicationPause(false);
+		Assert.True(EngineLoop.RunUntil(() => before == null && app.State == ApplicationManager.ApplicationState.AR, 15) && Shows("AR"));
+		Assert.Equal(2, ARManager.Scanners.Count);
+
+		Assert.True(Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/EnchantedForest Button") && Shows("AR"));
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+	}
+}
