@@ -25,7 +25,7 @@ public static class Scene
 		var objectCamera = new GameObject("BackgroundCamera").AddComponent<Camera>();
 		objectCamera.tag = "MainCamera";
 		var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
-		guiCamera.cullingMask = (1 << GUILayer) | (1 << GUI3DLayer);
+		guiCamera.cullingMask = 1 << GUILayer;
 		guiCamera.depth = 10f;
 		Set(app, "objectCamera", objectCamera);
 		Set(app, "guiCamera", guiCamera);

@@ -33,7 +33,6 @@ public class ARTests : IDisposable
 	{
 		AppScene.Prepare(backend.Port);
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
-		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		app = AppScene.Create(false);
 		UIScene.Create();
 		Assert.True(Shows("Splash"));
