@@ -89,12 +89,14 @@ public static class Program
 				PrintScreen();
 				break;
 			case "click":
-				if (Found(rest) && !UICamera.Click(GameObject.Find(rest)))
+				GameObject target = Find(rest);
+				if (target != null && !UICamera.Click(target))
 					Console.WriteLine("Not clickable now: " + rest);
 				break;
 			case "scroll":
 				string path = string.Join(" ", words.Skip(2).ToArray());
-				if (Found(path) && !UICamera.Drag(GameObject.Find(path), new Vector2(n(0), n(1))))
+				GameObject dragged = Find(path);
+				if (dragged != null && !UICamera.Drag(dragged, new Vector2(n(0), n(1))))
 					Console.WriteLine("Not draggable now: " + path);
 				break;
 			case "type":
@@ -150,17 +152,24 @@ public static class Program
 		}
 	}
 
-	static bool Found(string path)
+	// An active object by its path as the screen prints it (names may hold a slash), or by its name.
+	static GameObject Find(string path)
 	{
-		if (GameObject.Find(path) != null)
-			return true;
-		Console.WriteLine("No such object on screen: " + path);
-		return false;
+		GameObject go = GameObject.Find(path);
+		if (go == null)
+			go = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => PathOf(t) == path).Select(t => t.gameObject).FirstOrDefault();
+		if (go == null)
+			Console.WriteLine("No such object on screen: " + path);
+		return go;
 	}
 
-	// The active objects under the UI roots, one a line by path, with their labels' texts and whether they take a
-	// click (a button, enabled or not);
-	// then what OnGUI drew.
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	// The active objects under the UI roots and those on the 3D GUI layer (buttons in the AR world), one a line by
+	// path, with their labels' texts and whether they take a click (a button, enabled or not); then what OnGUI drew.
 	static void PrintScreen()
 	{
 		Console.WriteLine("== screen (menu " + UIManager.CurrentState + (UIManager.Transitioning ? ", changing" : "") + ")");
@@ -170,6 +179,9 @@ public static class Program
 			if (go != null)
 				Print(go.transform, root);
 		}
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (t.gameObject.layer == Scene.GUI3DLayer && (t.parent == null || t.parent.gameObject.layer != Scene.GUI3DLayer))
+				Print(t, PathOf(t));
 		foreach (string drawn in GUI.LastFrame)
 			Console.WriteLine("OnGUI " + drawn);
 		Console.WriteLine("== end of screen");
