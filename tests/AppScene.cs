@@ -15,7 +15,16 @@ public static class AppScene
 	public static readonly string Repo = FindRepo();
 
 	// What the run logged (the app's logs and the device stand-in's lines), from Prepare to End.
-	public static StringWriter Log = new StringWriter();
+	public static StringWriter Log = new LockedLog();
+
+	// Written from the app's threads while a test reads it.
+	sealed class LockedLog : StringWriter
+	{
+		public override void Write(char value) { lock (this) base.Write(value); }
+		public override void Write(string value) { lock (this) base.Write(value); }
+		public override void Write(char[] buffer, int index, int count) { lock (this) base.Write(buffer, index, count); }
+		public override string ToString() { lock (this) return base.ToString(); }
+	}
 
 	static readonly TextWriter console = Console.Out;
 
@@ -38,8 +47,8 @@ public static class AppScene
 		Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
 		CopyWithPort(Path.Combine(Repo, "src", "StreamingAssets"), Application.streamingAssetsPath, port);
 		Scene.SetLayerNames();
-		Log = new StringWriter();
-		Console.SetOut(TextWriter.Synchronized(Log));
+		Log = new LockedLog();
+		Console.SetOut(Log);
 		return dir;
 	}
 
