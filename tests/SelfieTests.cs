@@ -19,20 +19,14 @@ public class SelfieTests : IDisposable
 			backend.Dispose();
 	}
 
-	// The app on the main menu, with the AR camera's camera (tagged MainCamera) and its background plane as the
-	// scene holds them; before runs on the fresh folders.
+	// The app on the main menu; before runs on the fresh folders.
 	void Start(Action before = null)
 	{
 		AppScene.Prepare(backend.Port);
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
 		if (before != null)
 			before();
-		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		AppScene.Create(false);
-		var camera = new GameObject("Camera", typeof(Camera));
-		camera.tag = "MainCamera";
-		camera.transform.parent = ApplicationManager.ARCamera.transform;
-		new GameObject("BackgroundPlane").transform.parent = camera.transform;
 		UIScene.Create();
 		Assert.True(Shows("Splash"));
 		Click("Splash(Clone)/Start Button");
@@ -130,16 +124,22 @@ public class SelfieTests : IDisposable
 		Click("Selfie(Clone)/Home Button");
 		Assert.True(Shows("Splash"));
 		Assert.Null(GameObject.Find("Selfie Experience Holder"));
-		Assert.Equal("Camera", Camera.main.name);
+		Assert.Equal("BackgroundCamera", Camera.main.name);
 	}
 
-	// Picks the book and shows the page to the camera; its 4D button brings the character to life (chapter 1).
-	static void BringPageToLife(string page)
+	// The Enchanted Forest picked on the book menu opens the camera.
+	static void OpenBook()
 	{
 		Click("StandardMenu(Clone)/Books Button");
 		Assert.True(Shows("BookSelect"));
 		Click("BookSelect(Clone)/EnchantedForest Button");
 		Assert.True(Shows("AR"));
+	}
+
+	// Picks the book and shows the page to the camera; its 4D button brings the character to life (chapter 1).
+	static void BringPageToLife(string page)
+	{
+		OpenBook();
 		CameraStandIn.ShowTarget(page);
 		Click(() => GameObject.Find(page + "/ExperienceHolder_4DUI(Clone)/4D Button"), "4D button");
 		Assert.True(Shows("TextureExtractionMode"));
@@ -151,7 +151,8 @@ public class SelfieTests : IDisposable
 		Start();
 		BringPageToLife("EnchantedForest_p2");
 		// The swap button shows enabled once the character is there; the front camera no longer sees the page.
-		Click(() => GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button").GetComponent<UIButton>().state == UIButtonColor.State.Normal ? GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button") : null, "Camera Swap");
+		Func<GameObject> swap = () => GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button");
+		Click(() => swap().GetComponent<UIButton>().state == UIButtonColor.State.Normal ? swap() : null, "Camera Swap");
 		CameraStandIn.HideTarget("EnchantedForest_p2");
 		Assert.True(Shows("SelfieMode"));
 		GameObject character = Holder();
@@ -162,7 +163,7 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("AR"));
 		Assert.True(EngineLoop.RunUntil(() => CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_BACK, 5));
 		Assert.True(character == null);
-		Assert.Equal("Camera", Camera.main.name);
+		Assert.Equal("BackgroundCamera", Camera.main.name);
 
 		// Selfie mode left, a later resume leaves the menus alone.
 		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
@@ -184,10 +185,7 @@ public class SelfieTests : IDisposable
 		string image = Path.Combine(Application.temporaryCachePath, "page.png");
 		File.WriteAllBytes(image, page.EncodeToPNG());
 		Assert.True(CameraStandIn.SetCameraImage(image));
-		Click("StandardMenu(Clone)/Books Button");
-		Assert.True(Shows("BookSelect"));
-		Click("BookSelect(Clone)/EnchantedForest Button");
-		Assert.True(Shows("AR"));
+		OpenBook();
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController != null, 40, 1f));
 		Click(() => EvmevanManager.Instance.PromptManager.CurrentController.buttonComp2.gameObject, "No");
 		Assert.True(Shows("HelpSelectBook"));
@@ -238,10 +236,7 @@ public class SelfieTests : IDisposable
 	public void AnARPhotoIsReviewedThenSavedPrintedOrCancelled()
 	{
 		Start();
-		Click("StandardMenu(Clone)/Books Button");
-		Assert.True(Shows("BookSelect"));
-		Click("BookSelect(Clone)/EnchantedForest Button");
-		Assert.True(Shows("AR"));
+		OpenBook();
 
 		string photo = TakeARPhoto();
 		Click("Review Save(Clone)/Anchor/Button");
@@ -301,10 +296,7 @@ public class SelfieTests : IDisposable
 	public void AFailedUploadSharesNothing()
 	{
 		Start();
-		Click("StandardMenu(Clone)/Books Button");
-		Assert.True(Shows("BookSelect"));
-		Click("BookSelect(Clone)/EnchantedForest Button");
-		Assert.True(Shows("AR"));
+		OpenBook();
 		TakeARPhoto();
 		backend.Dispose();
 		backend = null;
