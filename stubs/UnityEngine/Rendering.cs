@@ -271,6 +271,11 @@ namespace UnityEngine
 			name = "";
 		}
 
+		// A material that a prefab or bundle holds: { "shader": { "name": "..." } }.
+		Material() : this((Shader)null)
+		{
+		}
+
 		T Get<T>(string propertyName, T fallback)
 		{
 			object value;
@@ -315,6 +320,8 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
+		// Kept by Instantiate, as the engine keeps a renderer's materials.
+		[SerializeField]
 		Material[] shared = new Material[0];
 		bool instanced;
 		bool enabledValue = true;
