@@ -69,9 +69,9 @@ public class SelfieTests : IDisposable
 		return holder;
 	}
 
-	// The selfie camera looks down on the character from 50 units behind it: the character is 180 pixels
-	// below the screen's centre.
-	static readonly Vector2 onCharacter = new Vector2(640f, 180f);
+	// The selfie camera looks down on the character from 50 units behind it: the character (40 units, 144
+	// pixels) is 180 pixels below the screen's centre; a touch falls on it off its centre.
+	static readonly Vector2 onCharacter = new Vector2(680f, 210f);
 	static readonly Vector2 aside = new Vector2(100f, 600f);
 
 	// Fox, a character coloured on page 1 of the Enchanted Forest, in My Stuff.

@@ -198,9 +198,7 @@ namespace UnityEngine
 			GameObject clone = sourceObject.CloneHierarchy(map);
 			clone.name = sourceObject.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map)
-				if (pair.Key is Renderer || pair.Key is Collider)
-					CopyEngineState(pair.Key, pair.Value, map);
-				else if (pair.Key is Component && !(pair.Key is Transform))
+				if (pair.Key is Component && !(pair.Key is Transform))
 					CopySerializedFields(pair.Key, pair.Value, map);
 			if (position.HasValue)
 				clone.transform.position = position.Value;
@@ -238,14 +236,6 @@ namespace UnityEngine
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsGenericType)
 				return false;
 			return t.IsSerializable;
-		}
-
-		// A renderer keeps its materials and a collider its shape, as Unity's copy does.
-		static void CopyEngineState(Object source, Object target, Dictionary<Object, Object> map)
-		{
-			for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(target, CopyValue(f.GetValue(source), map, 0));
 		}
 
 		static void CopySerializedFields(Object source, Object target, Dictionary<Object, Object> map)

@@ -93,7 +93,10 @@ namespace UnityEngine
 
 	public sealed class BoxCollider : Collider
 	{
+		// Kept by Instantiate, as the engine keeps a collider's shape.
+		[field: SerializeField]
 		public Vector3 center { get; set; } = Vector3.zero;
+		[field: SerializeField]
 		public Vector3 size { get; set; } = Vector3.one;
 
 		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
