@@ -34,8 +34,8 @@ public class ColouringTests : IDisposable
 	}
 
 	// Starts the app on a portrait phone, the backend's configuration changed by the given edit, and picks the
-	// book, which opens the camera. The AR camera looks down on the page, which lies at the origin (one unit
-	// high) and fills its view.
+	// book, which opens the camera. The AR camera (the main camera, not the scene's object camera) looks down on
+	// the page, which lies at the origin (one unit high) and fills its view.
 	void ScanBook(Func<string, string> edit = null)
 	{
 		Screen.orientation = ScreenOrientation.Portrait;
@@ -45,9 +45,9 @@ public class ColouringTests : IDisposable
 		string config = Path.Combine(backend.Data, "configuration", "1.json");
 		File.WriteAllText(config, (edit ?? (s => s))(File.ReadAllText(config)));
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
-		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		AppScene.Create(false);
 		UIScene.Create();
+		ApplicationManager.ObjectCamera.tag = "Untagged";
 		Camera camera = ApplicationManager.ARCamera.gameObject.AddComponent<Camera>();
 		camera.tag = "MainCamera";
 		camera.orthographic = true;
