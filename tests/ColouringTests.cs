@@ -45,11 +45,9 @@ public class ColouringTests : IDisposable
 		string config = Path.Combine(backend.Data, "configuration", "1.json");
 		File.WriteAllText(config, (edit ?? (s => s))(File.ReadAllText(config)));
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
-		new GameObject("Render Camera").AddComponent<__App._AR._Scanner.RenderCamera>();
 		AppScene.Create(false);
 		UIScene.Create();
-		Camera camera = ApplicationManager.ARCamera.gameObject.AddComponent<Camera>();
-		camera.tag = "MainCamera";
+		Camera camera = Camera.main;
 		camera.orthographic = true;
 		camera.orthographicSize = 0.5f;
 		camera.transform.position = new Vector3(0f, 1f, 0f);
