@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")"
 dotnet build tests/Game.Tests.csproj -nologo -v q -clp:NoSummary
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-mono "$runner" tests/bin/Debug/net48/Game.Tests.dll -noshadow -parallel none "$@"
+mono --debug "$runner" tests/bin/Debug/net48/Game.Tests.dll -noshadow -parallel none "$@"

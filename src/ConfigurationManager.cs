@@ -51,6 +51,8 @@ public class ConfigurationManager
 	{
 		ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
 		ApplicationManager.DoOnApplicationQuit -= DeInit;
+		if ( getConfigurationTimeout != null )
+			getConfigurationTimeout.Dispose();
 	}
 
 	/// <summary>
@@ -139,12 +141,12 @@ public class ConfigurationManager
     }
     
 	/// <summary>
-	/// A fresh timer is created on every call, with the timeout from CoreIdentity (5000 ms).
+	/// A fresh timer is created on every call, with the timeout from CoreIdentity (5000 ms); it fires once.
 	/// Elapsed fires on a thread-pool thread, so its work is marshalled to the main thread.
 	/// </summary>
 	public void SetConfigurationToServer()
 	{
-		getConfigurationTimeout = new Timer( CoreIdentity.CONFIGURATION_DOWNLOAD_TIMEOUT );
+		getConfigurationTimeout = new Timer( CoreIdentity.CONFIGURATION_DOWNLOAD_TIMEOUT ) { AutoReset = false };
 		getConfigurationTimeout.Elapsed += ( object sender, ElapsedEventArgs e ) =>
 		{
 			Loom.QueueOnMainThread(() =>

@@ -85,7 +85,13 @@ public static class AppScene
 		{
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral)
+				{
+					// A timer of the ended run would fire into the next one, as no ended process does.
+					var timer = field.GetValue(null) as System.Timers.Timer;
+					if (timer != null)
+						timer.Dispose();
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				}
 			if (type.TypeInitializer != null)
 				type.TypeInitializer.Invoke(null, null);
 		}
