@@ -34,8 +34,7 @@ public class ColouringTests : IDisposable
 	}
 
 	// Starts the app on a portrait phone, the backend's configuration changed by the given edit, and picks the
-	// book, which opens the camera. The AR camera looks down on the page, which lies at the origin (one unit
-	// high) and fills its view.
+	// book, which opens the camera. The page, shown to the camera, fills its view.
 	void ScanBook(Func<string, string> edit = null)
 	{
 		Screen.orientation = ScreenOrientation.Portrait;
@@ -47,11 +46,6 @@ public class ColouringTests : IDisposable
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
 		AppScene.Create(false);
 		UIScene.Create();
-		Camera camera = Camera.main;
-		camera.orthographic = true;
-		camera.orthographicSize = 0.5f;
-		camera.transform.position = new Vector3(0f, 1f, 0f);
-		camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 		Assert.True(Shows("Splash"));
 		Assert.True(Click("Splash(Clone)/Start Button") && Shows("StandardMenu"));
 		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));

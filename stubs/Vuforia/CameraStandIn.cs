@@ -112,8 +112,11 @@ namespace Vuforia
 		}
 
 		// One tracking step: every trackable takes the state that the camera shows and its handlers hear of a change.
-		internal static void UpdateTrackables()
+		// A page that comes into view is held still in front of the camera that renders it (the one under the AR
+		// camera, else the main camera), facing it and, in a perspective view, filling the view's height.
+		internal static void UpdateTrackables(QCARAbstractBehaviour arCamera)
 		{
+			Camera camera = arCamera.GetComponentInChildren<Camera>() ?? Camera.main;
 			bool tracking = Tracking;
 			ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
 			foreach (TrackableBehaviour behaviour in TrackerManager.Instance.GetStateManager().GetTrackableBehaviours().ToList())
@@ -123,6 +126,12 @@ namespace Vuforia
 				if (live && IsShown(behaviour.TrackableName))
 				{
 					status = TrackableBehaviour.Status.TRACKED;
+					if (!behaviour.poseKnown && camera != null)
+					{
+						float distance = camera.orthographic ? 1f : 0.5f / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad / 2f);
+						behaviour.transform.position = camera.transform.position + camera.transform.forward * distance;
+						behaviour.transform.rotation = camera.transform.rotation * Quaternion.Euler(-90f, 0f, 0f);
+					}
 				}
 				else if (live && behaviour.poseKnown && behaviour.Trackable is StandInTarget && ((StandInTarget)behaviour.Trackable).extendedTracking)
 				{

@@ -67,7 +67,7 @@ namespace Vuforia
 		{
 			if (initialized)
 			{
-				CameraStandIn.UpdateTrackables();
+				CameraStandIn.UpdateTrackables(this);
 			}
 		}
 	}
