@@ -30,7 +30,8 @@ public static class Scene
 		Set(app, "objectCamera", objectCamera);
 		Set(app, "guiCamera", guiCamera);
 		Set(app, "defaultLight", new GameObject("Directional light").AddComponent<Light>());
-		Set(app, "arCamera", new GameObject("BasicARCamera").AddComponent<Vuforia.QCARBehaviour>());
+		// The AR camera with its own Camera, which the 4D samplers follow and in front of which a page is found.
+		Set(app, "arCamera", new GameObject("BasicARCamera", typeof(Camera)).AddComponent<Vuforia.QCARBehaviour>());
 		Set(app, "preloadUI", preloadUI);
 		Set(app, "useLocalConfig", useLocalConfig);
 		go.SetActive(true);

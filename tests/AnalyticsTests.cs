@@ -35,8 +35,6 @@ public class AnalyticsTests : IDisposable
 		ApplicationManager app = AppScene.Create(true);
 		if (ui)
 			UIScene.Create();
-		// The AR camera's own Camera, which the 4D samplers follow.
-		ApplicationManager.ARCamera.gameObject.AddComponent<Camera>();
 		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
 		return app;
 	}
