@@ -300,6 +300,17 @@ public class DownloadManager : IConnectivityResponder, IDisposable
 		if(string.IsNullOrEmpty(error) && finishedDownload != null)
 			fileCacheManager.AddFile(url, finishedDownload);
 
+		Answer(url, error);
+	}
+
+	private void Complete(string url, string error)
+	{
+		Loom.QueueOnMainThread(() => Answer(url, error));
+	}
+
+	// Ends the request for the url and calls its merged callbacks.
+	private void Answer(string url, string error)
+	{
 		Request request;
 		lock(requests)
 		{
@@ -309,22 +320,6 @@ public class DownloadManager : IConnectivityResponder, IDisposable
 
 		if(request != null && request.callbacks != null)
 			request.callbacks(url, error);
-	}
-
-	private void Complete(string url, string error)
-	{
-		Loom.QueueOnMainThread(() =>
-		{
-			Request request;
-			lock(requests)
-			{
-				if(requests.TryGetValue(url, out request))
-					requests.Remove(url);
-			}
-
-			if(request != null && request.callbacks != null)
-				request.callbacks(url, error);
-		});
 	}
 
 	private void Cancelled(Request request)
