@@ -112,11 +112,8 @@ namespace Vuforia
 		}
 
 		// One tracking step: every trackable takes the state that the camera shows and its handlers hear of a change.
-		// A page that comes into view is held still in front of the camera that renders it (the one under the AR
-		// camera, else the main camera), facing it and, in a perspective view, filling the view's height.
 		internal static void UpdateTrackables(QCARAbstractBehaviour arCamera)
 		{
-			Camera camera = arCamera.GetComponentInChildren<Camera>() ?? Camera.main;
 			bool tracking = Tracking;
 			ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
 			foreach (TrackableBehaviour behaviour in TrackerManager.Instance.GetStateManager().GetTrackableBehaviours().ToList())
@@ -126,11 +123,9 @@ namespace Vuforia
 				if (live && IsShown(behaviour.TrackableName))
 				{
 					status = TrackableBehaviour.Status.TRACKED;
-					if (!behaviour.poseKnown && camera != null)
+					if (!behaviour.poseKnown)
 					{
-						float distance = camera.orthographic ? 1f : 0.5f / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad / 2f);
-						behaviour.transform.position = camera.transform.position + camera.transform.forward * distance;
-						behaviour.transform.rotation = camera.transform.rotation * Quaternion.Euler(-90f, 0f, 0f);
+						HoldInView(behaviour.transform, arCamera.GetComponentInChildren<Camera>() ?? Camera.main);
 					}
 				}
 				else if (live && behaviour.poseKnown && behaviour.Trackable is StandInTarget && ((StandInTarget)behaviour.Trackable).extendedTracking)
@@ -139,6 +134,19 @@ namespace Vuforia
 				}
 				behaviour.SetStatus(status);
 			}
+		}
+
+		// A page that comes into view is held still in front of the camera that renders it (the one under the AR
+		// camera, else the main camera), facing it and, in a perspective view, filling the view's height.
+		static void HoldInView(Transform page, Camera camera)
+		{
+			if (camera == null)
+			{
+				return;
+			}
+			float distance = camera.orthographic ? 1f : 0.5f / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad / 2f);
+			page.position = camera.transform.position + camera.transform.forward * distance;
+			page.rotation = camera.transform.rotation * Quaternion.Euler(-90f, 0f, 0f);
 		}
 	}
 }
