@@ -124,17 +124,7 @@ public class BookTests : IDisposable
 	// of an older version (the stock's books are merged in).
 	void StartWithFox()
 	{
-		Start(before: () =>
-		{
-			foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
-				Directory.CreateDirectory(Saved(folder));
-			byte[] png = new Texture2D(2, 2).EncodeToPNG();
-			File.WriteAllBytes(Saved("Thumbnails/Fox.png"), png);
-			File.WriteAllBytes(Saved("CharacterTextures/Fox.png"), png);
-			File.WriteAllText(Saved("Bundles/EnchantedForest_p1.bundle"), "{ \"name\": \"Fox\" }");
-			File.WriteAllText(Saved("manifest.json"), "{\"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\", " +
-				"\"thumbnailSavePath\": \"/EvmevanBook/Thumbnails/Fox.png\", \"characterTexturePath\": \"/EvmevanBook/CharacterTextures/Fox.png\", \"bundlePath\": \"/EvmevanBook/Bundles/EnchantedForest_p1.bundle\"}]}");
-		});
+		Start(before: SelfieTests.SaveFox);
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.Manifest.SavedCharacters.Count == 1, 5f));
 	}
 

@@ -74,8 +74,8 @@ public class SelfieTests : IDisposable
 	static readonly Vector2 onCharacter = new Vector2(680f, 210f);
 	static readonly Vector2 aside = new Vector2(100f, 600f);
 
-	// Fox, a character coloured on page 1 of the Enchanted Forest, in My Stuff.
-	static void SaveFox()
+	// Fox, a character coloured on page 1 of the Enchanted Forest, in My Stuff (also BookTests').
+	internal static void SaveFox()
 	{
 		foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
 			Directory.CreateDirectory(Saved(folder));
