@@ -154,6 +154,19 @@ public class ExperienceTests : IDisposable
 		Assert.False(player.activeSelf);
 	}
 
+	// End options that act from inside the player's own update: Redirect goes to the next chapter, whose Replay plays
+	// its clip again; the frames go on.
+	[Fact]
+	public void AClipEndingInRedirectOrReplayGoesOn()
+	{
+		Target target = Present("exp_audio_ends");
+		Assert.True(EngineLoop.RunUntil(() => target.Experiences["loop"].gameObject != null, 15f), AppScene.Log.ToString());
+		MediaPlayer loop = target.Experiences["loop"].gameObject.GetComponent<MediaPlayer>();
+		Assert.True(EngineLoop.RunUntil(() => loop.GetState() == AVideoPlayerHelper.MediaState.PLAYING, 5f));
+		Assert.True(EngineLoop.RunUntil(() => Sent().Contains("\"exp_audio_loop\""), 15f), AppScene.Log.ToString());
+		Assert.True(EngineLoop.RunUntil(() => loop.GetState() == AVideoPlayerHelper.MediaState.PLAYING, 5f));
+	}
+
 	// The image redirects to the chapter of the launch button, which opens its page on the device.
 	[Fact]
 	public void TouchingAnImageOrALaunchButtonRedirects()

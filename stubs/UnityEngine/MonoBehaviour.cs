@@ -109,6 +109,8 @@ namespace UnityEngine
 					Stop();
 					return;
 				}
+				if (finished)
+					return;
 				if (!moved)
 				{
 					stack.Pop();
