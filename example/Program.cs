@@ -34,6 +34,10 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Directory.CreateDirectory(Application.temporaryCachePath);
 
+		// A phone held upright, as the app is made for: the camera's image comes a quarter turn round (Vuforia stand-in).
+		Screen.orientation = ScreenOrientation.Portrait;
+		Screen.width = 720;
+		Screen.height = 1280;
 		Scene.SetLayerNames();
 		Scene.CreateApplicationManager(false);
 		Scene.CreateSceneObjects();
@@ -141,7 +145,10 @@ public static class Program
 				Input.PressKey(KeyCode.Escape);
 				break;
 			case "button":
-				GUI.PressButton(rest);
+				if (GUI.LastFrame.Contains("button: " + rest))
+					GUI.PressButton(rest);
+				else
+					Console.WriteLine("No such button on screen: " + rest);
 				break;
 			case "wait":
 				waitUntil = clock.Elapsed.TotalSeconds + n(0);
