@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UI.Cards;
 using UnityEngine;
+using Vuforia;
 using Xunit;
 using State = ApplicationManager.ApplicationState;
 
@@ -17,14 +18,40 @@ public class CardTests
 		return app;
 	}
 
-	// As content's "add to favourites" reactor does it, for the backend's card of that ID.
-	static void AddFavourite(int id)
+	// Runs until the menu shows the state and takes input again.
+	static bool Shows(string state)
 	{
-		var reactor = new GameObject("Favourite").AddComponent<AddToFavoritesReactor>();
-		reactor.optionalCardID = id;
-		EngineLoop.RunFrames(1);
-		reactor.Fire();
-		Assert.True(EngineLoop.RunUntil(() => CardManager.favorites.cards.Any(card => card.ID == id), 10f));
+		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15f);
+	}
+
+	static bool Click(string path)
+	{
+		return UICamera.Click(GameObject.Find("Element Root/" + path));
+	}
+
+	// The app with the scene's UI, through the splash to the main menu.
+	static void BootToMainMenu()
+	{
+		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
+		AppScene.Create(false);
+		UIScene.Create();
+		Assert.True(Shows("Splash"));
+		Assert.True(Click("Splash(Clone)/Start Button") && Shows("StandardMenu"));
+	}
+
+	// From the main menu, the book's first page before the camera: touching the favourite object its content
+	// carries adds the page's experience card (the backend's card 101); the top menu goes back to the main menu.
+	static void AddFavouriteFromThePage()
+	{
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/EnchantedForest Button") && Shows("AR"));
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Func<GameObject> favourite = () => GameObject.Find("Forest Friend/Favourite");
+		Assert.True(EngineLoop.RunUntil(() => CardManager.experiences.cards.Count == 1 && favourite() != null && favourite().GetComponent<TapRecognizer>() != null, 10f));
+		TouchStandIn.Tap(new Vector2(640f, 360f));
+		Assert.True(EngineLoop.RunUntil(() => CardManager.favorites.cards.Any(card => card.ID == 101), 10f));
+		CameraStandIn.HideAllTargets();
+		Assert.True(Shows("AR") && Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
 	}
 
 	static int[] Ids(UI.Cards.Columns.ColumnData column)
@@ -56,17 +83,17 @@ public class CardTests
 		using (var backend = new Backend())
 		{
 			AppScene.Prepare(backend.Port);
-			Boot();
-			AddFavourite(3);
+			BootToMainMenu();
+			AddFavouriteFromThePage();
 			string received = Path.Combine(Path.GetDirectoryName(backend.Data), "received", "analytics");
 			Func<bool> logged = () => Directory.Exists(received) && Directory.GetFiles(received).SelectMany(f => JArray.Parse(File.ReadAllText(f)))
-				.Any(e => (string)e["event"] == "favorite" && (string)e["properties"]["card_id"] == "3");
+				.Any(e => (string)e["event"] == "favorite" && (string)e["properties"]["card_id"] == "101");
 			Assert.True(EngineLoop.RunUntil(logged, 10f));
 			AppScene.End();
 
 			Boot();
-			Assert.Equal(new[] { 3 }, Ids(CardManager.favorites));
-			Assert.Equal("Colour the dragon", CardManager.favorites.cards[0].Title);
+			Assert.Equal(new[] { 101 }, Ids(CardManager.favorites));
+			Assert.Equal("Meet the Friend", CardManager.favorites.cards[0].Title);
 			AppScene.End();
 		}
 	}
@@ -130,20 +157,24 @@ public class CardTests
 		return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponentInChildren<UILabel>()).Select(label => label == null ? null : label.text).ToArray();
 	}
 
+	// The main menu's carousel button; its spawner loads one column element per column CardManager has.
+	static CardColumn[] OpenTheCarousel()
+	{
+		Assert.True(Click("StandardMenu(Clone)/Carousel Button") && Shows(UIManager.MENU_STATE_CAROUSEL));
+		CardColumn[] columns = null;
+		Assert.True(EngineLoop.RunUntil(() => (columns = GameObject.Find("Element Root/Carousel(Clone)").GetComponentsInChildren<CardColumn>()).Length == 3, 10f));
+		return columns;
+	}
+
 	[Fact]
 	public void TheCarouselHoldsOneColumnPerConfiguredColumnShowingItsCards()
 	{
 		using (var backend = new Backend())
 		{
 			AppScene.Prepare(backend.Port);
-			PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
-			AppScene.Create(false);
-			UIScene.Create();
-			Assert.True(EngineLoop.RunUntil(() => CardManager.offers != null && CardManager.offers.cards.Count > 0 && UIManager.CurrentState == "Splash", 15f));
-			// The carousel menu: its spawner loads one column element per column CardManager has.
-			UIManager.ChangeMenuState(UIManager.MENU_STATE_CAROUSEL);
-			CardColumn[] columns = null;
-			Assert.True(EngineLoop.RunUntil(() => (columns = GameObject.Find("Element Root/Carousel(Clone)").GetComponentsInChildren<CardColumn>()).Length == 3, 10f));
+			BootToMainMenu();
+			Assert.True(EngineLoop.RunUntil(() => CardManager.offers.cards.Count > 0, 10f));
+			CardColumn[] columns = OpenTheCarousel();
 
 			Assert.Equal(new[] { "0 Spawner Discover", "1 Spawner Favorites", "2 Spawner Offers" }, columns.Select(c => c.id).OrderBy(id => id));
 			CardColumn discover = columns.Single(c => c.id.EndsWith("Discover")), favorites = columns.Single(c => c.id.EndsWith("Favorites"));
@@ -152,11 +183,10 @@ public class CardTests
 			Assert.Empty(Shown(favorites));
 			Assert.Equal("Cards you add to your favourites show here.", favorites.emptyLabel.text);
 
-			// The column shows its cards anew on each change; the old card views leave the grid.
-			AddFavourite(3);
-			AddFavourite(1);
-			EngineLoop.RunFrames(2);
-			Assert.Equal(new[] { "Colour the dragon", "Meet the fox" }, Shown(favorites));
+			Assert.True(Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
+			AddFavouriteFromThePage();
+			favorites = OpenTheCarousel().Single(c => c.id.EndsWith("Favorites"));
+			Assert.Equal(new[] { "Meet the Friend" }, Shown(favorites));
 			Assert.False(favorites.emptyLabel.gameObject.activeSelf);
 			AppScene.End();
 		}

@@ -198,7 +198,7 @@ public class ReactorTests
 			Assert.True(Shows("Splash"));
 			Assert.True(UICamera.Click(GameObject.Find("Element Root/Splash(Clone)/Start Button")));
 			Assert.True(Shows("StandardMenu"));
-			UIManager.ChangeMenuState(UIManager.MENU_STATE_CAROUSEL);
+			Assert.True(UICamera.Click(GameObject.Find("Element Root/StandardMenu(Clone)/Carousel Button")));
 			Assert.True(Shows("CarouselMenu"));
 			Func<string, float> away = column => GameObject.Find("Element Root/Carousel(Clone)/Rotator/" + column + "/Card Column(Clone)").transform.localPosition.magnitude;
 			Assert.True(EngineLoop.RunUntil(() => away("0 Spawner Discover") < 0.01f && away("1 Spawner Favorites") > 1f, 5f));
