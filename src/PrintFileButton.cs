@@ -69,12 +69,6 @@ public class PrintFileButton : MonoBehaviour, IHasOnClick
 	/// </summary>
 	void SavePDFAndPrint(byte[] bytes, string localPath, string error)
 	{
-		if (!string.IsNullOrEmpty(error) || bytes == null)
-		{
-			Log.Error("PrintFileButton: SavePDFAndPrint: Could not read " + localPath + ": " + error);
-			return;
-		}
-
 		completePath = System.IO.Path.Combine(Application.temporaryCachePath, "CCA_Print4Pages_Opt.pdf");
 		
 		

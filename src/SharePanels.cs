@@ -6,31 +6,31 @@ using Utilities;
 
 namespace Utilities
 {
-	// The device's share sheet, through the native plugin; the view id is passed on to it (-1: none).
-	public static class SharePanels
-	{
-		public static void ShowSharePanelForURL(string url, string message, string subject, ShareType shareTypes, AExperience experience, int viewId, string mediaUrl)
-		{
-			Log.Debug(string.Format("SharePanels: ShowSharePanelForURL: \"{0}\" (media \"{1}\").", url, mediaUrl));
-			PluginFactory.UtilityPlugins.ShowSharePanelForURL(url, message, subject, mediaUrl, shareTypes, viewId);
-		}
+    // The device's share sheet, through the native plugin; the view id is passed on to it (-1: none).
+    public static class SharePanels
+    {
+        public static void ShowSharePanelForURL(string url, string message, string subject, ShareType shareTypes, AExperience experience, int viewId, string mediaUrl)
+        {
+            Log.Debug(string.Format("SharePanels: ShowSharePanelForURL: \"{0}\" (media \"{1}\").", url, mediaUrl));
+            PluginFactory.UtilityPlugins.ShowSharePanelForURL(url, message, subject, mediaUrl, shareTypes, viewId);
+        }
 
-		public static void ShowSharePanelForImage(string imagePath, string message, string subject, ShareType shareTypes, AExperience experience, int viewId, string mediaUrl)
-		{
-			Log.Debug(string.Format("SharePanels: ShowSharePanelForImage: \"{0}\" (media \"{1}\").", imagePath, mediaUrl));
-			PluginFactory.UtilityPlugins.ShowSharePanelForImage(imagePath, message, subject, mediaUrl, shareTypes, viewId);
-		}
+        public static void ShowSharePanelForImage(string imagePath, string message, string subject, ShareType shareTypes, AExperience experience, int viewId, string mediaUrl)
+        {
+            Log.Debug(string.Format("SharePanels: ShowSharePanelForImage: \"{0}\" (media \"{1}\").", imagePath, mediaUrl));
+            PluginFactory.UtilityPlugins.ShowSharePanelForImage(imagePath, message, subject, mediaUrl, shareTypes, viewId);
+        }
 
-		// Takes a screenshot at the end of the frame and shares it as an image.
-		public static void ShowSharePanelForScreenshot(string message, string subject, ShareType shareTypes, AExperience experience)
-		{
-			string fileName = Core.GetTimestampedScreenshotFilename();
-			Loom.Current.StartCoroutine(Core.TakeScreenShot(fileName, delegate()
-			{
-				ShowSharePanelForImage(Path.Combine(Application.persistentDataPath, fileName), message, subject, shareTypes, experience, -1, null);
-			}));
-		}
-	}
+        // Takes a screenshot at the end of the frame and shares it as an image.
+        public static void ShowSharePanelForScreenshot(string message, string subject, ShareType shareTypes, AExperience experience)
+        {
+            string fileName = Core.GetTimestampedScreenshotFilename();
+            Loom.Current.StartCoroutine(Core.TakeScreenShot(fileName, delegate()
+            {
+                ShowSharePanelForImage(Path.Combine(Application.persistentDataPath, fileName), message, subject, shareTypes, experience, -1, null);
+            }));
+        }
+    }
 }
 
 /// <summary>

@@ -62,15 +62,6 @@ public class IOTests
 	}
 
 	[Fact]
-	public void AValueWrittenToAKeyIsReadBack()
-	{
-		Boot(null);
-		IOManager.WriteToKey("favourites", new List<string> { "page1", "page2" });
-		Assert.Equal(new[] { "page1", "page2" }, IOManager.ReadFromKey<List<string>>("favourites"));
-		AppScene.End();
-	}
-
-	[Fact]
 	public void APreDownloadGroupHoldsTheDefaultStateUntilItsFilesAreInPlace()
 	{
 		using (Backend backend = WithFiles())

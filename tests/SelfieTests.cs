@@ -108,12 +108,14 @@ public class SelfieTests : IDisposable
 		Assert.Equal(11, fox.layer);
 		Assert.Equal("SelfieCam", Camera.main.name);
 
-		// A drag on the character moves it, a drag beside it turns it; a pinch scales it.
+		// A drag on the character moves it without turning it and frees its body on release, a drag beside it turns
+		// it; a pinch scales it.
+		Quaternion facing = fox.transform.rotation;
 		TouchStandIn.Drag(onCharacter, onCharacter + new Vector2(100f, 0f), 4);
 		// 100 pixels of a view 720 pixels and 200 units high.
 		Assert.InRange(fox.transform.position.x, -972.3f, -972.1f);
-		Assert.Equal(90f, fox.transform.eulerAngles.x, 1);
-		Quaternion facing = fox.transform.rotation;
+		Assert.Equal(0f, Quaternion.Angle(facing, fox.transform.rotation), 1);
+		Assert.False(fox.rigidbody.isKinematic);
 		TouchStandIn.Drag(aside, aside + new Vector2(50f, 0f), 10);
 		Assert.Equal(50f, Quaternion.Angle(facing, fox.transform.rotation), 1);
 		Assert.True(Vector3.Angle(facing * Vector3.up, fox.transform.rotation * Vector3.up) < 0.1f);
