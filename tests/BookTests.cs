@@ -120,12 +120,12 @@ public class BookTests : IDisposable
 		Assert.Equal(string.Empty, EvmevanManager.Instance.bookIDSelected);
 	}
 
-	// A character the user coloured on page 1 of the Enchanted Forest, with its files, in a plain manifest
-	// of an older version (the stock's books are merged in).
+	// A character the user coloured and saved from a page of the Enchanted Forest.
 	void StartWithFox()
 	{
-		Start(before: SelfieTests.SaveFox);
-		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.Manifest.SavedCharacters.Count == 1, 5f));
+		Start();
+		Menu("StandardMenu");
+		SelfieTests.SaveFox();
 	}
 
 	// My Stuff's Enchanted Forest.
@@ -155,20 +155,25 @@ public class BookTests : IDisposable
 		Assert.True(Shows("SelfieMode"));
 		Target target = EvmevanManager.Instance.CurrentTarget;
 		Assert.Equal(1, target.CurrentChapter);
-		Assert.Equal(Saved("Bundles/EnchantedForest_p1.bundle"), target.Experiences.Values.OfType<ARExperience>().Single().bundleURL);
+		Assert.Equal(Saved("Bundles/EnchantedForest_p2.bundle"), Path.GetFullPath(target.Experiences.Values.OfType<ARExperience>().Single().bundleURL));
+		// Coloured as it was saved.
+		GameObject fox = null;
+		Assert.True(EngineLoop.RunUntil(() => (fox = GameObject.Find("Selfie Experience Holder")) != null, 5f));
+		Texture2D texture = (Texture2D)fox.GetComponentInChildren<Renderer>().materials[0].mainTexture;
+		Assert.Equal((Color)SelfieTests.FoxColour, texture.GetPixelBilinear(0.5f, 0.5f));
 	}
 
 	[Fact]
 	public void DeletingASavedCharacterRemovesItAndItsFilesForGood()
 	{
 		StartWithFox();
+		string[] files = { "Thumbnails/Fox.png", "CharacterTextures/Fox.png", "Bundles/EnchantedForest_p2.bundle" };
+		Assert.All(files, f => Assert.True(File.Exists(Saved(f))));
 		ClickFox();
 		Assert.Equal(Localization.Get("setCharacterDeletePromptText"), Answer(2));
 		Answer(1);
 		Assert.True(Shows("MyStuffScreen"));
-		Assert.False(File.Exists(Saved("Thumbnails/Fox.png")));
-		Assert.False(File.Exists(Saved("CharacterTextures/Fox.png")));
-		Assert.False(File.Exists(Saved("Bundles/EnchantedForest_p1.bundle")));
+		Assert.All(files, f => Assert.False(File.Exists(Saved(f))));
 
 		Restart();
 		Assert.Empty(EvmevanManager.Instance.Manifest.SavedCharacters);

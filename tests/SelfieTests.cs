@@ -19,13 +19,11 @@ public class SelfieTests : IDisposable
 			backend.Dispose();
 	}
 
-	// The app on the main menu; before runs on the fresh folders.
-	void Start(Action before = null)
+	// The app on the main menu.
+	void Start()
 	{
 		AppScene.Prepare(backend.Port);
 		PlayerPrefs.SetInt(UIManager.INTRO_SHOWN_KEY, 1);
-		if (before != null)
-			before();
 		AppScene.Create(false);
 		UIScene.Create();
 		Assert.True(Shows("Splash"));
@@ -51,11 +49,6 @@ public class SelfieTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => (go = target()) != null && UICamera.Click(go), 10), what);
 	}
 
-	static string Saved(string file)
-	{
-		return Path.Combine(Application.persistentDataPath, "EvmevanBook", file);
-	}
-
 	static string Log
 	{
 		get { return AppScene.Log.ToString(); }
@@ -74,17 +67,35 @@ public class SelfieTests : IDisposable
 	static readonly Vector2 onCharacter = new Vector2(680f, 210f);
 	static readonly Vector2 aside = new Vector2(100f, 600f);
 
-	// Fox, a character coloured on page 1 of the Enchanted Forest, in My Stuff (also BookTests').
+	// The camera's image, all of one colour.
+	static void CameraSees(Color32 colour)
+	{
+		var page = new Texture2D(64, 36);
+		page.SetPixels32(Enumerable.Repeat(colour, 64 * 36).ToArray());
+		string image = Path.Combine(Application.temporaryCachePath, "page.png");
+		File.WriteAllBytes(image, page.EncodeToPNG());
+		Assert.True(CameraStandIn.SetCameraImage(image));
+	}
+
+	// Fox, the character of page 2 of the Enchanted Forest coloured orange from the camera's image and saved
+	// from its 4D view under the name typed (also BookTests'); then the page is taken away
+	// and the main menu opened.
+	internal static readonly Color32 FoxColour = new Color32(230, 120, 20, 255);
+
 	internal static void SaveFox()
 	{
-		foreach (string folder in new[] { "Thumbnails", "CharacterTextures", "Bundles" })
-			Directory.CreateDirectory(Saved(folder));
-		byte[] png = new Texture2D(2, 2).EncodeToPNG();
-		File.WriteAllBytes(Saved("Thumbnails/Fox.png"), png);
-		File.WriteAllBytes(Saved("CharacterTextures/Fox.png"), png);
-		File.WriteAllText(Saved("Bundles/EnchantedForest_p1.bundle"), "{\"name\": \"Fox\", \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [40, 40, 40]}}]}");
-		File.WriteAllText(Saved("manifest.json"), "{\"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\", " +
-			"\"thumbnailSavePath\": \"/EvmevanBook/Thumbnails/Fox.png\", \"characterTexturePath\": \"/EvmevanBook/CharacterTextures/Fox.png\", \"bundlePath\": \"/EvmevanBook/Bundles/EnchantedForest_p1.bundle\"}]}");
+		CameraSees(FoxColour);
+		BringPageToLife("EnchantedForest_p2");
+		Click(() => EvmevanManager.Instance.CurrentTarget.ExtractedTexture != null ? GameObject.Find("Element Root/Texture Extraction(Clone)/Save Button") : null, "Save");
+		PromptController prompt = EvmevanManager.Instance.PromptManager.CurrentController;
+		Assert.Equal(Localization.Get("saveCharacterQuestion"), prompt.titleTextComp.text);
+		prompt.inputComp.value = "Fox";
+		Click(() => prompt.buttonComp1.gameObject, "Save Fox");
+		Assert.Equal("Fox", EvmevanManager.Instance.Manifest.SavedCharacters.Single().CharacterName);
+		CameraStandIn.HideTarget("EnchantedForest_p2");
+		Assert.True(Shows("AR"));
+		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
+		Assert.True(Shows("StandardMenu"));
 	}
 
 	// Fox played from My Stuff.
@@ -102,7 +113,8 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void ASavedCharacterInSelfieModeIsMovedScaledAndTurnedByTouches()
 	{
-		Start(SaveFox);
+		Start();
+		SaveFox();
 		PlayFox();
 		GameObject fox = Holder();
 		Assert.Equal(11, fox.layer);
@@ -113,10 +125,12 @@ public class SelfieTests : IDisposable
 		// 100 pixels of a view 720 pixels and 200 units high.
 		Assert.InRange(fox.transform.position.x, -972.3f, -972.1f);
 		Assert.Equal(90f, fox.transform.eulerAngles.x, 1);
-		Quaternion facing = fox.transform.rotation;
+		// The turn is the collider's part of the character.
+		Transform body = fox.GetComponentInChildren<BoxCollider>().transform;
+		Quaternion facing = body.rotation;
 		TouchStandIn.Drag(aside, aside + new Vector2(50f, 0f), 10);
-		Assert.Equal(50f, Quaternion.Angle(facing, fox.transform.rotation), 1);
-		Assert.True(Vector3.Angle(facing * Vector3.up, fox.transform.rotation * Vector3.up) < 0.1f);
+		Assert.Equal(50f, Quaternion.Angle(facing, body.rotation), 1);
+		Assert.True(Vector3.Angle(facing * Vector3.up, body.rotation * Vector3.up) < 0.1f);
 		TouchStandIn.Pinch(onCharacter + new Vector2(100f, 0f), 30f, 4);
 		Assert.Equal(1.45f, fox.transform.localScale.x, 3);
 
@@ -179,12 +193,8 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
 	{
-		Start(SaveFox);
-		var page = new Texture2D(64, 36);
-		page.SetPixels32(Enumerable.Repeat(new Color32(200, 40, 40, 255), 64 * 36).ToArray());
-		string image = Path.Combine(Application.temporaryCachePath, "page.png");
-		File.WriteAllBytes(image, page.EncodeToPNG());
-		Assert.True(CameraStandIn.SetCameraImage(image));
+		Start();
+		CameraSees(new Color32(200, 40, 40, 255));
 		OpenBook();
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController != null, 40, 1f));
 		Click(() => EvmevanManager.Instance.PromptManager.CurrentController.buttonComp2.gameObject, "No");
@@ -213,6 +223,7 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("Splash"));
 		Click("Splash(Clone)/Start Button");
 		Assert.True(Shows("StandardMenu"));
+		SaveFox();
 		PlayFox();
 		Assert.True(Holder().GetComponent<DragObjectTrigger>() != null);
 	}
@@ -258,7 +269,8 @@ public class SelfieTests : IDisposable
 	[Fact]
 	public void ASelfiePhotoIsSharedThroughAnUploadedLinkAndRetaken()
 	{
-		Start(SaveFox);
+		Start();
+		SaveFox();
 		PlayFox();
 		GameObject fox = Holder();
 		Click("Selfie(Clone)/Snap Button");
