@@ -455,6 +455,7 @@ public class Target : IARTarget, IAnalyticsDataTarget, IChapterData, IInitializa
 
         this.deActivateEvent -= analytics.LogTargetLost;
         this.deActivateEvent += analytics.LogTargetLost; 
+        this.logChapterChangeAnalytic = analytics.LogTargetChapterChange;
 
         // save registered analytics for later
         this.analyticsApp = analyticsApp;

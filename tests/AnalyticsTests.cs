@@ -81,7 +81,7 @@ public class AnalyticsTests : IDisposable
 	}
 
 	// A page of a loaded dataset given to the target manager as the scanner does, with its target from JSON.
-	static Target AddPage(ApplicationManager app)
+	static Target AddPage(ApplicationManager app, string chapters = "")
 	{
 		Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "QCAR"));
 		File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "QCAR", "Book.xml"),
@@ -95,7 +95,7 @@ public class AnalyticsTests : IDisposable
 		Vuforia.CameraDevice.Instance.Start();
 		app.ChangeState(State.AR);
 
-		Target target = IOManager.ProcessTarget("{\"targetID\": \"t1\", \"projectID\": \"p1\", \"contentID\": \"c1\"}");
+		Target target = IOManager.ProcessTarget("{\"targetID\": \"t1\", \"projectID\": \"p1\", \"contentID\": \"c1\"" + chapters + "}");
 		var page = GameObject.Find("page1").GetComponent<Vuforia.ImageTargetBehaviour>();
 		app.GetComponent<ARManager>().AddTarget(new QCARTargetData(target, page, page.GetSize()));
 		EngineLoop.RunFrames(2);
@@ -147,6 +147,21 @@ public class AnalyticsTests : IDisposable
 		Assert.Equal(1, (int)acquired["target_acquisition_counter"]);
 		Assert.Equal(1, (int)lost["target_acquisition_counter"]);
 		Assert.Equal(2, (int)lost["duration"]);
+	}
+
+	// The page's Next and Back buttons redirect the target to a chapter and back.
+	[Fact]
+	public void ChapterChangesAreLoggedWithTheChaptersLeftAndShown()
+	{
+		Target target = AddPage(Boot(Up().Port), ", \"chapters\": [{\"experienceKeys\": []}, {\"experienceKeys\": []}]");
+		Vuforia.CameraStandIn.ShowTarget("page1");
+		EngineLoop.RunFrames(2);
+		target.Redirect("chapter://1", "next");
+		target.Redirect("back", "back");
+		EngineLoop.RunFrames(2);
+
+		Assert.Equal(new[] { "-1>0", "0>1", "1>0" }, SentAtPause().Where(e => (string)e["event"] == "target_new_chapter")
+			.Select(e => e["properties"]["origin_chapter"] + ">" + e["properties"]["destination_chapter"]));
 	}
 
 	[Fact]
