@@ -236,6 +236,8 @@ public class PreDownloadAssetGroupData
         if (string.CompareOrdinal(relativeFilePath, subFolderPath) == 0)
             return;
 
+        // A copy kept from before a cache clear is replaced by the new download.
+        File.Delete(subFolderPath);
         File.Move(relativeFilePath, subFolderPath);
         IOManager.UpdateCacheLocalPath(filePath, subFolderPath);
     }

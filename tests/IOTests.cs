@@ -20,9 +20,12 @@ public class IOTests
 		return backend;
 	}
 
-	static ApplicationManager Boot(Backend backend, bool useLocalConfig = true)
+	// A run of the app to its menu; before it starts, what a run before it would have left.
+	static ApplicationManager Boot(Backend backend, bool useLocalConfig = true, Action left = null)
 	{
 		AppScene.Prepare(backend == null ? 8642 : backend.Port);
+		if (left != null)
+			left();
 		ApplicationManager app = AppScene.Create(useLocalConfig);
 		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
 		return app;
@@ -70,25 +73,54 @@ public class IOTests
 		AppScene.End();
 	}
 
+	// The backend's configuration gets a group that pre-downloads its two files into persistent/Pages.
+	static void AddPreDownloadGroup(Backend backend, int clearCacheIndex)
+	{
+		string path = Path.Combine(backend.Data, "configuration", "1.json");
+		JObject configuration = JObject.Parse(File.ReadAllText(path));
+		configuration["clearCacheIndex"] = clearCacheIndex;
+		JToken books = configuration["managersData"].First(data => (string)data["#type"] == "EvmevanData");
+		books["contentManagerSettings"]["PreDownloadData"] = JObject.FromObject(new
+		{
+			SubFolder = "Pages",
+			DownloadCount = 1,
+			assetPaths = new[] { backend.Url("files/a.txt"), backend.Url("files/page.png") }
+		});
+		File.WriteAllText(path, configuration.ToString());
+	}
+
 	[Fact]
 	public void APreDownloadGroupHoldsTheDefaultStateUntilItsFilesAreInPlace()
 	{
 		using (Backend backend = WithFiles())
 		{
-			string path = Path.Combine(backend.Data, "configuration", "1.json");
-			JObject configuration = JObject.Parse(File.ReadAllText(path));
-			JToken books = configuration["managersData"].First(data => (string)data["#type"] == "EvmevanData");
-			books["contentManagerSettings"]["PreDownloadData"] = JObject.FromObject(new
-			{
-				SubFolder = "Pages",
-				DownloadCount = 1,
-				assetPaths = new[] { backend.Url("files/a.txt"), backend.Url("files/page.png") }
-			});
-			File.WriteAllText(path, configuration.ToString());
-
+			AddPreDownloadGroup(backend, 1);
 			Boot(backend, false);
 			string pages = Path.Combine(Application.persistentDataPath, "Pages");
 			Assert.True(File.Exists(Path.Combine(pages, "a.txt")) && File.Exists(Path.Combine(pages, "page.png")));
+			AppScene.End();
+		}
+	}
+
+	// The next start clears the cache for the new clearCacheIndex and downloads the group again: the new copies
+	// replace those in the subfolder, where the cache then finds them.
+	[Fact]
+	public void APreDownloadGroupStartedAgainAfterACacheClearTakesTheServersNewFiles()
+	{
+		using (Backend backend = WithFiles())
+		{
+			AddPreDownloadGroup(backend, 1);
+			Boot(backend, false);
+			string persistent = Application.persistentDataPath, cache = Application.temporaryCachePath;
+			AppScene.End();
+
+			AddPreDownloadGroup(backend, 2);
+			File.WriteAllText(Path.Combine(backend.Data, "files", "a.txt"), "page one, new");
+			Boot(backend, false, () => { Application.persistentDataPath = persistent; Application.temporaryCachePath = cache; });
+			string copy = Path.Combine(persistent, "Pages", "a.txt");
+			Assert.Equal("page one, new", File.ReadAllText(copy));
+			Assert.Equal(copy, IOManager.GetLocalPath(backend.Url("files/a.txt")));
+			Assert.DoesNotContain("IOException", AppScene.Log.ToString());
 			AppScene.End();
 		}
 	}
