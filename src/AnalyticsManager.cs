@@ -11,7 +11,7 @@ using Utilities;
 // forced. A batch that can not be sent stays queued and is tried again at the next flush. What is
 // left unsent after a flush is kept in the cache file, which the IOAnalyticsReporter replays here on
 // the next start; the file is removed once everything has been sent.
-// Events may come from any thread; flushes run on worker threads, one at a time.
+// Events may come from any thread; flushes run one at a time, on worker threads (at quit, on the caller's).
 public class AnalyticsManager : IAnalyticsManager
 {
 	public const string CACHE_FILE_NAME = "analytics_cache.json";
@@ -31,6 +31,8 @@ public class AnalyticsManager : IAnalyticsManager
 	private readonly System.Timers.Timer flushTimer;
 	// Built from the reporters' data, and held for the manager's life.
 	private readonly List<IAnalyticsReporter> reporters = new List<IAnalyticsReporter>();
+	// Set at quit, after which a forced flush sends before it returns.
+	private volatile bool quitting;
 
 	public AnalyticsManager(double flushSeconds)
 	{
@@ -90,17 +92,24 @@ public class AnalyticsManager : IAnalyticsManager
 		}
 	}
 
-	// The events are written to the cache file at once, so that they outlive the app even if it
-	// stops before the send on the worker thread has finished.
+	// The events are written to the cache file at once, so that they outlive the app if it stops
+	// during the send. At quit the send is made here, so that it has finished, and the file is
+	// removed, before the app ends; otherwise on a worker thread.
 	public void ForceEventFlush()
 	{
 		WriteCache();
+		if (quitting)
+		{
+			Flush();
+			return;
+		}
 		ThreadPool.QueueUserWorkItem(state => Flush());
 	}
 
 	private void StopFlushTimer()
 	{
 		ApplicationManager.DoOnApplicationQuit -= StopFlushTimer;
+		quitting = true;
 		flushTimer.Stop();
 	}
 

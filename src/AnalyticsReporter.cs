@@ -76,7 +76,17 @@ IAnalyticsTarget, IAnalyticsVideo
 		// DoOnApplicationPause starts a new session on resume.
 		ApplicationManager.DoOnApplicationWillPause += LogSessionEnded;
 		ApplicationManager.DoOnApplicationPause += DoOnApplicationPause;
-		ApplicationManager.DoOnApplicationQuit += this.LogSessionEnded;
+		ApplicationManager.DoOnApplicationQuit += this.LogSessionEndedAtQuit;
+	}
+	
+	/// <summary>
+	/// From quit on, events are passed on without waiting for IP and location, before the call
+	/// that logs them returns (AddToQueue).
+	/// </summary>
+	private void LogSessionEndedAtQuit()
+	{
+		quitting = true;
+		LogSessionEnded();
 	}
 	
 	/// <summary>
@@ -88,7 +98,7 @@ IAnalyticsTarget, IAnalyticsVideo
 		quitting = true;
 		
 		// Unsubscribes the session handlers, but the OnElementLoaded subscription stays in place.
-		ApplicationManager.DoOnApplicationQuit -= this.LogSessionEnded;
+		ApplicationManager.DoOnApplicationQuit -= this.LogSessionEndedAtQuit;
 		ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
 		ApplicationManager.DoOnApplicationWillPause -= LogSessionEnded;
 	}
@@ -344,6 +354,14 @@ IAnalyticsTarget, IAnalyticsVideo
 			});
 			
 			queueThread.Start();
+		}
+		
+		// At quit the caller waits for the worker, so that the event, and the flush that follows
+		// it, are passed on before the app ends.
+		Thread worker = queueThread;
+		if (quitting && worker != null)
+		{
+			worker.Join();
 		}
 	}
 	

@@ -215,6 +215,17 @@ public class AnalyticsTests : IDisposable
 	}
 
 	[Fact]
+	public void EventsSentAtQuitAreReceivedOnceAndLeftNoneToSendAgain()
+	{
+		Boot(Up().Port);
+		string file = Path.Combine(Application.temporaryCachePath, AnalyticsManager.CACHE_FILE_NAME);
+		EngineLoop.SendApplicationQuit();
+		// The program ends here (example/Program.cs), so the send has finished and the cache file is gone.
+		Assert.False(File.Exists(file));
+		Assert.Single(Sent("session_ended", 0f), e => (string)e["event"] == "session_ended");
+	}
+
+	[Fact]
 	public void EventsLeftUnsentAtQuitAreSentOnceByTheNextRun()
 	{
 		int port = Backend.FreePort();
