@@ -203,12 +203,9 @@ public class ChapterController : IChapterChanger
 		OnChangeChaptersStart(origin, destination);
 		DeactivateExperiences(AExperience.DeactivationReason.EndChapter);
 
-		if (IsDownloaded(destination))
-		{
-			CreateExperiences(origin, destination, change);
-			return;
-		}
-
+		// Every change, a downloaded chapter's too, runs the effect's phases: the download phase makes
+		// it (or takes the scanning one onto the target), the decompress phase shows the chapter change
+		// until the experiences appear. The end of a download ends it, so only a failed one is told.
 		if (effectsCallbacks != null)
 		{
 			effectsCallbacks.ChapterStartedDownloading(target);
@@ -219,12 +216,12 @@ public class ChapterController : IChapterChanger
 			{
 				return;
 			}
-			if (effectsCallbacks != null)
-			{
-				effectsCallbacks.ChapterIsDoneDownloading(target);
-			}
 			if (!downloaded)
 			{
+				if (effectsCallbacks != null)
+				{
+					effectsCallbacks.ChapterIsDoneDownloading(target);
+				}
 				Log.Error(string.Format("ChapterController: ChangeTo: The files of chapter {0} of \"{1}\" could not be downloaded.", destination, target.TargetGameObject != null ? target.TargetGameObject.name : null));
 				return;
 			}

@@ -88,8 +88,11 @@ public class ARTests : IDisposable
 		Assert.False(TargetOf("EnchantedForest_p1").CanGoBack());
 	}
 
+	// A page found shows its first chapter through the phases: scanning, loading on the page, then the
+	// configuration's chapter-change spinner (the effect joins the chapter-change indicator) until the
+	// experiences appear.
 	[Fact]
-	public void TrackingEffectsShowScanningThenLoading()
+	public void TrackingEffectsShowScanningThenLoadingThenTheChapterChangeUntilTheExperiencesAppear()
 	{
 		ScanBook();
 		Func<TrackingEffects.TrackingEffectBase> effect = () => UnityEngine.Object.FindObjectOfType<TrackingEffects.TrackingEffectBase>();
@@ -103,6 +106,9 @@ public class ARTests : IDisposable
 		Assert.Equal("EnchantedForest_p1", effect().transform.parent.name);
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
 		Assert.Null(effect());
+		string log = AppScene.Log.ToString();
+		int shown = log.IndexOf("AddSubscriber"), ended = log.IndexOf("RemoveSubscriber");
+		Assert.True(shown >= 0 && shown < ended && ended < log.IndexOf("Changed Chapter to: 0"), "The chapter-change effect was not shown until the experiences appeared.");
 
 		CameraStandIn.HideTarget("EnchantedForest_p1");
 		Assert.True(EngineLoop.RunUntil(() => effect() != null && effect().state == TrackingEffects.TrackingEffectBase.State.Scanning, 5));

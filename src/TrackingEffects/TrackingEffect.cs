@@ -94,7 +94,8 @@ namespace TrackingEffects
 		{
 			while (true)
 			{
-				switch (state)
+				State stepped = state;
+				switch (stepped)
 				{
 					case State.Scanning:
 						yield return OnUpdateScanning();
@@ -109,7 +110,12 @@ namespace TrackingEffects
 						yield return OnUpdateDecompressStart();
 						break;
 				}
-				yield return null;
+				// A state set during the step (as the chapter's phases do) is stepped at once, not a
+				// frame later, so that the chapter change shows before its experiences can appear.
+				if (state == stepped)
+				{
+					yield return null;
+				}
 			}
 		}
 
