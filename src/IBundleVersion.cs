@@ -1,5 +1,4 @@
 // The app's version as the device's package gives it.
 public interface IBundleVersion
 {
-	string BundleVersion { get; }
 }

@@ -5,6 +5,4 @@ public interface IDeviceData
 	string ApplicationCachePath { get; }
 	string UserPreferredLanguage { get; }
 	string CarrierName { get; }
-	string MobileCountryCode { get; }
-	string MobileNetworkCode { get; }
 }

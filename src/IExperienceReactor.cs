@@ -6,10 +6,6 @@ public interface IExperienceReactor
 {
 	void Redirect(string redirectUrl, string experienceId);
 
-	void OpenWebview(string url, string experienceId);
-
-	void ShowSharePanel(string urlOrPath, string message, string subject, GlobalDataKeys.ShareType shareType, AExperience experience, bool usingScreenshot);
-
 	void ChangeChapterIndex(int index);
 
 	bool CanGoBack();

@@ -1,7 +1,4 @@
 // The device's memory figures.
 public interface IMemory
 {
-	int Used { get; }
-	int Free { get; }
-	int PhysicalMemory { get; }
 }

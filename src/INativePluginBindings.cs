@@ -9,8 +9,4 @@ public interface INativePluginBindings : IBundleVersion, IPrinting, IUniqueIDs, 
 	void RequestLocationPermission(bool alwaysOn);
 	// The object the native side sends its messages to, by name.
 	GameObject UnityMessageTarget { get; set; }
-	string TemporaryCachePath { get; set; }
-	void Shutdown();
-	void ReportEvent(string eventType, string eventData);
-	void ReportCrash();
 }

@@ -4,7 +4,6 @@ using System;
 public interface IPrinting
 {
 	void PrintImage(string imagePath);
-	bool PrintingIsAvailable();
 	// The handler gets true once the image is in the camera roll.
 	void SaveImage(string imagePath, Action<bool> completionHandler = null);
 }

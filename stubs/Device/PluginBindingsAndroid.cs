@@ -1,12 +1,9 @@
 // Stand-in for the phone's native plugin (PluginBindingsAndroid, the Android counterpart of
-// src/PluginBindingsiOS.cs): permissions are granted; alerts, web pages, videos, share sheets, mail and
+// src/PluginBindingsiOS.cs): permissions are granted; alerts, web pages, videos, share sheets and
 // printing are printed as one line each; images saved to the camera roll or printed are copied into a
 // folder under the app's data folder; ids are made once and kept there. Written from the callers in
 // src/; see README.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using GlobalDataKeys;
 using UnityEngine;
@@ -99,35 +96,11 @@ public class PluginBindingsAndroid : NativePluginBindingsBase, INativePluginBind
 		Print("Shutdown");
 	}
 
-	public string TemporaryCachePath { get; set; }
-
-	public void ReportEvent(string eventType, string eventData)
-	{
-		Print("Event", eventType, eventData);
-	}
-
-	public void ReportCrash()
-	{
-		Print("Crash report");
-	}
-
-	// IBundleVersion
-
-	public string BundleVersion
-	{
-		get { return Application.version; }
-	}
-
 	// IPrinting
 
 	public void PrintImage(string imagePath)
 	{
 		Print("Print", imagePath, CopyInto(PRINTED_FOLDER, imagePath));
-	}
-
-	public bool PrintingIsAvailable()
-	{
-		return true;
 	}
 
 	public void SaveImage(string imagePath, Action<bool> completionHandler = null)
@@ -150,39 +123,6 @@ public class PluginBindingsAndroid : NativePluginBindingsBase, INativePluginBind
 	public string AdvertiserID
 	{
 		get { return KeptId("advertiser"); }
-	}
-
-	// IMailAndSMS
-
-	public bool IsEmailAvailable
-	{
-		get { return true; }
-	}
-
-	public bool IsSMSAvailable
-	{
-		get { return true; }
-	}
-
-	public void ShowMailComposer(string toAddress, string subject, string body, bool isHTML)
-	{
-		Print("Mail", toAddress, subject, body);
-	}
-
-	public IEnumerator ShowMailComposerWithScreenshot(MonoBehaviour mono, string toAddress, string subject, string body, bool isHTML)
-	{
-		Print("Mail with screenshot", toAddress, subject, body);
-		yield break;
-	}
-
-	public void ShowMailComposerWithAttachment(string filePathToAttachment, string attachmentMimeType, string attachmentFilename, string toAddress, string subject, string body, bool isHTML)
-	{
-		Print("Mail", toAddress, subject, body, filePathToAttachment);
-	}
-
-	public void ShowSMSComposer(string body)
-	{
-		Print("SMS", body);
 	}
 
 	// IPresentations
@@ -231,51 +171,6 @@ public class PluginBindingsAndroid : NativePluginBindingsBase, INativePluginBind
 		Print("Alert", title, message);
 	}
 
-	public void ShowAlertWithTitleMessageAndButtons(string title, string message, string buttons)
-	{
-		Print("Alert", title, message, buttons);
-	}
-
-	public void SetPromptColors(uint borderColor, uint gradientStopOne, uint gradientStopTwo)
-	{
-	}
-
-	public void ShowPromptWithOneField(string title, string message, string placeHolder, bool autocomplete)
-	{
-		Print("Prompt", title, message, placeHolder);
-	}
-
-	public void ShowPromptWithTwoFields(string title, string message, string placeHolder1, string placeHolder2, bool autocomplete)
-	{
-		Print("Prompt", title, message, placeHolder1, placeHolder2);
-	}
-
-	// IAnalytics
-
-	public void FlurryLog(string eventName, Dictionary<string, string> paramsData)
-	{
-		Print("Analytics", eventName, paramsData.Count);
-	}
-
-	// ILogging
-
-	public void Log(LogLevel level, string message, string stackTrace = null)
-	{
-		Print("Log " + level, message, stackTrace);
-	}
-
-	// INetworkUtilities
-
-	public int RegisterURLHandler(string pattern)
-	{
-		return 0;
-	}
-
-	public int GetHeaders(string url)
-	{
-		return 0;
-	}
-
 	// As Android's ConnectivityManager names the active network.
 	public string ActiveNetworkType
 	{
@@ -293,23 +188,6 @@ public class PluginBindingsAndroid : NativePluginBindingsBase, INativePluginBind
 		}
 	}
 
-	// IMemory, in megabytes.
-
-	public int Used
-	{
-		get { return (int)(Process.GetCurrentProcess().WorkingSet64 / (1024 * 1024)); }
-	}
-
-	public int Free
-	{
-		get { return Math.Max(0, PhysicalMemory - Used); }
-	}
-
-	public int PhysicalMemory
-	{
-		get { return SystemInfo.systemMemorySize; }
-	}
-
 	// IDeviceData
 
 	public string UserPreferredLanguage
@@ -319,16 +197,6 @@ public class PluginBindingsAndroid : NativePluginBindingsBase, INativePluginBind
 
 	// The stand-in phone has no SIM card.
 	public string CarrierName
-	{
-		get { return string.Empty; }
-	}
-
-	public string MobileCountryCode
-	{
-		get { return string.Empty; }
-	}
-
-	public string MobileNetworkCode
 	{
 		get { return string.Empty; }
 	}
