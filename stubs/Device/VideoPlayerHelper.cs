@@ -14,8 +14,6 @@ public class VideoPlayerHelper : AVideoPlayerHelper
 	MediaState state = MediaState.NOT_READY;
 	float length;
 	float position;
-	float volume = 1f;
-	int textureID = -1;
 
 	// While playing, the position is the one at the start plus the engine time since.
 	bool playing;
@@ -79,7 +77,6 @@ public class VideoPlayerHelper : AVideoPlayerHelper
 
 	public override bool SetVideoTextureID(int textureID)
 	{
-		this.textureID = textureID;
 		return true;
 	}
 
@@ -130,7 +127,6 @@ public class VideoPlayerHelper : AVideoPlayerHelper
 
 	public override bool SetVolume(float value)
 	{
-		volume = Mathf.Clamp01(value);
 		return true;
 	}
 

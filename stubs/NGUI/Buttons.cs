@@ -141,12 +141,6 @@ public class EventDelegate
 	{
 	}
 
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		this.target = target;
-		this.methodName = methodName;
-	}
-
 	public void Execute()
 	{
 		if (target == null || string.IsNullOrEmpty(methodName))

@@ -1,5 +1,5 @@
-// Stand-in for NGUI (UIPanel, UIScrollView, UIDragScrollView, UICenterOnChild): a panel holds its alpha,
-// anchor and widgets; a scroll view moves its transform; centring moves the scroll view so that a child
+// Stand-in for NGUI (UIPanel, UIScrollView, UIDragScrollView, UICenterOnChild): a panel holds its alpha
+// and widgets; a scroll view moves its transform; centring moves the scroll view so that a child
 // sits at its origin and reports when done on the next frame. Written from the callers in src/; see README.
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,9 +7,6 @@ using UnityEngine;
 public class UIPanel : MonoBehaviour
 {
 	[SerializeField] float mAlpha = 1f;
-
-	// What SetAnchor tied the panel's area to.
-	public Transform anchorTarget;
 
 	public readonly List<UIWidget> widgets = new List<UIWidget>();
 
@@ -21,7 +18,6 @@ public class UIPanel : MonoBehaviour
 
 	public void SetAnchor(Transform target)
 	{
-		anchorTarget = target;
 	}
 
 	public void AddWidget(UIWidget widget)

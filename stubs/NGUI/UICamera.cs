@@ -9,14 +9,12 @@ public class UICamera : MonoBehaviour
 {
 	public enum ClickNotification
 	{
-		None,
 		Always,
 		BasedOnDelta
 	}
 
 	public class MouseOrTouch
 	{
-		public GameObject pressed;
 		public Vector2 totalDelta;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
@@ -32,7 +30,7 @@ public class UICamera : MonoBehaviour
 	{
 		if (!Accepts(target))
 			return false;
-		currentTouch = new MouseOrTouch { pressed = target };
+		currentTouch = new MouseOrTouch();
 		try
 		{
 			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -51,7 +49,7 @@ public class UICamera : MonoBehaviour
 	{
 		if (!Accepts(target))
 			return false;
-		MouseOrTouch touch = new MouseOrTouch { pressed = target };
+		MouseOrTouch touch = new MouseOrTouch();
 		currentTouch = touch;
 		try
 		{

@@ -9,12 +9,8 @@ public class UIInput : MonoBehaviour
 	{
 		Default,
 		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
 		NumberPad,
-		PhonePad,
-		NamePhonePad,
-		EmailAddress
+		NamePhonePad
 	}
 
 	public UILabel label;

@@ -1,5 +1,5 @@
 // Stand-in for NGUI (UIWidget, UILabel, UISprite, UITexture, UIAtlas): widgets hold their values (text,
-// texture, sprite name, colour, alpha, size); nothing is drawn. Written from the callers in src/; see README.
+// texture, sprite name, colour, size); nothing is drawn. Written from the callers in src/; see README.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -23,12 +23,6 @@ public class UIWidget : MonoBehaviour
 	{
 		get { return mColor; }
 		set { mColor = value; }
-	}
-
-	public float alpha
-	{
-		get { return mColor.a; }
-		set { mColor.a = value; }
 	}
 
 	// Setting one side of a widget that keeps its aspect ratio from that side makes the other follow.

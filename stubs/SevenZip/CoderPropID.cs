@@ -5,9 +5,5 @@ namespace SevenZip
 	public enum CoderPropID
 	{
 		DictionarySize,
-		PosStateBits,
-		LitContextBits,
-		LitPosBits,
-		EndMarker,
 	}
 }

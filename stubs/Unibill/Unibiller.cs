@@ -53,11 +53,6 @@ public static class Unibiller
 			onTransactionsRestored(true);
 	}
 
-	public static PurchasableItem GetPurchasableItemById(string id)
-	{
-		return AllPurchasableItems.FirstOrDefault(item => item.Id == id);
-	}
-
 	public static void initiatePurchase(PurchasableItem item, string developerPayload)
 	{
 		if (item == null)

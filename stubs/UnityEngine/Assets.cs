@@ -18,17 +18,11 @@ namespace UnityEngine
 			this.data = data ?? new byte[0];
 		}
 
-		public byte[] bytes { get { return data; } }
 		public string text { get { return Encoding.UTF8.GetString(data); } }
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var instance = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -60,28 +54,6 @@ namespace UnityEngine
 			var bundle = new AssetBundle();
 			bundle.assets[main.name] = main;
 			return bundle;
-		}
-
-		public bool Contains(string name)
-		{
-			return assets.ContainsKey(name);
-		}
-
-		public Object Load(string name)
-		{
-			Object asset;
-			return assets.TryGetValue(name, out asset) ? asset : null;
-		}
-
-		public Object Load(string name, Type type)
-		{
-			Object asset = Load(name);
-			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
-		}
-
-		public Object[] LoadAll()
-		{
-			return assets.Values.ToArray();
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)
@@ -171,10 +143,6 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation { isDone = true };
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
 		}
 	}
 }

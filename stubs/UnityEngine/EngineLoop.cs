@@ -13,17 +13,13 @@ namespace UnityEngine
 	{
 		internal sealed class Invocation
 		{
-			internal readonly MonoBehaviour owner;
 			internal readonly string methodName;
 			internal float time;
-			internal readonly float repeatRate;
 
-			internal Invocation(MonoBehaviour owner, string methodName, float time, float repeatRate)
+			internal Invocation(string methodName, float time)
 			{
-				this.owner = owner;
 				this.methodName = methodName;
 				this.time = time;
-				this.repeatRate = repeatRate;
 			}
 		}
 
@@ -155,10 +151,7 @@ namespace UnityEngine
 				{
 					if (Time.time < i.time || !b.invocations.Contains(i))
 						continue;
-					if (i.repeatRate > 0f)
-						i.time += i.repeatRate;
-					else
-						b.invocations.Remove(i);
+					b.invocations.Remove(i);
 					b.Message(i.methodName);
 				}
 			}
@@ -186,11 +179,6 @@ namespace UnityEngine
 		public static void SendApplicationPause(bool paused)
 		{
 			Broadcast("OnApplicationPause", paused);
-		}
-
-		public static void SendApplicationFocus(bool focused)
-		{
-			Broadcast("OnApplicationFocus", focused);
 		}
 
 		public static void SendApplicationQuit()

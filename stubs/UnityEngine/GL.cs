@@ -11,10 +11,7 @@ namespace UnityEngine
 {
 	public static class GL
 	{
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
 		public const int QUADS = 7;
-		public const int LINES = 1;
 
 		const string SAMPLE_BACKGROUND_SHADER = "Custom/Sample Background";
 
@@ -80,11 +77,6 @@ namespace UnityEngine
 			modelview = Matrix4x4.identity;
 		}
 
-		public static void LoadOrtho()
-		{
-			LoadPixelMatrix(0f, 1f, 0f, 1f);
-		}
-
 		// x and y in pixels of the screen, (0, 0) at its bottom left.
 		public static void LoadPixelMatrix()
 		{
@@ -132,19 +124,9 @@ namespace UnityEngine
 			vertices.Clear();
 		}
 
-		public static void Vertex(Vector3 v)
-		{
-			Vertex3(v.x, v.y, v.z);
-		}
-
 		public static void Vertex3(float x, float y, float z)
 		{
 			vertices.Add(new Corner { clip = projection * (modelview * new Vector4(x, y, z, 1f)), texCoord = texCoord, color = color });
-		}
-
-		public static void TexCoord(Vector3 v)
-		{
-			texCoord = v;
 		}
 
 		public static void TexCoord2(float x, float y)
@@ -155,11 +137,6 @@ namespace UnityEngine
 		public static void TexCoord3(float x, float y, float z)
 		{
 			texCoord = new Vector3(x, y, z);
-		}
-
-		public static void Color(Color c)
-		{
-			color = c;
 		}
 
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)

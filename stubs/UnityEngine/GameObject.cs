@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -77,13 +76,6 @@ namespace UnityEngine
 			}
 		}
 
-		[Obsolete("Use activeSelf / SetActive")]
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (activeSelfValue == value)
@@ -97,12 +89,6 @@ namespace UnityEngine
 				if (before[g] != now && g.inScene)
 					g.ActiveChanged(now);
 			}
-		}
-
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (GameObject g in AllInHierarchy())
-				g.SetActive(state);
 		}
 
 		internal void ActiveChanged(bool nowActive)
@@ -153,7 +139,6 @@ namespace UnityEngine
 			clone.tag = tag;
 			clone.layer = layer;
 			clone.activeSelfValue = activeSelfValue;
-			clone.hideFlags = hideFlags;
 			clone.transformComponent.localPosition = transformComponent.localPosition;
 			clone.transformComponent.localRotation = transformComponent.localRotation;
 			clone.transformComponent.localScale = transformComponent.localScale;
@@ -187,9 +172,8 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (needed != null && GetComponent(needed) == null)
-						AddComponent(needed);
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			Component c = Component.Create(componentType);
 			c.Attach(this);
 			components.Add(c);
@@ -207,11 +191,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed);
-		}
-
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
 		}
 
 		public Component[] GetComponents(Type type)
@@ -234,11 +213,6 @@ namespace UnityEngine
 			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false).FirstOrDefault();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -247,11 +221,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -281,34 +250,11 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>()
-		{
-			var found = new List<T>();
-			for (Transform t = transformComponent; t != null; t = t.parent)
-				found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
-
 		// Tags
 
 		public bool CompareTag(string tag)
 		{
 			return this.tag == tag;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
 		// Find by name, or by a path of names from a root ("/Root/Child" or "Root/Child")
@@ -363,34 +309,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transformComponent; t != null; t = t.parent)
-				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			foreach (GameObject g in AllInHierarchy())
-				if (g.activeInHierarchy)
-					g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public void SampleAnimation(AnimationClip clip, float time)
 		{
 			if (clip != null)
@@ -401,11 +319,8 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		internal override void DestroyNow()
 		{

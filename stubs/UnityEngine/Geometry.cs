@@ -43,29 +43,10 @@ namespace UnityEngine
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
 
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-
 		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
 		{
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		public float GetDistanceToPoint(Vector3 inPt)
-		{
-			return Vector3.Dot(m_Normal, inPt) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 inPt)
-		{
-			return GetDistanceToPoint(inPt) > 0f;
 		}
 
 		// enter is the distance along the ray to the plane; true only when the plane is ahead. A ray
@@ -118,30 +99,6 @@ namespace UnityEngine
 			Encapsulate(bounds.min);
 			Encapsulate(bounds.max);
 		}
-
-		public void Expand(float amount)
-		{
-			m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 otherLo = bounds.min;
-			Vector3 otherHi = bounds.max;
-			return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
 		public override bool Equals(object other)
 		{

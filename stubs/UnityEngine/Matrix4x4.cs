@@ -82,8 +82,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public static Matrix4x4 identity
 		{
 			get
@@ -91,24 +89,6 @@ namespace UnityEngine
 				Matrix4x4 m = new Matrix4x4();
 				m.m00 = m.m11 = m.m22 = m.m33 = 1f;
 				return m;
-			}
-		}
-
-		public bool isIdentity { get { return this == identity; } }
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-				{
-					for (int c = 0; c < 4; c++)
-					{
-						t[r, c] = this[c, r];
-					}
-				}
-				return t;
 			}
 		}
 
@@ -158,25 +138,12 @@ namespace UnityEngine
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		}
 
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
 		public void SetColumn(int index, Vector4 column)
 		{
 			this[0, index] = column.x;
 			this[1, index] = column.y;
 			this[2, index] = column.z;
 			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
 		}
 
 		// The full projective transform: the result is divided by w.
@@ -205,11 +172,6 @@ namespace UnityEngine
 				m00 * v.x + m01 * v.y + m02 * v.z,
 				m10 * v.x + m11 * v.y + m12 * v.z,
 				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		// Scale first, then rotate, then translate.

@@ -12,8 +12,6 @@ namespace UnityEngine
 	public enum WrapMode
 	{
 		Default = 0,
-		Once = 1,
-		Clamp = 1,
 		Loop = 2,
 		PingPong = 4,
 		ClampForever = 8,
@@ -25,37 +23,16 @@ namespace UnityEngine
 		StopAll = 4,
 	}
 
-	public enum QueueMode
-	{
-		CompleteOthers = 0,
-		PlayNow = 2,
-	}
-
 	public enum AnimationCullingType
 	{
 		AlwaysAnimate = 0,
 		BasedOnRenderers = 1,
-		BasedOnClipBounds = 2,
-		BasedOnUserBounds = 3,
-	}
-
-	public sealed class AnimationEvent
-	{
-		public float time;
-		public string functionName;
-		public string stringParameter;
 	}
 
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
-
-		public void AddEvent(AnimationEvent evt)
-		{
-		}
 
 		internal void SampleAnimation(GameObject go, float time)
 		{
@@ -64,7 +41,6 @@ namespace UnityEngine
 
 	public sealed class AnimationState
 	{
-		internal Animation owner;
 		internal bool playing;
 
 		public AnimationClip clip { get; internal set; }
@@ -144,7 +120,6 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public bool animatePhysics;
 		public AnimationCullingType cullingType;
 
 		public Animation()
@@ -187,11 +162,6 @@ namespace UnityEngine
 			return states.ToList().GetEnumerator();
 		}
 
-		public int GetClipCount()
-		{
-			return states.Count;
-		}
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState s = this[name];
@@ -201,22 +171,12 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			RemoveClip(newName);
-			states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default });
+			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default });
 		}
 
 		public void RemoveClip(string clipName)
 		{
 			states.RemoveAll(s => s.name == clipName);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			states.RemoveAll(s => s.clip == clip);
-		}
-
-		public bool isPlaying
-		{
-			get { return states.Any(s => s.playing); }
 		}
 
 		public bool IsPlaying(string name)
@@ -261,25 +221,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
 		public void CrossFade(string animation, float fadeLength, PlayMode mode)
 		{
 			Play(animation, mode);
-		}
-
-		public AnimationState PlayQueued(string animation)
-		{
-			Play(animation);
-			return this[animation];
 		}
 
 		public void Stop()
@@ -289,33 +233,6 @@ namespace UnityEngine
 				s.playing = s.enabled = false;
 				s.time = 0f;
 			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-			{
-				s.playing = s.enabled = false;
-				s.time = 0f;
-			}
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in states)
-				s.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-				s.time = 0f;
-		}
-
-		public void Sample()
-		{
 		}
 	}
 
@@ -329,16 +246,11 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 
 		public void Play(string stateName)
 		{
@@ -354,21 +266,15 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
-		public bool isReadyToPlay { get { return true; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
 		}
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -378,9 +284,6 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
-		public float volume = 1f;
 		public float pitch = 1f;
 		public float time;
 
@@ -437,90 +340,27 @@ namespace UnityEngine
 			paused = true;
 		}
 
-		public void UnPause()
-		{
-			paused = false;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
-
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
 		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
-		}
-	}
-
-	public enum ParticleSystemSimulationSpace
-	{
-		Local = 0,
-		World = 1,
 	}
 
 	public sealed class ParticleSystem : Component
 	{
 		public struct Particle
 		{
-			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
-			public Color32 color { get; set; }
 			public float size { get; set; }
-			public float lifetime { get; set; }
-			public float startLifetime { get; set; }
-			public float rotation { get; set; }
 		}
 
 		readonly List<Particle> particles = new List<Particle>();
-		bool playing;
 
-		public float emissionRate { get; set; } = 10f;
-		public bool enableEmission { get; set; } = true;
-		public Color startColor { get; set; } = Color.white;
 		public float startSize { get; set; } = 1f;
-		public float startSpeed { get; set; } = 5f;
-		public float startLifetime { get; set; } = 5f;
-		public float startRotation { get; set; }
-		public float duration { get; set; } = 5f;
-		public float playbackSpeed { get; set; } = 1f;
-		public float gravityModifier { get; set; }
-		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public int maxParticles { get; set; } = 1000;
-		public float time { get; set; }
-		public ParticleSystemSimulationSpace simulationSpace { get; set; }
 		public int particleCount { get { return particles.Count; } }
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public bool isPaused { get { return false; } }
 
-		public void Play() { playing = true; }
-		public void Play(bool withChildren) { playing = true; }
-		public void Stop() { playing = false; }
-		public void Stop(bool withChildren) { playing = false; }
-		public void Pause() { }
+		public void Play() { }
+		public void Play(bool withChildren) { }
+		public void Stop() { }
 		public void Clear() { particles.Clear(); }
-		public void Clear(bool withChildren) { particles.Clear(); }
-		public bool IsAlive() { return playing || particles.Count > 0; }
-
-		public void Emit(int count)
-		{
-			for (int i = 0; i < count && particles.Count < maxParticles; i++)
-				particles.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
-		}
-
-		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
-		{
-			if (particles.Count < maxParticles)
-				particles.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
-		}
 
 		public int GetParticles(Particle[] target)
 		{

@@ -26,16 +26,9 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 
 	public abstract class CustomYieldInstruction : IEnumerator
@@ -66,8 +59,6 @@ namespace UnityEngine
 			this.methodName = methodName;
 			stack.Push(routine);
 		}
-
-		internal bool WaitsForEndOfFrame { get { return !finished && waitingFor is WaitForEndOfFrame; } }
 
 		internal bool Ready(bool endOfFrame)
 		{
@@ -152,8 +143,6 @@ namespace UnityEngine
 		internal bool onEnableCalled;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<EngineLoop.Invocation> invocations = new List<EngineLoop.Invocation>();
-
-		public bool useGUILayout { get; set; }
 
 		internal static MethodInfo FindMessage(Type type, string name)
 		{
@@ -319,21 +308,10 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)method.Invoke(this, args), methodName);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
-		}
-
 		public void StopCoroutine(IEnumerator routine)
 		{
 			foreach (Coroutine c in coroutines.Where(c => c.routine == routine).ToList())
 				c.Stop();
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.Stop();
 		}
 
 		public void StopCoroutine(string methodName)
@@ -353,29 +331,13 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			invocations.Add(new EngineLoop.Invocation(this, methodName, Time.time + time, -1f));
-			EngineLoop.Register(this);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			invocations.Add(new EngineLoop.Invocation(this, methodName, Time.time + time, repeatRate));
+			invocations.Add(new EngineLoop.Invocation(methodName, Time.time + time));
 			EngineLoop.Register(this);
 		}
 
 		public void CancelInvoke()
 		{
 			invocations.Clear();
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			invocations.RemoveAll(i => i.methodName == methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return invocations.Count > 0;
 		}
 
 		public bool IsInvoking(string methodName)

@@ -16,16 +16,11 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] data;
 		string errorText;
-		Dictionary<string, string> headers = new Dictionary<string, string>();
 		Texture2D textureValue;
 
 		public string url { get; private set; }
 
 		public WWW(string url) : this(url, null, null)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url, postData, null)
 		{
 		}
 
@@ -92,25 +87,16 @@ namespace UnityEngine
 
 		void Read(HttpWebResponse response)
 		{
-			var received = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			foreach (string key in response.Headers.AllKeys)
-				received[key.ToUpperInvariant()] = response.Headers[key];
-			received["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.StatusDescription;
 			using (Stream stream = response.GetResponseStream())
 			using (var memory = new MemoryStream())
 			{
 				stream.CopyTo(memory);
 				data = memory.ToArray();
 			}
-			headers = received;
 		}
 
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public float uploadProgress { get { return done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return done && data != null ? data.Length : 0; } }
 		public string error { get { return done ? errorText : null; } }
-		public Dictionary<string, string> responseHeaders { get { return done ? headers : new Dictionary<string, string>(); } }
 
 		public byte[] bytes
 		{
@@ -143,18 +129,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D textureNonReadable { get { return texture; } }
-
-		public void LoadImageIntoTexture(Texture2D tex)
-		{
-			tex.LoadImage(bytes);
-		}
-
-		public AssetBundle assetBundle
-		{
-			get { return AssetBundle.CreateFromMemoryImmediate(bytes); }
-		}
-
 		public AudioClip audioClip
 		{
 			get { return AudioClip.Create(Path.GetFileNameWithoutExtension(url), 0, 1, 44100, false, false); }
@@ -163,16 +137,6 @@ namespace UnityEngine
 		public void Dispose()
 		{
 		}
-
-		public static string EscapeURL(string s)
-		{
-			return Uri.EscapeDataString(s);
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return Uri.UnescapeDataString(s);
-		}
 	}
 
 	public sealed class Ping
@@ -180,11 +144,8 @@ namespace UnityEngine
 		volatile bool done;
 		int roundTrip = -1;
 
-		public string ip { get; private set; }
-
 		public Ping(string address)
 		{
-			ip = address;
 			string target = Environment.GetEnvironmentVariable("STANDIN_PING_ADDRESS");
 			if (string.IsNullOrEmpty(target))
 				target = "127.0.0.1";
@@ -210,9 +171,5 @@ namespace UnityEngine
 
 		public bool isDone { get { return done; } }
 		public int time { get { return done ? roundTrip : -1; } }
-
-		public void DestroyPing()
-		{
-		}
 	}
 }

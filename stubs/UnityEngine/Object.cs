@@ -9,20 +9,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61,
-	}
-
 	public class Object
 	{
 		static int nextInstanceID = 1;
@@ -36,8 +22,6 @@ namespace UnityEngine
 			get { return objectName; }
 			set { objectName = value; }
 		}
-
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
 		{
@@ -104,18 +88,6 @@ namespace UnityEngine
 			}
 			obj.destroyPending = true;
 			EngineLoop.QueueDestroy(obj);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			DestroyImmediate(obj, false);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (IsNull(obj))
-				return;
-			obj.DestroyNow();
 		}
 
 		public static void DontDestroyOnLoad(Object target)

@@ -10,11 +10,9 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody>() : null; } }
 	}
 
 	public class Collider : Component
@@ -23,7 +21,6 @@ namespace UnityEngine
 
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
 		public bool isTrigger { get; set; }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
 		// The hit in world space, from a test in the collider's local space.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -33,30 +30,26 @@ namespace UnityEngine
 			Vector3 origin = toLocal.MultiplyPoint3x4(ray.origin);
 			Vector3 direction = toLocal.MultiplyVector(ray.direction);
 			float t;
-			Vector3 normal;
-			if (!LocalHit(origin, direction, out t, out normal) || t < 0f)
+			if (!LocalHit(origin, direction, out t) || t < 0f)
 				return false;
 			Vector3 point = transform.TransformPoint(origin + direction * t);
 			float distance = Vector3.Distance(ray.origin, point);
 			if (distance > maxDistance)
 				return false;
-			hitInfo = new RaycastHit { point = point, normal = transform.TransformDirection(normal).normalized, distance = distance, collider = this };
+			hitInfo = new RaycastHit { point = point, distance = distance, collider = this };
 			return true;
 		}
 
-		internal virtual bool LocalHit(Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		internal virtual bool LocalHit(Vector3 origin, Vector3 direction, out float t)
 		{
 			t = 0f;
-			normal = Vector3.zero;
 			return false;
 		}
 
-		internal static bool BoxHit(Vector3 center, Vector3 size, Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		internal static bool BoxHit(Vector3 center, Vector3 size, Vector3 origin, Vector3 direction, out float t)
 		{
 			Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
 			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-			normal = Vector3.zero;
-			Vector3 enterNormal = Vector3.zero;
 			for (int axis = 0; axis < 3; axis++)
 			{
 				float o = origin[axis], d = direction[axis];
@@ -70,8 +63,6 @@ namespace UnityEngine
 					continue;
 				}
 				float t1 = (min[axis] - o) / d, t2 = (max[axis] - o) / d;
-				Vector3 n = Vector3.zero;
-				n[axis] = -Math.Sign(d);
 				if (t1 > t2)
 				{
 					float swap = t1;
@@ -81,12 +72,10 @@ namespace UnityEngine
 				if (t1 > tMin)
 				{
 					tMin = t1;
-					enterNormal = n;
 				}
 				tMax = Math.Min(tMax, t2);
 			}
 			t = tMin >= 0f ? tMin : tMax;
-			normal = enterNormal;
 			return tMin <= tMax && tMax >= 0f;
 		}
 	}
@@ -99,9 +88,9 @@ namespace UnityEngine
 		[field: SerializeField]
 		public Vector3 size { get; set; } = Vector3.one;
 
-		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t)
 		{
-			return BoxHit(center, size, origin, direction, out t, out normal);
+			return BoxHit(center, size, origin, direction, out t);
 		}
 	}
 
@@ -110,20 +99,18 @@ namespace UnityEngine
 		public Vector3 center { get; set; } = Vector3.zero;
 		public float radius { get; set; } = 0.5f;
 
-		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t)
 		{
 			Vector3 oc = origin - center;
 			float a = Vector3.Dot(direction, direction), b = 2f * Vector3.Dot(oc, direction), c = Vector3.Dot(oc, oc) - radius * radius;
 			float disc = b * b - 4f * a * c;
 			t = 0f;
-			normal = Vector3.zero;
 			if (disc < 0f || a == 0f)
 				return false;
 			float sq = (float)Math.Sqrt(disc);
 			t = (-b - sq) / (2f * a);
 			if (t < 0f)
 				t = (-b + sq) / (2f * a);
-			normal = (oc + direction * t).normalized;
 			return t >= 0f;
 		}
 	}
@@ -132,43 +119,19 @@ namespace UnityEngine
 	public sealed class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 
-		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		internal override bool LocalHit(Vector3 origin, Vector3 direction, out float t)
 		{
 			Bounds b = sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-			return BoxHit(b.center, b.size, origin, direction, out t, out normal);
+			return BoxHit(b.center, b.size, origin, direction, out t);
 		}
-	}
-
-	public enum RigidbodyConstraints
-	{
-		None = 0,
-		FreezeAll = 126,
-	}
-
-	public enum ForceMode
-	{
-		Force = 0,
-		Impulse = 1,
 	}
 
 	public sealed class Rigidbody : Component
 	{
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public RigidbodyConstraints constraints { get; set; }
 
-		public void AddForce(Vector3 force) { }
-		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void AddTorque(Vector3 torque) { }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
 		public void Sleep() { }
 		public void WakeUp() { }
 	}
@@ -176,40 +139,12 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
-		public const int AllLayers = -1;
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
 			hitInfo = hits.FirstOrDefault();
 			return hits.Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)

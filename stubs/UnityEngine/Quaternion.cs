@@ -208,29 +208,6 @@ namespace UnityEngine
 			return Normalized(new Quaternion(u * a.x + sign * t * b.x, u * a.y + sign * t * b.y, u * a.z + sign * t * b.z, u * a.w + sign * t * b.w));
 		}
 
-		// Spherical blend along the shorter way round; t is clamped to 0..1.
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			a = Normalized(a);
-			b = Normalized(b);
-			float dot = Dot(a, b);
-			if (dot < 0f)
-			{
-				dot = -dot;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			if (dot > 0.9995f)
-			{
-				return Lerp(a, b, t);
-			}
-			float theta = Mathf.Acos(dot);
-			float sinTheta = Mathf.Sin(theta);
-			float wa = Mathf.Sin((1f - t) * theta) / sinTheta;
-			float wb = Mathf.Sin(t * theta) / sinTheta;
-			return new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w);
-		}
-
 		// lhs * rhs applies rhs first, then lhs.
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
 		{
@@ -248,9 +225,6 @@ namespace UnityEngine
 			Vector3 t = Vector3.Cross(u, point) * 2f;
 			return point + t * rotation.w + Vector3.Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 1f - 1E-06f; }
-		public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 
 		public override bool Equals(object other)
 		{

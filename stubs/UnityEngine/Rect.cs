@@ -20,16 +20,6 @@ namespace UnityEngine
 			m_Height = height;
 		}
 
-		public Rect(Rect source)
-		{
-			this = source;
-		}
-
-		public static Rect MinMaxRect(float left, float top, float right, float bottom)
-		{
-			return new Rect(left, top, right - left, bottom - top);
-		}
-
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
 		public float y { get { return m_YMin; } set { m_YMin = value; } }
 		public float width { get { return m_Width; } set { m_Width = value; } }
@@ -40,38 +30,6 @@ namespace UnityEngine
 		public float yMin { get { return m_YMin; } set { float oldYMax = yMax; m_YMin = value; m_Height = oldYMax - m_YMin; } }
 		public float xMax { get { return m_XMin + m_Width; } set { m_Width = value - m_XMin; } }
 		public float yMax { get { return m_YMin + m_Height; } set { m_Height = value - m_YMin; } }
-
-		public Vector2 center
-		{
-			get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); }
-			set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-		}
-
-		public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
-		public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
-
-		// Min edges are inside, max edges outside.
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains(new Vector2(point.x, point.y));
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
-		public static bool operator ==(Rect lhs, Rect rhs)
-		{
-			return lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;
-		}
-
-		public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
 
 		public override bool Equals(object other)
 		{

@@ -11,18 +11,7 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
 		Depth = 3,
-		Nothing = 4,
-	}
-
-	public enum RenderingPath
-	{
-		UsePlayerSettings = -1,
-		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2,
 	}
 
 	public sealed class Camera : Behaviour
@@ -41,8 +30,6 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
-		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
-		public bool useOcclusionCulling = true;
 		Matrix4x4? projection;
 
 		public static Camera main
@@ -50,19 +37,9 @@ namespace UnityEngine
 			get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); }
 		}
 
-		public static Camera current
-		{
-			get { return main; }
-		}
-
 		public static Camera[] allCameras
 		{
 			get { return FindObjectsOfType<Camera>().OrderBy(c => c.depth).ToArray(); }
-		}
-
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
 		}
 
 		public int pixelWidth { get { return (int)(rect.width * TargetWidth); } }
@@ -87,11 +64,6 @@ namespace UnityEngine
 			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; }
 		}
 
-		public Matrix4x4 cameraToWorldMatrix
-		{
-			get { return worldToCameraMatrix.inverse; }
-		}
-
 		public Matrix4x4 projectionMatrix
 		{
 			get
@@ -103,25 +75,6 @@ namespace UnityEngine
 					: Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
 			}
 			set { projection = value; }
-		}
-
-		public void ResetProjectionMatrix()
-		{
-			projection = null;
-		}
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 view = worldToCameraMatrix.MultiplyPoint(position);
-			Vector3 clip = projectionMatrix.MultiplyPoint(view);
-			return new Vector3((clip.x + 1f) * 0.5f, (clip.y + 1f) * 0.5f, -view.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			Rect p = pixelRect;
-			return new Vector3(p.x + v.x * p.width, p.y + v.y * p.height, v.z);
 		}
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
@@ -141,17 +94,6 @@ namespace UnityEngine
 		{
 			Rect p = pixelRect;
 			return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect p = pixelRect;
-			return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
 		public Ray ViewportPointToRay(Vector3 position)
@@ -194,33 +136,24 @@ namespace UnityEngine
 
 	public enum LightType
 	{
-		Spot = 0,
 		Directional = 1,
 		Point = 2,
-		Area = 3,
 	}
 
 	public enum LightShadows
 	{
 		None = 0,
-		Hard = 1,
-		Soft = 2,
 	}
 
 	public enum LightRenderMode
 	{
 		Auto = 0,
-		ForcePixel = 1,
-		ForceVertex = 2,
 	}
 
 	public sealed class Light : Behaviour
 	{
 		public LightType type = LightType.Point;
-		public Color color = Color.white;
 		public float intensity = 1f;
-		public float range = 10f;
-		public float spotAngle = 30f;
 		public int cullingMask = -1;
 		public LightShadows shadows;
 		public float cookieSize = 10f;
@@ -233,14 +166,6 @@ namespace UnityEngine
 		{
 			return new Shader { name = name };
 		}
-
-		public static int PropertyToID(string name)
-		{
-			return name.GetHashCode();
-		}
-
-		public int renderQueue { get; set; } = 2000;
-		public bool isSupported { get { return true; } }
 	}
 
 	// A material: its shader and the properties the code sets, kept by name.
@@ -266,11 +191,6 @@ namespace UnityEngine
 				properties[p.Key] = p.Value;
 		}
 
-		public Material(string contents)
-		{
-			name = "";
-		}
-
 		// A material that a prefab or bundle holds: { "shader": { "name": "..." } }.
 		Material() : this((Shader)null)
 		{
@@ -291,13 +211,9 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { properties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
 		public void SetInt(string propertyName, int value) { properties[propertyName] = (float)value; }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
 		public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-		public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetMatrix(string propertyName, Matrix4x4 value) { properties[propertyName] = value; }
 		public Matrix4x4 GetMatrix(string propertyName) { return Get(propertyName, Matrix4x4.identity); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST_scale"] = scale; }
@@ -310,12 +226,6 @@ namespace UnityEngine
 			GL.SetPass(this);
 			return true;
 		}
-
-		public void CopyPropertiesFromMaterial(Material source)
-		{
-			foreach (KeyValuePair<string, object> p in source.properties)
-				properties[p.Key] = p.Value;
-		}
 	}
 
 	public class Renderer : Component
@@ -327,12 +237,6 @@ namespace UnityEngine
 		bool enabledValue = true;
 
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-		public bool isVisible { get { return enabledValue && gameObject.activeInHierarchy; } }
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
 		public Material sharedMaterial
 		{
@@ -383,23 +287,11 @@ namespace UnityEngine
 	{
 	}
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-	}
-
-	public class LineRenderer : Renderer
-	{
-	}
-
 	public sealed class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public int vertexCount { get { return vertices.Length; } }
 
 		public Bounds bounds
 		{
@@ -416,53 +308,23 @@ namespace UnityEngine
 				return new Bounds((min + max) * 0.5f, max - min);
 			}
 		}
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			triangles = new int[0];
-		}
-
-		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
 	}
 
 	public sealed class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-
-		public Mesh mesh
-		{
-			get { return sharedMesh ?? (sharedMesh = new Mesh()); }
-			set { sharedMesh = value; }
-		}
 	}
 
 	public sealed class Projector : Behaviour
 	{
-		public Material material;
-		public bool orthographic;
-		public float orthographicSize = 10f;
-		public float nearClipPlane = 0.1f;
-		public float farClipPlane = 100f;
-		public float fieldOfView = 60f;
-		public float aspectRatio = 1f;
-		public int ignoreLayers;
 	}
 
 	public enum FontStyle
 	{
 		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3,
 	}
 
 	public sealed class Font : Object
 	{
-		public Material material { get; set; }
-		public int fontSize { get; set; }
 	}
 }

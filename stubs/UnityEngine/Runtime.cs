@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, Time, PlayerPrefs, Application, Screen, SystemInfo, AndroidJavaClass,
 // LayerMask, Input (with the location service), TouchScreenKeyboard and the attributes the scripts carry.
-// Paths, screen size, language, layer names and the location are set by the host. Written from the callers
+// Paths, screen size, language, layer names and whether location is on are set by the host. Written from the callers
 // in src/; see README.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -14,7 +13,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
 		Warning = 2,
 		Log = 3,
 		Exception = 4,
@@ -33,21 +31,11 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-		public static bool isDebugBuild { get { return true; } }
-
-		public static void Break()
-		{
-		}
 	}
 
 	public static class StackTraceUtility
@@ -67,18 +55,14 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get { return EngineLoop.RealTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 
 		internal static void Advance(float delta)
 		{
 			frameCount++;
-			unscaledDeltaTime = delta;
 			unscaledTime += delta;
 			deltaTime = delta * timeScale;
 			time += deltaTime;
@@ -86,7 +70,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = unscaledTime = 0f;
+			time = deltaTime = unscaledTime = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}
@@ -144,7 +128,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Change(key, s => s.ints[key] = value); }
-		public static void SetFloat(string key, float value) { Change(key, s => s.floats[key] = value); }
 		public static void SetString(string key, string value) { Change(key, s => s.strings[key] = value); }
 
 		public static int GetInt(string key, int defaultValue = 0)
@@ -153,15 +136,6 @@ namespace UnityEngine
 			{
 				int value;
 				return Current.ints.TryGetValue(key, out value) ? value : defaultValue;
-			}
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			lock (storeLock)
-			{
-				float value;
-				return Current.floats.TryGetValue(key, out value) ? value : defaultValue;
 			}
 		}
 
@@ -180,21 +154,6 @@ namespace UnityEngine
 				return Current.ints.ContainsKey(key) || Current.floats.ContainsKey(key) || Current.strings.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Change(key, s => { });
-		}
-
-		public static void DeleteAll()
-		{
-			lock (storeLock)
-			{
-				store = new Store();
-				loadedFrom = FilePath;
-				Write();
-			}
-		}
-
 		public static void Save()
 		{
 			lock (storeLock)
@@ -205,29 +164,20 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
-		LinuxPlayer = 13,
 	}
 
 	public enum NetworkReachability
 	{
-		NotReachable = 0,
 		ReachableViaCarrierDataNetwork = 1,
 		ReachableViaLocalAreaNetwork = 2,
 	}
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-		Hungarian = Hugarian,
+		English,
+		Unknown,
 	}
 
 	public static class Application
@@ -242,24 +192,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static string unityVersion { get { return "4.6.9f1"; } }
-		public static string version { get; set; } = "1.0";
-		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
-
-		// Quit does not end the host's process: the host reads this flag.
-		public static bool QuitRequested { get; private set; }
-
-		public static void Quit()
-		{
-			QuitRequested = true;
-		}
-
-		public static void OpenURL(string url)
-		{
-			Debug.Log("Application.OpenURL: " + url);
-		}
 	}
 
 	public struct Resolution
@@ -276,13 +209,9 @@ namespace UnityEngine
 
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
 		Portrait = 1,
 		PortraitUpsideDown = 2,
 		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5,
-		Landscape = 3,
 	}
 
 	public static class SleepTimeout
@@ -295,7 +224,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
@@ -304,11 +232,8 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceModel { get; set; } = "Stand-in device";
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string deviceUniqueIdentifier { get { return "stand-in-" + Environment.MachineName; } }
 		public static string operatingSystem { get { return "Android OS (stand-in on " + Environment.OSVersion + ")"; } }
 		public static string processorType { get { return "stand-in CPU"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int systemMemorySize { get { return 2048; } }
 		public static string graphicsDeviceName { get { return "stand-in GPU"; } }
 	}
@@ -353,8 +278,6 @@ namespace UnityEngine
 
 		int mask;
 
-		public int value { get { return mask; } set { mask = value; } }
-
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 
@@ -367,49 +290,13 @@ namespace UnityEngine
 		{
 			return Array.IndexOf(names, layerName);
 		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			return layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
-		}
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
-		Menu = 319,
-		Mouse0 = 323,
 	}
 
-	public enum TouchPhase
-	{
-		Began = 0,
-		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4,
-	}
-
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
-	}
-
-	// The host's touches and keys for the current frame.
 	public enum LocationServiceStatus
 	{
 		Stopped = 0,
@@ -420,17 +307,11 @@ namespace UnityEngine
 
 	public struct LocationInfo
 	{
-		public LocationInfo(float latitude, float longitude)
-		{
-			this.latitude = latitude;
-			this.longitude = longitude;
-		}
-
 		public float latitude { get; }
 		public float longitude { get; }
 	}
 
-	// The device has location off unless the host turns it on and gives a fix.
+	// The device has location off unless the host turns it on; its fix is then (0, 0).
 	public sealed class LocationService
 	{
 		public bool isEnabledByUser { get; set; }
@@ -450,12 +331,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-		static readonly bool[] buttons = new bool[3];
-		static readonly bool[] buttonsDown = new bool[3];
-		static readonly bool[] buttonsUp = new bool[3];
-		static Touch[] touches = new Touch[0];
 
 		static Input()
 		{
@@ -464,45 +340,22 @@ namespace UnityEngine
 
 		public static LocationService location { get; } = new LocationService();
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount { get { return touches.Length; } }
-		public static Touch[] touchesArray { get { return touches; } }
 
-		public static Touch GetTouch(int index) { return touches[index]; }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttonsDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
+		// The host presses no mouse button: its touches come through FingerGestures (TouchStandIn).
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
 
 		// Host side: what happens during the next frame.
 		public static void PressKey(KeyCode key)
 		{
-			keysDown.Add(key);
 			keysUp.Add(key);
-		}
-
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (pressed && !buttons[button])
-				buttonsDown[button] = true;
-			if (!pressed && buttons[button])
-				buttonsUp[button] = true;
-			buttons[button] = pressed;
-		}
-
-		public static void SetTouches(params Touch[] current)
-		{
-			touches = current ?? new Touch[0];
 		}
 
 		static void ClearFrame()
 		{
-			keysDown.Clear();
 			keysUp.Clear();
-			for (int i = 0; i < 3; i++)
-				buttonsDown[i] = buttonsUp[i] = false;
 		}
 	}
 
@@ -534,25 +387,10 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
 		}
 	}
 
@@ -570,17 +408,6 @@ namespace UnityEngine
 		{
 			this.min = min;
 			this.max = max;
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : PropertyAttribute
-	{
-		public readonly string tooltip;
-
-		public TooltipAttribute(string tooltip)
-		{
-			this.tooltip = tooltip;
 		}
 	}
 }

@@ -1,30 +1,21 @@
 // Stand-in for the Unity engine (UnityEngine): textures with real pixels. Rows run from the bottom up, as in
-// Unity; PNG and JPEG are decoded by StbImageSharp and encoded by StbImageWriteSharp; mipmaps are box-filtered
+// Unity; PNG and JPEG are decoded by StbImageSharp, PNG encoded by StbImageWriteSharp; mipmaps are box-filtered
 // on demand. Nothing is uploaded or drawn. Written from the callers in src/; see README.
 using System;
 using System.IO;
-using System.Linq;
 
 namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
 		RGB24 = 3,
 		RGBA32 = 4,
-		ARGB32 = 5,
 		RGB565 = 7,
-		DXT1 = 10,
-		DXT5 = 12,
-		BGRA32 = 14,
 	}
 
 	public enum FilterMode
 	{
-		Point = 0,
 		Bilinear = 1,
-		Trilinear = 2,
 	}
 
 	public enum TextureWrapMode
@@ -42,17 +33,10 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
 
 		public int GetNativeTextureID()
 		{
 			return nativeID;
-		}
-
-		public IntPtr GetNativeTexturePtr()
-		{
-			return new IntPtr(nativeID);
 		}
 	}
 
@@ -75,10 +59,6 @@ namespace UnityEngine
 			this.format = format;
 			mipChain = mipmap;
 			Allocate(width, height);
-		}
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap)
-		{
 		}
 
 		void Allocate(int width, int height)
@@ -132,26 +112,12 @@ namespace UnityEngine
 			mips = null;
 		}
 
-		public Color[] GetPixels()
-		{
-			return GetPixels(0);
-		}
-
 		public Color[] GetPixels(int miplevel)
 		{
 			Color32[] source = GetPixels32(miplevel);
 			var result = new Color[source.Length];
 			for (int i = 0; i < source.Length; i++)
 				result[i] = source[i];
-			return result;
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			var result = new Color[blockWidth * blockHeight];
-			for (int row = 0; row < blockHeight; row++)
-				for (int col = 0; col < blockWidth; col++)
-					result[row * blockWidth + col] = pixels[(y + row) * w + x + col];
 			return result;
 		}
 
@@ -208,18 +174,6 @@ namespace UnityEngine
 		{
 			if (updateMipmaps)
 				mips = null;
-		}
-
-		public bool Resize(int width, int height)
-		{
-			Allocate(width, height);
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
 		}
 
 		// Copies from the active render texture (or a blank screen) into this texture at (destX, destY).
@@ -326,47 +280,6 @@ namespace UnityEngine
 				return stream.ToArray();
 			}
 		}
-
-		public byte[] EncodeToJPG()
-		{
-			return EncodeToJPG(75);
-		}
-
-		public byte[] EncodeToJPG(int quality)
-		{
-			using (var stream = new MemoryStream())
-			{
-				new StbImageWriteSharp.ImageWriter().WriteJpg(TopDownBytes(), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream, quality);
-				return stream.ToArray();
-			}
-		}
-
-		public static Texture2D whiteTexture
-		{
-			get
-			{
-				var t = new Texture2D(4, 4);
-				t.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 16).ToArray());
-				return t;
-			}
-		}
-
-		public static Texture2D blackTexture
-		{
-			get
-			{
-				var t = new Texture2D(4, 4);
-				t.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray());
-				return t;
-			}
-		}
-	}
-
-	public enum RenderTextureFormat
-	{
-		ARGB32 = 0,
-		Depth = 1,
-		Default = 7,
 	}
 
 	// A render target: it holds pixels that the camera stand-in fills when it renders into it.
@@ -376,19 +289,10 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
-
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-		{
-		}
-
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		public RenderTexture(int width, int height, int depth)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
 			pixels = new Color32[Math.Max(1, width * height)];
 		}
 
@@ -402,27 +306,12 @@ namespace UnityEngine
 			return new RenderTexture(width, height, depthBuffer);
 		}
 
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
-		{
-			return new RenderTexture(width, height, depthBuffer, format);
-		}
-
 		public static void ReleaseTemporary(RenderTexture temp)
 		{
 		}
 
-		public bool Create()
-		{
-			return true;
-		}
-
 		public void Release()
 		{
-		}
-
-		public bool IsCreated()
-		{
-			return true;
 		}
 
 		public void MarkRestoreExpected()

@@ -27,11 +27,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get { return parentTransform == null ? this : parentTransform.root; }
-		}
-
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index)
@@ -49,41 +44,12 @@ namespace UnityEngine
 			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 		}
 
-		public void SetSiblingIndex(int index)
-		{
-			if (parentTransform == null)
-				return;
-			parentTransform.children.Remove(this);
-			parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
 		public bool IsChildOf(Transform other)
 		{
 			for (Transform t = this; t != null; t = t.parentTransform)
 				if (t == other)
 					return true;
 			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in children.ToList())
-				child.SetParent(null, true);
-		}
-
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
 		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -189,12 +155,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
@@ -218,49 +178,9 @@ namespace UnityEngine
 			return localToWorldMatrix.MultiplyPoint3x4(point);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			return worldToLocalMatrix.MultiplyPoint3x4(point);
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return localToWorldMatrix.MultiplyVector(vector);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			return worldToLocalMatrix.MultiplyVector(vector);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
 		}
 
 		public void Rotate(Vector3 eulerAngles)
@@ -282,11 +202,6 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
 		public void Rotate(Vector3 axis, float angle)
 		{
 			Rotate(axis, angle, Space.Self);
@@ -298,30 +213,6 @@ namespace UnityEngine
 				localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 direction = worldPosition - position;
-			if (direction.sqrMagnitude > 0f)
-				rotation = Quaternion.LookRotation(direction, worldUp);
 		}
 	}
 }

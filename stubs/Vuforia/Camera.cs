@@ -9,25 +9,19 @@ namespace Vuforia
 	{
 		public enum PIXEL_FORMAT
 		{
-			UNKNOWN_FORMAT,
 			GRAYSCALE
 		}
 
 		public int Width { get; private set; }
 		public int Height { get; private set; }
 		public int Stride { get; private set; }
-		public PIXEL_FORMAT PixelFormat { get; private set; }
 		// Rows from the top down, Stride bytes each.
 		public byte[] Pixels { get; private set; }
 
-		// Null for a format the stand-in does not convert to.
-		internal static Image From(Texture2D texture, PIXEL_FORMAT format)
+		// In GRAYSCALE, the one format there is.
+		internal static Image From(Texture2D texture)
 		{
-			if (format != PIXEL_FORMAT.GRAYSCALE)
-			{
-				return null;
-			}
-			Image image = new Image { Width = texture.width, Height = texture.height, Stride = texture.width, PixelFormat = format };
+			Image image = new Image { Width = texture.width, Height = texture.height, Stride = texture.width };
 			image.Pixels = new byte[image.Stride * image.Height];
 			Color32[] pixels = texture.GetPixels32();
 			for (int y = 0; y < image.Height; y++)
@@ -46,7 +40,6 @@ namespace Vuforia
 	{
 		public enum CameraDeviceMode
 		{
-			MODE_DEFAULT,
 			MODE_OPTIMIZE_SPEED
 		}
 
@@ -133,7 +126,7 @@ namespace Vuforia
 		// The host's image while the camera runs, else null.
 		public Image GetCameraImage(Image.PIXEL_FORMAT format)
 		{
-			return IsStarted && CameraStandIn.CameraImage != null ? Image.From(CameraStandIn.CameraImage, format) : null;
+			return IsStarted && CameraStandIn.CameraImage != null ? Image.From(CameraStandIn.CameraImage) : null;
 		}
 	}
 

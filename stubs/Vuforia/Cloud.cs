@@ -12,8 +12,7 @@ namespace Vuforia
 	{
 		public enum InitState
 		{
-			INIT_DEFAULT,
-			INIT_SUCCESS
+			INIT_DEFAULT
 		}
 
 		public enum UpdateState
@@ -118,8 +117,6 @@ namespace Vuforia
 	public interface ICloudRecoEventHandler
 	{
 		void OnInitialized();
-		void OnInitError(TargetFinder.InitState initError);
-		void OnUpdateError(TargetFinder.UpdateState updateError);
 		void OnStateChanged(bool scanning);
 		void OnNewSearchResult(TargetFinder.TargetSearchResult targetSearchResult);
 	}

@@ -12,13 +12,11 @@ namespace Vuforia
 	public abstract class QCARAbstractBehaviour : MonoBehaviour
 	{
 		readonly List<Action> initializedCallbacks = new List<Action>();
-		IUnityPlayer unityPlayer;
 		bool initialized;
 		bool cameraWasStarted;
 
 		public void SetUnityPlayerImplementation(IUnityPlayer implementation)
 		{
-			unityPlayer = implementation;
 		}
 
 		// A callback registered after initialization is called at once.
