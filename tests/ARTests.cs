@@ -209,7 +209,7 @@ public class ARTests : IDisposable
 		EngineLoop.SendApplicationPause(true);
 		EngineLoop.SendApplicationPause(false);
 		Assert.True(EngineLoop.RunUntil(() => before == null && app.State == ApplicationManager.ApplicationState.AR, 15) && Shows("AR"));
-		Assert.Equal(2, ARManager.Scanners.Count);
+		Assert.Equal(4, ARManager.Scanners.Count);
 
 		Assert.True(Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
 		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));

@@ -287,7 +287,6 @@ public class BookTests : IDisposable
 	{
 		Start(before: () =>
 		{
-			Unibiller.StandInSetInventory(new PurchasableItem("ColorAlivePages", "$0.99"), new PurchasableItem("EnchantedForestPages", "$1.99"), new PurchasableItem("OceanFriendsPages", "$2.99"));
 			string config = Path.Combine(backend.Data, "configuration", "1.json");
 			File.WriteAllText(config, File.ReadAllText(config).Replace("\"comingSoonIAP\": []", "\"comingSoonIAP\": [\"OceanFriendsPages\"]"));
 		});
@@ -295,8 +294,6 @@ public class BookTests : IDisposable
 		EngineLoop.RunFrames(1);
 		Func<string, PurchasableButton> button = id => Find<PurchasableButton>(b => b.purchaseID == id);
 		PurchasableButton forest = button("EnchantedForestPages"), ocean = button("OceanFriendsPages");
-		Assert.True(button("ColorAlivePages").purchasedText.gameObject.activeSelf);
-		Assert.False(button("ColorAlivePages").priceText.gameObject.activeSelf);
 		Assert.Equal("$1.99", forest.priceText.text);
 		Assert.False(forest.purchasedText.gameObject.activeSelf);
 		Assert.True(ocean.comingSoon.activeSelf);

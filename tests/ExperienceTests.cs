@@ -172,12 +172,12 @@ public class ExperienceTests : IDisposable
 		Assert.True(Logged("Device: Web page: http://127.0.0.1:" + backend.Port + "/more"), AppScene.Log.ToString());
 	}
 
-	// The crayon is one the scene's manifest holds (EvmevanManager's serialized manifest; no scene here).
+	// The crayon is a locked one of the shipped configuration's manifest.
 	[Fact]
 	public void AColourUnlockUnlocksTheCrayonAndLogsIt()
 	{
-		MagicCrayonColor crayon = new MagicCrayonColor("crayon_gold", new Color32(255, 200, 0, 255));
-		EvmevanManager.Instance.Manifest.MagicCrayons.Add(crayon);
+		MagicCrayonColor crayon = EvmevanManager.Instance.Manifest.MagicCrayons.Single(c => c.ItemID == "GlitterCrayon");
+		Assert.False(crayon.IsUnlocked);
 		Target target = Present("exp_crayon");
 		Assert.True(EngineLoop.RunUntil(() => Sent().Contains("\"crayon_unlock\""), 10f), AppScene.Log.ToString());
 		Assert.Equal("CrayonUnlock", target.TargetGameObject.tag);

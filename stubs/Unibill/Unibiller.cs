@@ -1,7 +1,7 @@
 // Stand-in for Unibill (the purchase library): Unibiller, the store. It answers unpaid: every purchase
 // fails as declined unless a test's own call sets StandInApprovesPurchases. The inventory is the app's
-// Resources/unibillInventory (a JSON list of {"id", "price"}), or the plain list the host gives;
-// restoreTransactions gives back what was bought through it since the inventory was set.
+// Resources/unibillInventory (a JSON list of {"id", "price"}); restoreTransactions gives back what was
+// bought through it.
 // Written from the callers in src/; see README.
 using System;
 using System.Collections.Generic;
@@ -32,13 +32,6 @@ public static class Unibiller
 			}
 			return inventory;
 		}
-	}
-
-	// Host side, not Unibill's API: the items the store sells.
-	public static void StandInSetInventory(params PurchasableItem[] items)
-	{
-		inventory = items;
-		bought.Clear();
 	}
 
 	// Each item bought is completed again, then onTransactionsRestored(true).
