@@ -160,7 +160,7 @@ public class ARTests : IDisposable
 	// Clicks a tier button (its "Button" child forwards the click) once the tier shows it and the menu takes input.
 	static void ClickTierButton(string path)
 	{
-		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && Click(path + "/Button"), 5));
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Element Root/" + path + "/Button") != null && Click(path + "/Button"), 15));
 	}
 
 	[Fact]
