@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Vuforia;
 using Xunit;
+using static UIScene;
 
 // Printed pages found through Vuforia (the dataset of the chosen book, and the cloud for other pages), their
 // chapters and the tracking effects, on the Vuforia stand-in with the pages the host shows the camera.
@@ -15,17 +16,6 @@ public class ARTests : IDisposable
 	{
 		AppScene.End();
 		backend.Dispose();
-	}
-
-	// Runs until the menu shows the state and takes input again.
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
-	}
-
-	static bool Click(string path)
-	{
-		return UICamera.Click(GameObject.Find("Element Root/" + path));
 	}
 
 	// Starts the app and picks the book with its button on the book menu, which opens the camera.

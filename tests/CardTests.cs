@@ -7,6 +7,7 @@ using UnityEngine;
 using Vuforia;
 using Xunit;
 using State = ApplicationManager.ApplicationState;
+using static UIScene;
 
 // The cards (CardManager as UIData configures it from the configuration), on the backend stand-in's card stream.
 public class CardTests
@@ -16,17 +17,6 @@ public class CardTests
 		ApplicationManager app = AppScene.Create(false);
 		Assert.True(EngineLoop.RunUntil(() => app.State == State.Menu, 15f));
 		return app;
-	}
-
-	// Runs until the menu shows the state and takes input again.
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15f);
-	}
-
-	static bool Click(string path)
-	{
-		return UICamera.Click(GameObject.Find("Element Root/" + path));
 	}
 
 	// The app with the scene's UI, through the splash to the main menu.

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Vuforia;
 using Xunit;
+using static UIScene;
 
 // Colouring: the child's colouring taken from the camera image onto the character (chapter 1 of a page), and
 // magic crayons that find their colours on the page and place particles there (chapter 2).
@@ -21,16 +22,6 @@ public class ColouringTests : IDisposable
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		Screen.width = 1280;
 		Screen.height = 720;
-	}
-
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
-	}
-
-	static bool Click(string path)
-	{
-		return UICamera.Click(GameObject.Find("Element Root/" + path));
 	}
 
 	// Starts the app on a portrait phone, the backend's configuration changed by the given edit, and picks the

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static UIScene;
 
 // The behaviour framework: touches (TouchStandIn) raise FingerGestures gestures, triggers turn them into
 // fires and controls, and the app's reactors act on the object. The objects are built as SelfieMode builds
@@ -88,12 +89,6 @@ public class ReactorTests
 		{
 			AppScene.End();
 		}
-	}
-
-	// Runs until the menu shows the state and takes input again.
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15f);
 	}
 
 	// The intro of a first run, its first page left out by the configuration.

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Vuforia;
 using Xunit;
+using static UIScene;
 
 // Issue 14: selfie mode from a page and from My Stuff, its touches and camera flip, photos and their review
 // (save, print, share, retake, cancel), the fail-safe capture and the bundled PDF, through the booted app on
@@ -29,12 +30,6 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("Splash"));
 		Click("Splash(Clone)/Start Button");
 		Assert.True(Shows("StandardMenu"));
-	}
-
-	// Runs until the menu shows the state and takes input again.
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15);
 	}
 
 	// Clicks the object (a path under the views' root, or any object) once it is there and takes input.

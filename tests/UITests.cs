@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using State = ApplicationManager.ApplicationState;
+using static UIScene;
 
 // The menus: UIManager, as the configuration's UIData adds it, switches the views of its states; dialogs,
 // the back and home buttons, the splash on pause and the debug menu.
@@ -37,22 +38,11 @@ public class UITests
 		}
 	}
 
-	// Runs until the menu shows the state and takes input again (no transition runs).
-	static bool Shows(string state)
-	{
-		return EngineLoop.RunUntil(() => UIManager.CurrentState == state && ApplicationManager.GUICamera.GetComponent<UICamera>().enabled, 15f);
-	}
-
 	// The views on the element root; one being removed has lost its name already.
 	static string[] Views()
 	{
 		Transform root = GameObject.Find("Element Root").transform;
 		return Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).name).Where(n => n != "").ToArray();
-	}
-
-	static bool Click(string path)
-	{
-		return UICamera.Click(GameObject.Find("Element Root/" + path));
 	}
 
 	[Fact]
