@@ -536,6 +536,12 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		        tracker.DestroyDataSet(tmp[i], true);
 				Debug.LogWarning("Destroyed Targets for: " + xmlPath);
 			}
+			// Each scanner whose dataset went, another book's too, is set up again when its book is chosen.
+			foreach (QCARScanner scanner in ARManager.Scanners.OfType<QCARScanner>().Where(s => tmp.Contains(s.dataSet)))
+			{
+				scanner.targetDatas = new Dictionary<string, Targets.IInitializableTarget>();
+				scanner.inited = false;
+			}
 		}
 
 		// Cleared so a later WaitInitialized does not run its action against destroyed targets.

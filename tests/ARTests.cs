@@ -60,6 +60,25 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
 	}
 
+	// The menu tears down every dataset but ColorAlive's; a second book chosen sets its own up again, so its page
+	// is found on the phone and the cloud is not asked for it.
+	[Fact]
+	public void ASecondBookChosenFindsItsPageInItsOwnDataSet()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		CameraStandIn.HideAllTargets();
+		Assert.True(Shows("AR") && Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
+		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
+		Assert.True(Click("BookSelect(Clone)/OceanFriends Button") && Shows("AR"));
+		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController == null, 5));
+
+		CameraStandIn.ShowTarget("OceanFriends_p1");
+		Assert.True(EngineLoop.RunUntil(() => TargetOf("OceanFriends_p1") != null, 10));
+		Assert.Equal(0, backend.Count("GET /target/vws_target/OceanFriends_p1/android?mobile_app_id=1"));
+	}
+
 	[Fact]
 	public void LaunchButtonsChangeTheChapterAndGoBack()
 	{
