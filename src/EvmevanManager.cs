@@ -368,6 +368,10 @@ public class EvmevanManager : ConfigurationBase
 				State = EvmevanManagerState.Tracking;
 			break;
 
+			// The AR menu's card opens over the page in view, which goes on being tracked.
+			case "ARMenuCard":
+			break;
+
 			// Any unknown UI state name deactivates the manager and drops every active dataset.
 			default:
 			   State = EvmevanManagerState.Inactive;

@@ -60,16 +60,20 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
 	}
 
-	// The menu tears down every dataset but ColorAlive's; a second book chosen sets its own up again, so its page
-	// is found on the phone and the cloud is not asked for it.
+	// The AR menu's card keeps the page in view tracked, and its Top Menu's Home goes to the menus. The menu tears
+	// down every dataset but ColorAlive's; a second book chosen sets its own up again, so its page is found on the
+	// phone and the cloud is not asked for it.
 	[Fact]
 	public void ASecondBookChosenFindsItsPageInItsOwnDataSet()
 	{
 		ScanBook();
 		CameraStandIn.ShowTarget("EnchantedForest_p1");
-		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 10));
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "Tracking" && Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 15));
+		ClickTierButton(Tier1 + "Sharing Button/Tier Button Share(Clone)");
+		Assert.True(Shows("ARMenuCard"));
+		Assert.Equal(EvmevanManagerState.Tracking, EvmevanManager.Instance.State);
 		CameraStandIn.HideAllTargets();
-		Assert.True(Shows("AR") && Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
+		Assert.True(Click("Top Menu(Clone)/Anchor/Standard Menu Button") && Shows("StandardMenu"));
 		Assert.True(Click("StandardMenu(Clone)/Books Button") && Shows("BookSelect"));
 		Assert.True(Click("BookSelect(Clone)/OceanFriends Button") && Shows("AR"));
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController == null, 5));
