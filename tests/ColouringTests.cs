@@ -77,7 +77,7 @@ public class ColouringTests : IDisposable
 		UICamera.Click(UnityEngine.Object.FindObjectsOfType<ExperienceButton>().First(b => b.name.Contains("Next")).gameObject);
 		Func<Material> material = () =>
 		{
-			GameObject body = GameObject.Find("Colouring Friend/Body");
+			GameObject body = GameObject.Find("Character ~ transition/Character");
 			return body != null ? body.GetComponent<Renderer>().materials[0] : null;
 		};
 		Assert.True(EngineLoop.RunUntil(() => material() != null && material().mainTexture != null, 10));

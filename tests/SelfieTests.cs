@@ -155,17 +155,20 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("TextureExtractionMode"));
 	}
 
+	// Page 1's character, coloured from the camera's image, is taken into selfie mode in its colours.
 	[Fact]
 	public void APageTakenIntoSelfieModeFlipsTheCameraAndLeavesToThePreviousMenu()
 	{
 		Start();
-		BringPageToLife("EnchantedForest_p2");
+		CameraSees(FoxColour);
+		BringPageToLife("EnchantedForest_p1");
 		// The swap button shows enabled once the character is there; the front camera no longer sees the page.
 		Func<GameObject> swap = () => GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button");
 		Click(() => swap().GetComponent<UIButton>().state == UIButtonColor.State.Normal ? swap() : null, "Camera Swap");
-		CameraStandIn.HideTarget("EnchantedForest_p2");
+		CameraStandIn.HideTarget("EnchantedForest_p1");
 		Assert.True(Shows("SelfieMode"));
 		GameObject character = Holder();
+		Assert.Equal(FoxColour, ((Texture2D)character.GetComponentInChildren<Renderer>().material.mainTexture).GetPixels32()[0]);
 		Assert.Equal(CameraDevice.CameraDirection.CAMERA_FRONT, CameraDevice.Instance.GetCameraDirection());
 		Assert.Equal(-1f, GameObject.Find("BackgroundPlane").transform.localScale.x);
 
@@ -184,7 +187,7 @@ public class SelfieTests : IDisposable
 		Assert.Equal("StandardMenu", UIManager.CurrentState);
 	}
 
-	// With no page found in time, the help picks page 2 of the Enchanted Forest and its outline; the capture
+	// With no page found in time, the help picks page 1 of the Enchanted Forest and its outline; the capture
 	// of the camera's image colours the page's character, shown in fail-safe mode.
 	[Fact]
 	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
@@ -197,7 +200,7 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("HelpSelectBook"));
 		Click("Help Select Book(Clone)/EnchantedForest Button");
 		Assert.True(Shows("HelpSelectPage"));
-		Click(() => UnityEngine.Object.FindObjectsOfType<HelpPageThumbnails>().Where(p => p.name == "EnchantedForest_p2").Select(p => p.gameObject).FirstOrDefault(), "page");
+		Click(() => UnityEngine.Object.FindObjectsOfType<HelpPageThumbnails>().Where(p => p.name == "EnchantedForest_p1").Select(p => p.gameObject).FirstOrDefault(), "page");
 		Assert.True(Shows("HelpTutorial"));
 		Click("Help Tutorial(Clone)/Next Button");
 		Assert.True(Shows("HelpAlignPicture"));
