@@ -6,6 +6,9 @@ using UnityEngine;
 /// </summary>
 public class SaveCharacterButton : MonoBehaviour, IHasOnClick
 {
+	// The page in view when the button was pressed, whose character the typed name saves.
+	Target target;
+
 	public string AnalyticsNameOfInputType
 	{
 		get { return AnalyticsMenuInputLogger.DEAFAULT_INPUT_TYPE_NAME; }
@@ -18,8 +21,33 @@ public class SaveCharacterButton : MonoBehaviour, IHasOnClick
 
 	private void OnClick()
 	{
-		Target target = EvmevanManager.Instance.CurrentTarget;
-		EvmevanManager.Instance.PromptManager.CreateInputPrompt(target.ExtractedTexture, Localization.Get("saveCharacterQuestion"), CancelCallBack, Localization.Get("saveButton"), characterName => target.SaveCharacter(characterName, target.ExtractedTexture), "");
+		if (UIManager.Transitioning)
+		{
+			return;
+		}
+
+		target = EvmevanManager.Instance.CurrentTarget;
+		EvmevanManager.Instance.PromptManager.CreateInputPrompt(
+			target.ExtractedTexture,
+			Localization.Get("saveCharacterQuestion"),
+			CancelCallBack,
+			Localization.Get("saveButton"),
+			InputCallback,
+			"");
+	}
+
+	/// <summary>
+	/// An empty name (or one of spaces only) saves nothing, as a cancel does.
+	/// </summary>
+	private void InputCallback(string characterName)
+	{
+		if (characterName.Trim().Length == 0)
+		{
+			CancelCallBack();
+			return;
+		}
+
+		target.SaveCharacter(characterName, target.ExtractedTexture);
 	}
 
 	private void CancelCallBack()

@@ -81,16 +81,22 @@ public class SelfieTests : IDisposable
 	{
 		CameraSees(FoxColour);
 		BringPageToLife("EnchantedForest_p2");
-		Click(() => EvmevanManager.Instance.CurrentTarget.ExtractedTexture != null ? GameObject.Find("Element Root/Texture Extraction(Clone)/Save Button") : null, "Save");
-		PromptController prompt = EvmevanManager.Instance.PromptManager.CurrentController;
-		Assert.Equal(Localization.Get("saveCharacterQuestion"), prompt.titleTextComp.text);
-		prompt.inputComp.value = "Fox";
-		Click(() => prompt.buttonComp1.gameObject, "Save Fox");
+		SaveAs("Fox");
 		Assert.Equal("Fox", EvmevanManager.Instance.Manifest.SavedCharacters.Single().CharacterName);
 		CameraStandIn.HideTarget("EnchantedForest_p2");
 		Assert.True(Shows("AR"));
 		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
 		Assert.True(Shows("StandardMenu"));
+	}
+
+	// The 4D view's Save button, then the name typed and saved in its prompt.
+	static void SaveAs(string name)
+	{
+		Click(() => EvmevanManager.Instance.CurrentTarget.ExtractedTexture != null ? GameObject.Find("Element Root/Texture Extraction(Clone)/Save Button") : null, "Save");
+		PromptController prompt = EvmevanManager.Instance.PromptManager.CurrentController;
+		Assert.Equal(Localization.Get("saveCharacterQuestion"), prompt.titleTextComp.text);
+		prompt.inputComp.value = name;
+		Click(() => prompt.buttonComp1.gameObject, "Save " + name);
 	}
 
 	// Fox played from My Stuff.
@@ -185,6 +191,16 @@ public class SelfieTests : IDisposable
 		EngineLoop.SendApplicationPause(false);
 		EngineLoop.RunFrames(30);
 		Assert.Equal("StandardMenu", UIManager.CurrentState);
+	}
+
+	// An empty name is taken as a cancel: nothing is saved.
+	[Fact]
+	public void ACharacterGivenNoNameIsNotSaved()
+	{
+		Start();
+		BringPageToLife("EnchantedForest_p1");
+		SaveAs("");
+		Assert.Empty(EvmevanManager.Instance.Manifest.SavedCharacters);
 	}
 
 	// With no page found in time, the help picks page 1 of the Enchanted Forest and its outline; the capture
