@@ -248,7 +248,10 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
         break;
 
       case AExperience.DeactivationReason.EndChapter:
-        SendAnalyticReport(StoppedReason.ReachedEnd, state);
+        if (sendAnalytics)
+        {
+          SendAnalyticReport(StoppedReason.ReachedEnd, state);
+        }
         break;
 
       case AExperience.DeactivationReason.Error:

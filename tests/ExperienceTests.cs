@@ -165,6 +165,8 @@ public class ExperienceTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => loop.GetState() == AVideoPlayerHelper.MediaState.PLAYING, 5f));
 		Assert.True(EngineLoop.RunUntil(() => Sent().Contains("\"exp_audio_loop\""), 15f), AppScene.Log.ToString());
 		Assert.True(EngineLoop.RunUntil(() => loop.GetState() == AVideoPlayerHelper.MediaState.PLAYING, 5f));
+		// The clip that redirected is reported once: at its end, not again as its chapter ends.
+		Assert.Single(Sent().Split(new[] { "\"event\": " }, StringSplitOptions.None), e => e.StartsWith("\"audio_played\"") && e.Contains("\"exp_audio_once\""));
 	}
 
 	// The image redirects to the chapter of the launch button, which opens its page on the device.
