@@ -81,16 +81,22 @@ public class SelfieTests : IDisposable
 	{
 		CameraSees(FoxColour);
 		BringPageToLife("EnchantedForest_p2");
-		Click(() => EvmevanManager.Instance.CurrentTarget.ExtractedTexture != null ? GameObject.Find("Element Root/Texture Extraction(Clone)/Save Button") : null, "Save");
-		PromptController prompt = EvmevanManager.Instance.PromptManager.CurrentController;
-		Assert.Equal(Localization.Get("saveCharacterQuestion"), prompt.titleTextComp.text);
-		prompt.inputComp.value = "Fox";
-		Click(() => prompt.buttonComp1.gameObject, "Save Fox");
+		SaveAs("Fox");
 		Assert.Equal("Fox", EvmevanManager.Instance.Manifest.SavedCharacters.Single().CharacterName);
 		CameraStandIn.HideTarget("EnchantedForest_p2");
 		Assert.True(Shows("AR"));
 		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
 		Assert.True(Shows("StandardMenu"));
+	}
+
+	// The 4D view's Save button, then the name typed and saved in its prompt.
+	static void SaveAs(string name)
+	{
+		Click(() => EvmevanManager.Instance.CurrentTarget.ExtractedTexture != null ? GameObject.Find("Element Root/Texture Extraction(Clone)/Save Button") : null, "Save");
+		PromptController prompt = EvmevanManager.Instance.PromptManager.CurrentController;
+		Assert.Equal(Localization.Get("saveCharacterQuestion"), prompt.titleTextComp.text);
+		prompt.inputComp.value = name;
+		Click(() => prompt.buttonComp1.gameObject, "Save " + name);
 	}
 
 	// Fox played from My Stuff.
@@ -155,17 +161,20 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("TextureExtractionMode"));
 	}
 
+	// Page 1's character, coloured from the camera's image, is taken into selfie mode in its colours.
 	[Fact]
 	public void APageTakenIntoSelfieModeFlipsTheCameraAndLeavesToThePreviousMenu()
 	{
 		Start();
-		BringPageToLife("EnchantedForest_p2");
+		CameraSees(FoxColour);
+		BringPageToLife("EnchantedForest_p1");
 		// The swap button shows enabled once the character is there; the front camera no longer sees the page.
 		Func<GameObject> swap = () => GameObject.Find("Element Root/Texture Extraction(Clone)/Camera Swap Button");
 		Click(() => swap().GetComponent<UIButton>().state == UIButtonColor.State.Normal ? swap() : null, "Camera Swap");
-		CameraStandIn.HideTarget("EnchantedForest_p2");
+		CameraStandIn.HideTarget("EnchantedForest_p1");
 		Assert.True(Shows("SelfieMode"));
 		GameObject character = Holder();
+		Assert.Equal(FoxColour, ((Texture2D)character.GetComponentInChildren<Renderer>().material.mainTexture).GetPixels32()[0]);
 		Assert.Equal(CameraDevice.CameraDirection.CAMERA_FRONT, CameraDevice.Instance.GetCameraDirection());
 		Assert.Equal(-1f, GameObject.Find("BackgroundPlane").transform.localScale.x);
 
@@ -184,7 +193,17 @@ public class SelfieTests : IDisposable
 		Assert.Equal("StandardMenu", UIManager.CurrentState);
 	}
 
-	// With no page found in time, the help picks page 2 of the Enchanted Forest and its outline; the capture
+	// An empty name is taken as a cancel: nothing is saved.
+	[Fact]
+	public void ACharacterGivenNoNameIsNotSaved()
+	{
+		Start();
+		BringPageToLife("EnchantedForest_p1");
+		SaveAs("");
+		Assert.Empty(EvmevanManager.Instance.Manifest.SavedCharacters);
+	}
+
+	// With no page found in time, the help picks page 1 of the Enchanted Forest and its outline; the capture
 	// of the camera's image colours the page's character, shown in fail-safe mode.
 	[Fact]
 	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
@@ -197,7 +216,7 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("HelpSelectBook"));
 		Click("Help Select Book(Clone)/EnchantedForest Button");
 		Assert.True(Shows("HelpSelectPage"));
-		Click(() => UnityEngine.Object.FindObjectsOfType<HelpPageThumbnails>().Where(p => p.name == "EnchantedForest_p2").Select(p => p.gameObject).FirstOrDefault(), "page");
+		Click(() => UnityEngine.Object.FindObjectsOfType<HelpPageThumbnails>().Where(p => p.name == "EnchantedForest_p1").Select(p => p.gameObject).FirstOrDefault(), "page");
 		Assert.True(Shows("HelpTutorial"));
 		Click("Help Tutorial(Clone)/Next Button");
 		Assert.True(Shows("HelpAlignPicture"));
