@@ -243,8 +243,8 @@ public class FileCacheManager : IFileCacheManager
                 }
                 else
                 {
-                    // The handler runs later, after cacheLock has been released, yet it removes
-                    // entries and reads the dictionary without the lock.
+                    // The handler runs later on a worker thread, after cacheLock has been released,
+                    // so it takes the lock again to remove the entry and reserve a new path.
                     getHeaders(localUrl,
                                delegate(CaseInsensitiveOrdinalDictionary<string> headers)
                                {
@@ -273,9 +273,12 @@ public class FileCacheManager : IFileCacheManager
                                        }
 
                                        Log("File Cache Manager: File in Cache, In Cache, Not Up to Date: " + localUrl);
-                                       RemoveFile(localUrl, data, true);
+                                       lock (cacheLock)
+                                       {
+                                           RemoveFile(localUrl, data, true);
+                                       }
 
-                                       localCallback(false, GenerateLocalPath(localUrl));
+                                       localCallback(false, GetSafeLocalFileLocation(localUrl));
                                    }
                                    else
                                    {

@@ -116,6 +116,28 @@ public class IOTests
 		}
 	}
 
+	// Files cached by a start and changed on the backend since: the next start checks them at once (their headers
+	// answer on worker threads) and fetches each anew.
+	[Fact]
+	public void CachedFilesOutOfDateAtOneStartAreAllFetchedAnew()
+	{
+		using (var backend = new Backend())
+		{
+			Boot(backend, false);
+			string persistent = Application.persistentDataPath, cache = Application.temporaryCachePath;
+			AppScene.End();
+
+			string[] changed = { "localization/1", "cards/mobile_app/1", "content/targets/EnchantedForest_p1.json", "content/targets/EnchantedForest_p2.json", "content/targets/OceanFriends_p1.json", "content/targets/ColorAlive_p1.json" };
+			foreach (string file in changed)
+				File.SetLastWriteTimeUtc(Path.Combine(backend.Data, file.EndsWith(".json") ? file : file + ".json"), DateTime.UtcNow.AddMinutes(1));
+			// A start before this one has cleared the cache for the configuration's index.
+			Boot(backend, false, () => { Application.persistentDataPath = persistent; Application.temporaryCachePath = cache; PlayerPrefs.SetInt("ClearCacheIndex", 1); });
+			Assert.True(EngineLoop.RunUntil(() => changed.All(file => backend.Count("GET /" + file) == 2), 10f));
+			Assert.Equal(1, backend.Count("GET /configuration/1"));
+			AppScene.End();
+		}
+	}
+
 	[Fact]
 	public void ConnectivityFallsAfterTheConfiguredFailedPingsAndComesBack()
 	{
