@@ -180,11 +180,14 @@ public class ConnectivityProvider : IDisposable
 				return;
 			}
 
-			if (pingTestProcess == null) {
-				// Pre-increment gives this run a new generation, so any older run quits.
-				pingTestProcess = RunPingTest (++currentPingTest);
-				Loom.Current.StartCoroutine (pingTestProcess);
+			// A run still held here is replaced: a stop whose TryStopPingTest was skipped (a start
+			// came in the same frame) leaves its ended run behind.
+			if (pingTestProcess != null) {
+				Loom.Current.StopCoroutine (pingTestProcess);
 			}
+			// Pre-increment gives this run a new generation, so any older run quits.
+			pingTestProcess = RunPingTest (++currentPingTest);
+			Loom.Current.StartCoroutine (pingTestProcess);
 		}
 	}
 

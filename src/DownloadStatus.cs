@@ -178,14 +178,20 @@ public class DownloadStatus : IDisposable
     {
         lock (downloadValues)
         {
+            // A report that comes after its download was removed (a late progress or header
+            // report) counts no bytes and restarts no sampling.
+            if (!downloadValues.ContainsKey(url))
+            {
+                Utilities.Log.Error(string.Format("DownloadStatus: DownloadUpdated: Does not contain key for url \"{0}\"", url));
+                return;
+            }
+
             // The caller passes the previous values so only the new bytes since the last update
             // count toward the current sample.
             long downloadedBytesThisUpdate = bytesReceived - lastBytesRecieved;
 
             lock (sampleRateLock)
             {
-                // Bytes are counted even when the url is unknown, because this happens before the
-                // key check below.
                 bytesDownloadedThisSample += downloadedBytesThisUpdate;
 
                 if (sampleTimer != null)
@@ -198,12 +204,6 @@ public class DownloadStatus : IDisposable
                         sampleTimer.Enabled = true;
                     }
                 }
-            }
-
-            if (!downloadValues.ContainsKey(url))
-            {
-                Utilities.Log.Error(string.Format("DownloadStatus: DownloadUpdated: Does not contain key for url \"{0}\"", url));
-                return;
             }
 
             downloadValues[url].totalBytesToReceive = bytesTotal;

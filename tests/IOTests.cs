@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -138,24 +139,71 @@ public class IOTests
 		}
 	}
 
-	[Fact]
-	public void ConnectivityFallsAfterTheConfiguredFailedPingsAndComesBack()
+	// The app at full connectivity from its pings.
+	static void BootConnected()
 	{
 		Boot(null);
-		Func<ConnectivityStatus, bool> reaches = status => EngineLoop.RunUntil(() => IOManager.GetConnectivityStatus() == status, 10f, 0.5f);
-		Assert.True(reaches(ConnectivityStatus.FullConnectivity));
+		Assert.True(Reaches(ConnectivityStatus.FullConnectivity));
+	}
+
+	static bool Reaches(ConnectivityStatus status)
+	{
+		return EngineLoop.RunUntil(() => IOManager.GetConnectivityStatus() == status, 10f, 0.5f);
+	}
+
+	// True when connectivity falls while the pings fail.
+	static bool FallsWithoutPings()
+	{
 		try
 		{
 			// An address the stand-in cannot parse: its echo fails at once, and nothing leaves this machine.
 			Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", "no-address");
-			Assert.True(reaches(ConnectivityStatus.NoConnectivity));
-			Assert.Contains("The ping test has failed 3 times", AppScene.Log.ToString());
+			return Reaches(ConnectivityStatus.NoConnectivity);
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", null);
 		}
-		Assert.True(reaches(ConnectivityStatus.FullConnectivity));
+	}
+
+	// A download's total from its headers can come after the download ended: it starts no rate sampling, whose zero
+	// rate would turn connectivity off.
+	[Fact]
+	public void AProgressReportAfterItsDownloadEndedLeavesConnectivityFull()
+	{
+		BootConnected();
+		using (var status = new DownloadStatus())
+		{
+			status.DownloadAdded("late");
+			status.DownloadRemoved("late");
+			status.DownloadUpdated("late", 0, 100, 0, 0);
+			Assert.False(EngineLoop.RunUntil(() => IOManager.GetConnectivityStatus() != ConnectivityStatus.FullConnectivity, 2f));
+			AppScene.End();
+		}
+	}
+
+	// A download's rate report stops the pings from a timer thread, to be ended in the next frame; the downloads
+	// ending before that frame start them again at once, and the pings go on to see connectivity fall.
+	[Fact]
+	public void PingsGoOnWhenADownloadRateStopsThemAndTheDownloadsEndInTheSameFrame()
+	{
+		BootConnected();
+		var status = new DownloadStatus();
+		status.DownloadAdded("rate");
+		status.DownloadUpdated("rate", 100, 100, 0, 0);
+		Assert.True(SpinWait.SpinUntil(() => status.DownloadRateInBytes > 0, 5000));
+		status.DownloadRemoved("rate");
+		Assert.True(FallsWithoutPings());
+		AppScene.End();
+	}
+
+	[Fact]
+	public void ConnectivityFallsAfterTheConfiguredFailedPingsAndComesBack()
+	{
+		BootConnected();
+		Assert.True(FallsWithoutPings());
+		Assert.Contains("The ping test has failed 3 times", AppScene.Log.ToString());
+		Assert.True(Reaches(ConnectivityStatus.FullConnectivity));
 		AppScene.End();
 	}
 }
