@@ -29,7 +29,7 @@ public static class AppScene
 	static readonly TextWriter console = Console.Out;
 
 	// The app's statics that a new process starts afresh; add a type whose statics break the next run.
-	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem), typeof(ViewElementLoadingStatus), typeof(View), typeof(InputController), typeof(UI.AppMenu.CancelButton), typeof(Targets.TargetManager), typeof(Unibiller), typeof(PurchasableManager), typeof(ARManager), typeof(UI.AppMenu.ArMenu.TierButtonFlashlight), typeof(ReviewManager), typeof(UI.AppMenu.ArMenu.ScreenShotTool) };
+	static readonly Type[] restarted = { typeof(ApplicationManager), typeof(UIManager), typeof(ConfigurationManager), typeof(ErrorSystem), typeof(ViewElementLoadingStatus), typeof(View), typeof(InputController), typeof(UI.AppMenu.CancelButton), typeof(Targets.TargetManager), typeof(Unibiller), typeof(PurchasableManager), typeof(ARManager), typeof(UI.AppMenu.ArMenu.TierButtonFlashlight), typeof(ReviewManager), typeof(UI.AppMenu.ArMenu.ScreenShotTool), typeof(UI.AppMenu.ImageReview.ButtonRetake) };
 
 	static string FindRepo()
 	{

@@ -102,6 +102,8 @@ public class CardTests
 				Boot();
 				Assert.True(EngineLoop.RunUntil(() => AppScene.Log.ToString().Contains("Card Manager: Cards Returned"), 10f));
 				Assert.Empty(CardManager.discover.cards);
+				// The start's downloads may have reported connectivity by their rate; it comes back once it has gone.
+				Assert.True(EngineLoop.RunUntil(() => IOManager.GetConnectivityStatus() == ConnectivityStatus.NoConnectivity, 10f));
 
 				File.Move(stream + ".off", stream);
 				Environment.SetEnvironmentVariable("STANDIN_PING_ADDRESS", null);
