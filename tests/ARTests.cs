@@ -215,6 +215,20 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));
 	}
 
+	// The photo review drops the book's dataset; its page, held up the whole time, is found again in the dataset
+	// back in AR, and the cloud is not asked for it.
+	[Fact]
+	public void APageHeldUpThroughThePhotoReviewIsNotAskedOfTheCloud()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "Tracking" && Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 15));
+		ClickTierButton(Tier1 + "Photo Button/Tier Button Photo(Clone)");
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto" && Click("Review Cancel(Clone)/Anchor/Button"), 10));
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "Tracking" && Shown("Forest Friend"), 10));
+		Assert.Equal(0, backend.Count("GET /target/vws_target/EnchantedForest_p1/android?mobile_app_id=1"));
+	}
+
 	// A configuration changed on the backend rebuilds the managers on resume; the book picked again is scanned
 	// by the new scanners alone.
 	[Fact]

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using UnityEngine;
 
 namespace Vuforia
@@ -34,9 +35,9 @@ namespace Vuforia
 			Camera.renderSource = camera => CameraDevice.Instance.IsStarted ? CameraImage : null;
 		}
 
-		// Puts a target in front of the camera. A dataset target becomes tracked on the next frame; any other name
-		// is offered to a running cloud finder, which reports it with uniqueTargetId (the name if null), metaData
-		// and size (1 x 1 if null).
+		// Puts a target in front of the camera. A loaded dataset's target becomes tracked on the next frame; a name
+		// that no dataset holds is offered to a running cloud finder, which reports it with uniqueTargetId (the name
+		// if null), metaData and size (1 x 1 if null).
 		public static void ShowTarget(string name, string uniqueTargetId = null, string metaData = null, Vector2? size = null)
 		{
 			shown[name] = new ShownTarget { uniqueTargetId = uniqueTargetId ?? name, metaData = metaData, size = size ?? new Vector2(1f, 1f) };
@@ -93,7 +94,8 @@ namespace Vuforia
 			}
 		}
 
-		// Shown names that no loaded dataset holds: what the cloud finder can recognise.
+		// Shown names that no dataset holds, loaded or not (a loaded one, or any dataset XML under the app's
+		// StreamingAssets/QCAR): what the cloud finder can recognise.
 		internal static IEnumerable<TargetFinder.TargetSearchResult> CloudCandidates()
 		{
 			if (!Tracking)
@@ -102,6 +104,13 @@ namespace Vuforia
 			}
 			ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
 			HashSet<string> local = new HashSet<string>(tracker.GetDataSets().SelectMany(d => d.GetTrackables()).Select(t => t.Name));
+			string qcar = Application.streamingAssetsPath + "/QCAR";
+			foreach (string file in Directory.Exists(qcar) ? Directory.GetFiles(qcar, "*.xml", SearchOption.AllDirectories) : new string[0])
+			{
+				XmlDocument xml = new XmlDocument();
+				xml.Load(file);
+				local.UnionWith(xml.SelectNodes("/QCARConfig/Tracking/ImageTarget").Cast<XmlElement>().Select(e => e.GetAttribute("name")));
+			}
 			return shown.Where(s => !local.Contains(s.Key)).Select(s => new TargetFinder.TargetSearchResult
 			{
 				TargetName = s.Key,

@@ -1,6 +1,7 @@
 // Stand-in for Vuforia 4 (QCAR): cloud recognition. While a CloudRecoBehaviour is enabled and its finder runs,
-// each frame the finder reports, once, every name the host shows that no loaded dataset holds (CameraStandIn),
-// to the registered ICloudRecoEventHandlers. No cloud service is contacted; the keys are only required to be set.
+// each frame the finder reports, once, every name the host shows that no dataset of the app holds, loaded or not
+// (in no dataset XML under StreamingAssets/QCAR; CameraStandIn), to the registered ICloudRecoEventHandlers. No cloud
+// service is contacted; the keys are only required to be set.
 // Written from the callers in src/; see README.
 using System.Collections.Generic;
 using System.Linq;
