@@ -215,6 +215,24 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));
 	}
 
+	// A card button in Tier2 opens its card under its title; the card's Back, with the pages still in view, returns
+	// to their Tracking view.
+	[Fact]
+	public void ATier2CardOpensWithItsTitleAndItsBackReturnsToTracking()
+	{
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		CameraStandIn.ShowTarget("EnchantedForest_p2");
+		Assert.True(EngineLoop.RunUntil(() => UI.Cards.CardManager.experiences.cards.Count == 2 && UIManager.CurrentState == "Tracking" && Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 15));
+		ClickTierButton(Tier1 + "Sharing Button/Tier Button Share(Clone)");
+		ClickTierButton(Menu + "Tier2/Tier2(Clone)/Tier/Meet the Second Friend/Meet the Second Friend");
+		Assert.True(Shows("ARMenuCard"));
+		Assert.Equal("Meet the Second Friend", GameObject.Find("Element Root/" + Menu + "Card/Card(Clone)/Title").GetComponent<UILabel>().text);
+
+		Assert.True(Click(Menu + "Card/Card(Clone)/Back Button") && Shows("Tracking"));
+		Assert.Equal(EvmevanManagerState.Tracking, EvmevanManager.Instance.State);
+	}
+
 	// A configuration changed on the backend rebuilds the managers on resume; the book picked again is scanned
 	// by the new scanners alone.
 	[Fact]

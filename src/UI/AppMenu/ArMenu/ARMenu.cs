@@ -90,7 +90,7 @@ namespace UI.AppMenu.ArMenu
                 }
                 else if (oldState == ARMenuState.Card && currentState != ARMenuState.Closed)
                 {
-                    UIManager.ChangeMenuState("AR");
+                    UIManager.ChangeMenuState(Targets.TargetManager.AllActiveTargetTransforms().Count > 0 ? "Tracking" : "AR");
                 }
 
                 // Every state's branch is set, so states above the current one get empty arrays
@@ -99,6 +99,9 @@ namespace UI.AppMenu.ArMenu
                 {
                     SetBranchElements(type.ToString(), GetMenuElementsForState(type));
                 }
+
+                if (currentState == ARMenuState.Card)
+                    GameObjectExtensions.GetComponentInChildren<UILabel>(GetBranchTransform("Card").gameObject, true).text = card.Title;
             }
         }
 

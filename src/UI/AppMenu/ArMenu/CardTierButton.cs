@@ -50,5 +50,10 @@ namespace UI.AppMenu.ArMenu
                 return uiLabel;
             }
         }
+
+        private void OnClick()
+        {
+            NGUITools.FindInParents<ARMenu>(transform).ShowCard(Card);
+        }
     }
 }
