@@ -20,6 +20,9 @@ namespace Vuforia
 
 		static readonly Dictionary<string, ShownTarget> shown = new Dictionary<string, ShownTarget>();
 
+		// The target names of every dataset XML under the app's StreamingAssets/QCAR, read once after a reset.
+		static HashSet<string> appTargets;
+
 		// The camera image the host gave, or null.
 		public static Texture2D CameraImage { get; private set; }
 
@@ -78,6 +81,7 @@ namespace Vuforia
 		{
 			shown.Clear();
 			CameraImage = null;
+			appTargets = null;
 		}
 
 		internal static bool IsShown(string name)
@@ -104,13 +108,18 @@ namespace Vuforia
 			}
 			ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
 			HashSet<string> local = new HashSet<string>(tracker.GetDataSets().SelectMany(d => d.GetTrackables()).Select(t => t.Name));
-			string qcar = Application.streamingAssetsPath + "/QCAR";
-			foreach (string file in Directory.Exists(qcar) ? Directory.GetFiles(qcar, "*.xml", SearchOption.AllDirectories) : new string[0])
+			if (appTargets == null)
 			{
-				XmlDocument xml = new XmlDocument();
-				xml.Load(file);
-				local.UnionWith(xml.SelectNodes("/QCARConfig/Tracking/ImageTarget").Cast<XmlElement>().Select(e => e.GetAttribute("name")));
+				appTargets = new HashSet<string>();
+				string qcar = Application.streamingAssetsPath + "/QCAR";
+				foreach (string file in Directory.Exists(qcar) ? Directory.GetFiles(qcar, "*.xml", SearchOption.AllDirectories) : new string[0])
+				{
+					XmlDocument xml = new XmlDocument();
+					xml.Load(file);
+					appTargets.UnionWith(xml.SelectNodes("/QCARConfig/Tracking/ImageTarget").Cast<XmlElement>().Select(e => e.GetAttribute("name")));
+				}
 			}
+			local.UnionWith(appTargets);
 			return shown.Where(s => !local.Contains(s.Key)).Select(s => new TargetFinder.TargetSearchResult
 			{
 				TargetName = s.Key,
