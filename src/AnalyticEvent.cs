@@ -22,8 +22,7 @@ public class AnalyticEvent
 
 	public void AddData(Dictionary<string, object> newData)
 	{
-		// Union compares whole key/value pairs, so a key repeated with a different value makes
-		// ToDictionary throw.
-		data = data.Union(newData).ToDictionary(k => k.Key, v => v.Value);
+		// A key already present takes the new value.
+		data = data.Where(k => !newData.ContainsKey(k.Key)).Union(newData).ToDictionary(k => k.Key, v => v.Value);
 	}
 }

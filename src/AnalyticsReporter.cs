@@ -368,7 +368,7 @@ IAnalyticsTarget, IAnalyticsVideo
 	/// <summary>
 	/// Runs on a worker thread. Waits until an IP is acquired and, when location is enabled, until
 	/// coordinates are acquired or have failed; a disabled or failed location never blocks. The
-	/// wait ends early if force is set or quitting becomes true.
+	/// wait ends early if force is set, a flush is forced or quitting becomes true.
 	/// </summary>
 	private void CompleteEvents(bool force = false)
 	{
@@ -377,8 +377,8 @@ IAnalyticsTarget, IAnalyticsVideo
 		
 		
 		// Polls every 100 ms with fresh results, so a getter that never reports an acquired IP
-		// keeps this thread looping until quitting is set.
-		while (force == false && 
+		// keeps this thread looping until a flush is forced or quitting is set.
+		while (force == false && flushAfterDrain == false && 
 			(ipResult.acquired == false || 
 			 (coordinateResult.enabled == true && coordinateResult.failed == false && coordinateResult.acquired == false))
 			&& quitting == false)

@@ -198,6 +198,39 @@ public class AnalyticsTests : IDisposable
 			Errors(SentAtPause()));
 	}
 
+	// With no IP yet, a session that ends forces a flush: the events waiting for the IP are passed on, then flushed.
+	[Fact]
+	public void AFlushForcedBeforeTheIPIsKnownPassesOnTheWaitingEventsFirst()
+	{
+		Boot(Up().Port);
+		IPResult ip = new IPResult();
+		List<string> passed = new List<string>();
+		var flushed = new System.Threading.ManualResetEvent(false);
+		AnalyticsReporter reporter = new AnalyticsReporter(e => { lock (passed) passed.Add(e.name); }, () => { lock (passed) passed.Add("flush"); flushed.Set(); },
+			"outside", "share", "target", () => new CoordinateResult(), () => ip);
+		try
+		{
+			reporter.LogSessionStarted();
+			reporter.LogSessionEnded();
+			Assert.True(flushed.WaitOne(3000));
+			lock (passed)
+				Assert.Equal(new[] { "session_started", "session_ended", "flush" }, passed);
+		}
+		finally
+		{
+			ip.acquired = true;
+		}
+	}
+
+	// Custom parameters of an event may repeat one of its fields, with another value.
+	[Fact]
+	public void AddedDataReplacesTheValueOfAFieldTheEventHas()
+	{
+		AnalyticEvent added = new AnalyticEvent("e", new Dictionary<string, object> { { "a", 1 }, { "b", 2 } }, AnalyticInterface.ExperienceAnalytics);
+		added.AddData(new Dictionary<string, object> { { "b", 3 } });
+		Assert.Equal(new object[] { 1, 3 }, new[] { "a", "b" }.Select(k => added.data[k]));
+	}
+
 	[Fact]
 	public void AnEventQueuedWhileTheBackendIsDownIsSentByTheNextFlushOnceItIsBack()
 	{

@@ -35,7 +35,13 @@ namespace Analytics4D
 
 		public void Compare(float deltaTime)
 		{
-			// Both spans run from the last send.
+			// The thread of the last threshold check has set previous and lastTime before they are
+			// read here. Both spans run from the last send.
+			if (analyticsThread != null)
+			{
+				analyticsThread.Join();
+			}
+
 			var currentTime = DateTime.UtcNow;
 			var passedTimespan = currentTime.Subtract(lastTime);
 
@@ -58,7 +64,7 @@ namespace Analytics4D
 				// report callback can run off Unity's main thread. The baseline is the last sample
 				// sent, read here before the thread starts.
 				var baseline = previous;
-				var analyticsThread = new Thread(() => 
+				analyticsThread = new Thread(() => 
 				{
 					if (SurpassedThreshold(baseline, current))
 					{
@@ -103,6 +109,8 @@ namespace Analytics4D
 		private readonly DateTime startTime;
 		[JsonIgnore]
 		private DateTime lastTime;
+		[JsonIgnore]
+		private Thread analyticsThread;
 
 		public TimeSpan timespan;
 		public TimeSpan minTimespan;
