@@ -327,8 +327,8 @@ public class EvmevanData : ManagerDataBase
 
         //Start non-collections.
         if (targetTimeOut != that.targetTimeOut ||
-            !contentManagerSettings.Equals(that.contentManagerSettings) ||
-            !extractionSettings.Equals(that.extractionSettings))
+            !Equals(contentManagerSettings, that.contentManagerSettings) ||
+            !Equals(extractionSettings, that.extractionSettings))
         {
             return false;
         }

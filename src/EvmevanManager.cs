@@ -558,6 +558,9 @@ public class EvmevanManager : ConfigurationBase
 	{
 		if (userManifest.ManifestVersionCode != manifest.ManifestVersionCode) 
 		{
+			// The merge starts a frame later, once Initialize has applied the configuration's colour
+			// overrides to the bundled crayons whose colours it copies.
+			yield return new WaitForEndOfFrame ();
 			yield return StartCoroutine(userManifest.UpdateMagicEffects (manifest.MagicCrayons));
 			yield return StartCoroutine(userManifest.UpdateBookDataList (manifest.BookDataList));
 			yield return StartCoroutine(userManifest.UpdatePurchablesDataList (manifest.PurchasableDataList));

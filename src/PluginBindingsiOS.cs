@@ -546,9 +546,9 @@ public class PluginBindingsiOS : NativePluginBindingsBase,
         _galdarixShowSharePanelForURL(shareURL, shareMessage, subject, mediaURL, IOManager.GetLocalPath(mediaURL), viewId);
     }
 
-    public void ShowSharePanelForImage(string imagePath, string mediaURL, string shareMessage, string subject, ShareType shareMethods, int viewId)
+    public void ShowSharePanelForImage(string imagePath, string shareMessage, string subject, string mediaURL, ShareType shareMethods, int viewId)
     {
-        _galdarixShowSharePanelForImage(imagePath, mediaURL, shareMessage, subject, viewId);
+        _galdarixShowSharePanelForImage(imagePath, shareMessage, subject, mediaURL, viewId);
     }
 
     public void ShowSharePanelForURLAndImage(string shareURL, string imagePath, string shareMessage, string subject, ShareType shareMethods, int viewId)

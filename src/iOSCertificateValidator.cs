@@ -94,13 +94,17 @@ public class iOSCertificateValidator : ICertificateValidation
 
 		string targetPattern = null;
 		
-        //See if we've already evaluated this CA certificate for the requested host
-        if (Accepted.TryGetValue(certificate.GetCertHashString(), out targetPattern) &&
-			Regex.IsMatch(request.RequestUri.Host, Regex.Escape(targetPattern).Replace("\\*\\.", "[^.]*\\.?").Replace("\\?", "."))) {
-			Log.Debug(string.Format("(iOSCertificateValidator accepting '{0}' as match for '{1}' based on previous result)",
-				request.RequestUri.Host, targetPattern));
-			return true;
-		}
+        //See if we've already evaluated this CA certificate for the requested host; the cache is
+        //read under its lock, because another validation may be adding to it.
+        lock (Accepted)
+        {
+			if (Accepted.TryGetValue(certificate.GetCertHashString(), out targetPattern) &&
+				Regex.IsMatch(request.RequestUri.Host, "^" + Regex.Escape(targetPattern).Replace("\\*\\.", "[^.]*\\.?").Replace("\\?", ".") + "$")) {
+				Log.Debug(string.Format("(iOSCertificateValidator accepting '{0}' as match for '{1}' based on previous result)",
+					request.RequestUri.Host, targetPattern));
+				return true;
+			}
+        }
 		
         //...and mark there can't be two certificate validation calls running at the same time.
         //Doing so could lead to incorrect validation or crashes.
@@ -113,7 +117,7 @@ public class iOSCertificateValidator : ICertificateValidation
 		// Another thread may have cached this certificate while this one was waiting, so the check
 		// is repeated while holding the lock.
 		if (Accepted.TryGetValue(certificate.GetCertHashString(), out targetPattern) &&
-		Regex.IsMatch(request.RequestUri.Host, Regex.Escape(targetPattern).Replace("\\*\\.", "[^.]*\\.?").Replace("\\?", ".")))
+		Regex.IsMatch(request.RequestUri.Host, "^" + Regex.Escape(targetPattern).Replace("\\*\\.", "[^.]*\\.?").Replace("\\?", ".") + "$"))
 		{
 			Log.Debug(string.Format("(iOSCertificateValidator (synchronized) accepting '{0}' as match for '{1}' based on previous result)",
 				request.RequestUri.Host, targetPattern));
@@ -156,7 +160,10 @@ public class iOSCertificateValidator : ICertificateValidation
 				Log.Debug(string.Format("Adding {0} as hostname for hash '{1}'", commonName, certificate.GetCertHashString()));
 				// Add throws if the hash is already cached. That exception is caught below, and
 				// the connection is still accepted.
-				Accepted.Add(certificate.GetCertHashString(), commonName);
+				lock (Accepted)
+				{
+					Accepted.Add(certificate.GetCertHashString(), commonName);
+				}
 			}
 			catch (Exception e)
 			{

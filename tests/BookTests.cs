@@ -342,15 +342,17 @@ public class BookTests : IDisposable
 		Assert.True(EvmevanManager.Instance.Manifest.PurchasableDataList.Single(p => p.bookID == "OceanFriends").isPurchased);
 	}
 
-	// A plain manifest of an older version keeps the user's data, gains the stock's new books and paths,
-	// and is saved encrypted.
+	// A plain manifest of an older version keeps the user's data, gains the stock's new books and paths and the
+	// configuration's crayon colours, and is saved encrypted.
 	[Fact]
 	public void APlainOlderManifestIsReadAndMergedWithTheStock()
 	{
+		string configuration = Path.Combine(backend.Data, "configuration", "1.json");
+		File.WriteAllText(configuration, File.ReadAllText(configuration).Replace("\"loadColors\": {}", "\"loadColors\": {\"RainbowCrayon\": [{\"r\": 1, \"g\": 2, \"b\": 3, \"a\": 255}]}"));
 		Start(before: () =>
 		{
 			Directory.CreateDirectory(Saved(""));
-			File.WriteAllText(Saved("manifest.json"), "{\"manifestVersionCode\": 0, \"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\"}]," +
+			File.WriteAllText(Saved("manifest.json"), "{\"manifestVersionCode\": 0, \"magicCrayons\": [{\"itemID\": \"RainbowCrayon\", \"isUnlocked\": true}], \"savedCharacters\": [{\"characterName\": \"Fox\", \"bookID\": \"EnchantedForest\", \"targetID\": \"EnchantedForest_p1\"}]," +
 				"\"bookDataList\": [{\"bookID\": \"EnchantedForest\", \"evmevanItemIDs\": [{\"itemID\": \"EnchantedForest_p1\", \"isUnlocked\": true, \"cpiFilePath\": \"old\"}]}]}");
 		});
 		Assert.True(EngineLoop.RunUntil(() => AppScene.Log.ToString().Contains("Finished Updating Manifest"), 5f));
@@ -360,6 +362,7 @@ public class BookTests : IDisposable
 		Assert.Equal("Fox", manifest.SavedCharacters.Single().CharacterName);
 		Assert.Equal(new[] { "EnchantedForest", "ColorAlive", "OceanFriends" }, manifest.BookDataList.Select(b => b.bookID));
 		Assert.Equal("#ContentBase/books/EnchantedForest_p1.png", Page("EnchantedForest", "EnchantedForest_p1").cpiFilePath);
+		Assert.Equal(new[] { new Color32(1, 2, 3, 255) }, manifest.MagicCrayons.Single(c => c.ItemID == "RainbowCrayon").colorRecoColors);
 		Assert.DoesNotContain("Fox", File.ReadAllText(Saved("manifest.json")));
 	}
 }

@@ -37,6 +37,10 @@ public class FirstFilesTests
 		Assert.Equal(holder.region, read.region);
 		Assert.Equal(holder.pose, read.pose);
 		Assert.Equal("kept", read.after);
+
+		// An all-zero matrix goes as JSON null, and the fields after it still read.
+		Holder zero = JsonConvert.DeserializeObject<Holder>(JsonConvert.SerializeObject(new Holder { after = "kept" }, settings), settings);
+		Assert.Equal("kept", zero.after);
 	}
 
 	[Fact]

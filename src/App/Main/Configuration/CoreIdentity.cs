@@ -16,7 +16,7 @@ namespace App.Main.Configuration
 
 		// configuration
 		public const int CONFIGURATION_DOWNLOAD_TIMEOUT = 5000;
-		public static string TRUSTED_CERTS_URL = "http://data.example/apps/sample/certs/Trusted.pem";
+		public static string TRUSTED_CERTS_URL = "https://data.example/apps/sample/certs/Trusted.pem";
 
 		// license validation
 		public const int VALIDATION_MUTEX_TIMEOUT = 60000;
