@@ -148,6 +148,12 @@ public class ContentManager
                     }
                 }
             }
+            // An empty file reads as no manifest and is replaced, as an unreadable one is.
+            if (CM == null)
+            {
+                CM = EvmevanManager.Instance.Manifest;
+                SaveManifest(CM);
+            }
             Debug.Log("Found Manifest: " + CM.ToString());
             return CM;
         }

@@ -233,9 +233,9 @@ public class DownloadStatus : IDisposable
 
         lock (sampleRateLock)
         {
-            // An Elapsed callback can still fire after the timer was disabled; this skips it so no
-            // stale sample is added.
-            if (sampleTimer.Enabled == false) return;
+            // An Elapsed callback can still fire after the timer was disabled or disposed; this
+            // skips it so no stale sample is added.
+            if (sampleTimer == null || sampleTimer.Enabled == false) return;
 
             currentDownloadSampleBytes = bytesDownloadedThisSample;
             bytesDownloadedThisSample = 0L;

@@ -184,14 +184,16 @@ public class FileCacheManager : IFileCacheManager
     /// <returns>Check if file exists in cache.</returns>
     public bool CheckCache(string url)
     {
-        // Reads the dictionary without cacheLock, so it can race with writers on other threads.
-        if (cache.ContainsKey(url))
+        lock (cacheLock)
         {
-            CacheData data = cache[url];
-
-            if (File.Exists(data.localPath))
+            if (cache.ContainsKey(url))
             {
-                return true;
+                CacheData data = cache[url];
+
+                if (File.Exists(data.localPath))
+                {
+                    return true;
+                }
             }
         }
 

@@ -503,8 +503,8 @@ public class IOManager : MonoBehaviour
 		}
 		
 		// The +1 also strips the separator after the streaming assets root. For example, root
-		// "/sa" and path "/sa/a/b.txt" give "a/b.txt".
-		string root = streamingAssetPath.Remove(0, Utilities.DeviceData.StreamingAssetsPath.Length + 1);
+		// "/sa" and path "/sa/a/b.txt" give "a/b.txt"; the root itself gives an empty path.
+		string root = streamingAssetPath.Length > Utilities.DeviceData.StreamingAssetsPath.Length ? streamingAssetPath.Remove(0, Utilities.DeviceData.StreamingAssetsPath.Length + 1) : String.Empty;
 		
 		if(String.IsNullOrEmpty(root))
 		{
@@ -520,8 +520,7 @@ public class IOManager : MonoBehaviour
 			yield break;
 		}
 		
-		// The relative path is kept under the temporary cache path, but its subdirectories are not
-		// created here, so WriteAllBytes fails if they don't already exist.
+		// The relative path is kept under the temporary cache path, subdirectories included.
 		string persistentPath = Path.Combine(Application.temporaryCachePath, root);
 		
 		bool persistentFileExists = File.Exists(persistentPath);
@@ -541,6 +540,7 @@ public class IOManager : MonoBehaviour
 				yield break;
 			}
 			
+			Directory.CreateDirectory(Path.GetDirectoryName(persistentPath));
 			File.WriteAllBytes(persistentPath, readWWW.bytes);
 		}
 		

@@ -118,7 +118,8 @@ public class PreDownloadAssetGroupData
     public override bool Equals(object obj)
     {
         PreDownloadAssetGroupData otherData = obj as PreDownloadAssetGroupData;
-        return (otherData != null) && (otherData.GetHashCode() == this.GetHashCode());
+        return (otherData != null) && (otherData.SubFolder == this.SubFolder)
+            && new HashSet<string>(otherData.AssetPaths ?? Enumerable.Empty<string>()).SetEquals(this.AssetPaths ?? Enumerable.Empty<string>());
     }
 
     /// <summary>

@@ -342,6 +342,20 @@ public class BookTests : IDisposable
 		Assert.True(EvmevanManager.Instance.Manifest.PurchasableDataList.Single(p => p.bookID == "OceanFriends").isPurchased);
 	}
 
+	// An empty saved manifest is replaced by the stock, saved encrypted.
+	[Fact]
+	public void AnEmptySavedManifestIsReplacedByTheStock()
+	{
+		Start(before: () =>
+		{
+			Directory.CreateDirectory(Saved(""));
+			File.WriteAllText(Saved("manifest.json"), "");
+		});
+		Assert.True(EngineLoop.RunUntil(() => AppScene.Log.ToString().Contains("Manifest update not required"), 5f));
+		Assert.Equal(new[] { "ColorAlive", "EnchantedForest", "OceanFriends" }, EvmevanManager.Instance.Manifest.BookDataList.Select(b => b.bookID));
+		Assert.NotEmpty(File.ReadAllText(Saved("manifest.json")));
+	}
+
 	// A plain manifest of an older version keeps the user's data, gains the stock's new books and paths,
 	// and is saved encrypted.
 	[Fact]

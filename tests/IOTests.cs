@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -63,6 +66,97 @@ public class IOTests
 			Assert.Equal(2, texture.height);
 			AppScene.End();
 		}
+	}
+
+	[Fact]
+	public void ALocalLoadCopiesAStreamingAssetOfASubfolderIntoTheCachePath()
+	{
+		using (var backend = new Backend())
+		{
+			Boot(backend);
+			string loaded = null, error = "none";
+			string dataSet = Path.Combine("QCAR", "EvmevanData", "DataSet", "EvmevanOceanFriends.xml");
+			IOManager.LocalLoad(Path.Combine(Application.streamingAssetsPath, dataSet), (path, e) => { loaded = path; error = e; });
+			Assert.True(EngineLoop.RunUntil(() => error != "none", 5f));
+			Assert.Equal("file://" + Path.Combine(Application.temporaryCachePath, dataSet), loaded);
+			AppScene.End();
+		}
+	}
+
+	// A server on this machine that answers without a Content-Length, and never answers /wait.
+	static TcpListener Lengthless()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					TcpClient client = listener.AcceptTcpClient();
+					var reader = new StreamReader(client.GetStream());
+					string request = reader.ReadLine();
+					while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+					if (request.Contains("/wait"))
+						continue;
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\n" + (request.StartsWith("HEAD") ? "" : "no length"));
+					client.GetStream().Write(answer, 0, answer.Length);
+					client.Close();
+				}
+			}
+			catch (Exception) { }
+		}) { IsBackground = true }.Start();
+		return listener;
+	}
+
+	// An answer without a length is kept whole; a url fetched again after it finished, while another download
+	// still waits, is fetched again.
+	[Fact]
+	public void ADownloadWithoutALengthIsKeptAndOneFinishedIsMadeAgainWhileAnotherWaits()
+	{
+		TcpListener listener = Lengthless();
+		using (var backend = new Backend())
+		{
+			Boot(backend);
+			string server = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+			var downloader = new FileDownloader(10000, 400);
+			downloader.CreateDownload(server + "wait", Path.Combine(Application.temporaryCachePath, "wait"), (url, data, e) => { }, CoreWebClient.HTTPMethod.GET, null);
+			foreach (string copy in new[] { "first", "second" })
+			{
+				string error = "none";
+				downloader.CreateDownload(server + "page", Path.Combine(Application.temporaryCachePath, copy), (url, data, e) => error = e, CoreWebClient.HTTPMethod.GET, null);
+				Assert.True(EngineLoop.RunUntil(() => error != "none", 5f), copy);
+				Assert.Null(error);
+				Assert.Equal("no length", File.ReadAllText(Path.Combine(Application.temporaryCachePath, copy)));
+			}
+			downloader.CancelDownloads();
+			downloader.Dispose();
+			AppScene.End();
+		}
+		listener.Stop();
+	}
+
+	// A flag set on a cached file, and a path update for a url not in the cache, leave a cache that the next start
+	// loads whole.
+	[Fact]
+	public void ACacheFlagAndAPathUpdateOfAnUncachedUrlLeaveTheCacheForTheNextStart()
+	{
+		AppScene.Prepare();
+		string downloads = Path.Combine(Application.temporaryCachePath, "downloads"), manifest = Path.Combine(Application.temporaryCachePath, "manifest.json");
+		string url = "http://127.0.0.1/a.txt", file = Path.Combine(downloads, "a.txt");
+		var cache = new FileCacheManager(downloads, manifest, new SerializationHandler());
+		cache.Load();
+		File.WriteAllText(file, "page one");
+		cache.AddFile(url, new CacheData(null, 8, DateTime.UtcNow, DateTime.UtcNow, file));
+		cache.SetCacheFlag(url, "seen", "yes");
+		cache.UpdateCacheLocalPath("http://127.0.0.1/b.txt", file);
+
+		var next = new FileCacheManager(downloads, manifest, new SerializationHandler());
+		next.Load();
+		Assert.True(next.CheckCache(url));
+		Assert.Equal("yes", next.GetCacheFlag(url, "seen"));
+		AppScene.End();
 	}
 
 	// The backend's configuration gets a group that pre-downloads its two files into persistent/Pages.
