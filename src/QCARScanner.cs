@@ -268,15 +268,18 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 	}
 
 	/// <summary>
-	/// Called once per target URL; the loading status is released when the last pending URL comes
+	/// Called once per target key; the loading status is released when the last pending key comes
 	/// back, whether or not it failed.
 	/// </summary>
 	void GotTargetAsset(Targets.IInitializableTarget data, string url, string error)
 	{
 		// warning: this method can get called on the Vuforia background thread
-		if(targetDataPathsWaitingOnIO.Contains(url))
+		// Maps the URL back to the first key still waiting on it, so keys sharing a URL each get
+		// their own answer.
+		string key = targetDataPaths.FirstOrDefault(x => x.Value == url && targetDataPathsWaitingOnIO.Contains(x.Key)).Key;
+		if(key != null)
 		{
-			targetDataPathsWaitingOnIO.Remove(url);
+			targetDataPathsWaitingOnIO.Remove(key);
 			if(targetDataPathsWaitingOnIO.Count == 0)
 			{
 				CallAndClearLoadingStatus();
@@ -294,13 +297,9 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 				Utilities.Log.Debug(string.Format("QCAR Scanner: Preloading: {0}", url));
 				data.BeginDownloading();
 			}
-			// Maps the URL back to its target key; if several keys share a URL, only the first
-			// gets the data, and CreateTrackables would then keep waiting.
-			string key = targetDataPaths.FirstOrDefault(x => x.Value == url).Key;
-			if(!downloadOnly)
+			if(!downloadOnly && key != null)
 			{
-				// Replacing an earlier entry keeps the count equal to the number of keys, which
-				// CreateTrackables waits on.
+				// Replacing an earlier entry (from a repeated Setup) keeps one target per key.
 				if (targetDatas.ContainsKey(key))
 				{
 					targetDatas.Remove(key);
@@ -328,13 +327,10 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 				{
 					preloadingWaitingStatus = ApplicationManager.WaitForElementToLoad(this);
 				}
-				foreach (string url in targetDataPaths.Values)
+				foreach (string key in targetDataPaths.Keys)
 				{
-					if(!targetDataPathsWaitingOnIO.Contains(url))
-					{
-						targetDataPathsWaitingOnIO.Add(url);
-					}
-					IOManager.GetTarget(url, GotTargetAsset, false);
+					targetDataPathsWaitingOnIO.Add(key);
+					IOManager.GetTarget(targetDataPaths[key], GotTargetAsset, false);
 				}
 			}
 			if(!downloadOnly)
@@ -447,9 +443,9 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 			yield break;
 		}
 
-		// Polls once per frame until every target's content has arrived; a target download that
-		// fails never adds an entry, so this loop never ends.
-		while(targetDataPaths.Count != targetDatas.Count)
+		// Polls once per frame until every target's download has come back; a target whose
+		// download failed has no entry, and AddTargets skips its trackable.
+		while(targetDataPathsWaitingOnIO.Count > 0)
 		{
 			Utilities.Log.Debug("QCAR Scanner: Create Trackables: MISMATCHING DATA TO TARGETS");
 			string[] datapaths = targetDataPaths.Values.ToArray();

@@ -60,6 +60,22 @@ public class ARTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Shown("Forest Friend"), 5));
 	}
 
+	// A page whose content cannot be read leaves the book's other pages found, and two pages that share their
+	// content's URL are each found with it.
+	[Fact]
+	public void ThePagesOfABookAreFoundWhenOnesContentFailsOrTwoShareIt()
+	{
+		string configuration = System.IO.Path.Combine(backend.Data, "configuration", "1.json");
+		System.IO.File.WriteAllText(configuration, System.IO.File.ReadAllText(configuration).Replace(
+			"\"EnchantedForest_p2\": \"#ContentBase/targets/EnchantedForest_p2.json\"",
+			"\"EnchantedForest_p2\": \"#ContentBase/targets/EnchantedForest_p1.json\", \"EnchantedForest_p9\": \"#ContentBase/targets/broken.json\""));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(backend.Data, "content", "targets", "broken.json"), "{");
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p1");
+		CameraStandIn.ShowTarget("EnchantedForest_p2");
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "Forest Friend" && t.gameObject.activeInHierarchy) == 2, 10));
+	}
+
 	// The AR menu's card keeps the page in view tracked, and its Top Menu's Home goes to the menus. The menu tears
 	// down every dataset but ColorAlive's; a second book chosen sets its own up again, so its page is found on the
 	// phone and the cloud is not asked for it.
