@@ -464,8 +464,12 @@ public class VWSTargetData : ScannerTargetData
 				// Error Handling =================
 				if (result != 1)
 				{
+					// A target that could not be initialized is neither tracked nor added.
+					UnityEngine.Object.Destroy(ite);
+					targetCreationFailed(this);
 					var exception = new Exception("VWS Target Data: Target Request Complete: Could not initialize the target " + searchResult.TargetName + " and Init returned the value of " + result.ToString() + ".");
 					ErrorSystem.RaiseHardError(exception, ErrorKeys.INTERNAL_ERROR);
+					return;
 				}
 				// ================================
 

@@ -165,6 +165,18 @@ public class ARTests : IDisposable
 		Assert.True(Shown("Forest Friend"));
 	}
 
+	// A cloud page whose target cannot be initialized (here its one experience is empty) is not added.
+	[Fact]
+	public void ACloudPageThatCannotBeInitializedIsNotAdded()
+	{
+		string page = System.IO.Path.Combine(backend.Data, "target", "vws_target", "EnchantedForest_p3", "android.json");
+		System.IO.File.WriteAllText(page, "{ \"targetID\": \"EnchantedForest_p3\", \"chapters\": [], \"experiences\": { \"friend\": null } }");
+		ScanBook();
+		CameraStandIn.ShowTarget("EnchantedForest_p3");
+		Assert.True(EngineLoop.RunUntil(() => AppScene.Log.ToString().Contains("Could not initialize the target EnchantedForest_p3"), 10));
+		Assert.DoesNotContain(Targets.TargetManager.AllTargetTransforms(), t => t.name == "EnchantedForest_p3");
+	}
+
 	// Vision4D (the selfie's placement) turns Vuforia off: its tracker stops before the AR camera goes; back in
 	// AR, pages are found again.
 	[Fact]
