@@ -536,16 +536,14 @@ public class SelfieMode : MonoBehaviour
 			yield return new WaitForSeconds(1.0f);
 
 			// This reads the field, not the parameter, so a toggle made during the waits decides
-			// whether to flip.
-			if (useFrontCam)
+			// whether the background is mirrored: it is for the front camera, and not for the back.
+			GameObject backgroundPlane = GameObject.Find("BackgroundPlane");
+			if (useFrontCam != (backgroundPlane.transform.localScale.x < 0))
 			{
 				Debug.Log("Flipping Background");
-				GameObject backgroundPlane = GameObject.Find("BackgroundPlane");
 
-				// flip the background to mirror the user
+				// flip the background to mirror the user, or back
 				Vector3 tempScale = backgroundPlane.transform.localScale;
-				// The plane's x scale is negated each time the front camera is selected. It is
-				// never negated back in this code.
 				tempScale.x *= -1;
 				backgroundPlane.transform.localScale = tempScale;
 			}

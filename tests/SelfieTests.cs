@@ -183,6 +183,7 @@ public class SelfieTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_BACK, 5));
 		Assert.True(character == null);
 		Assert.Equal("BackgroundCamera", Camera.main.name);
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BackgroundPlane").transform.localScale.x == 1f, 5));
 
 		// Selfie mode left, a later resume leaves the menus alone.
 		Click("Top Menu(Clone)/Anchor/Standard Menu Button");
