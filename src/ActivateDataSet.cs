@@ -95,10 +95,15 @@ public class ActivateDataSet : MonoBehaviour, IHasOnClick {
 
         // Reset even when no prompt controller exists, so the swapping flag never stays set.
         EvmevanManager.Instance.datasetSwapping = false;
+
+        // Once its prompt is cleared, later transitions and pauses leave other prompts alone.
+        UIManager.AppMenuTransitionFinished -= ClearPrompt;
+        ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
     }
 
     void OnDestroy()
     {
         UIManager.AppMenuTransitionFinished -= ClearPrompt;
+        ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
     }
 }

@@ -160,9 +160,8 @@ namespace Targets {
 			this.analyticsAudio = analyticsAudio;
 			ApplicationManager.ApplicationStateChanged finishedEvent;
 			Action<IARTarget> removeDuplicatesEvent;
-			// The duplicate remover is only wired up when a tracking effects manager exists and
-			// its Init succeeds; nothing in this class assigns that field, so in the shown code
-			// this branch is skipped.
+			// The duplicate remover is only wired up when the configuration gives a tracking
+			// effects manager (with its effect data) and its Init succeeds.
 			if(trackingEffectsManager != null && trackingEffectsManager.Init(AreAnyTargetsTracked, out finishedEvent, out removeDuplicatesEvent)) {
 				TrackingFoundEvent += removeDuplicatesEvent;
 				appStateRegister(finishedEvent);

@@ -40,8 +40,8 @@ namespace TrackingEffects.Galdarix
 		}
 
 		/// <summary>
-		/// Eases toward the phase completion each frame by a fraction of the remaining gap. For
-		/// example, with a gap of 0.5 and a rate of 0.2, the step is 0.1.
+		/// Eases toward the phase completion by a fraction of the remaining gap per second. For
+		/// example, with a gap of 0.5, a rate of 0.2 and a frame of 0.1 s, the step is 0.01.
 		/// </summary>
 		private IEnumerator ChasePercent()
 		{
@@ -53,7 +53,7 @@ namespace TrackingEffects.Galdarix
 
 				currentPercent = Mathf.Clamp01(
 					currentPercent +
-					delta * data.FillPercentPerSecond);
+					delta * data.FillPercentPerSecond * Time.deltaTime);
 
 				// The width is truncated to whole pixels of the bar area.
 				bar.width = (int)(currentPercent * barArea.width);
