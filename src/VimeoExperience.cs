@@ -13,12 +13,9 @@ public class VimeoExperience : AExperience
     // This is here only for serialization sake.
   }
 
-  /// <summary>
-  /// The id argument is not stored here, so the id passed to the presenter comes from the base
-  /// class.
-  /// </summary>
   public VimeoExperience(string id, string url)
   {
+    this.id = id;
     this.url = url;
   }
 

@@ -13,12 +13,9 @@ public class YouTubeExperience : AExperience
     // This is here only for serialization sake.
   }
 
-  /// <summary>
-  /// Only the URL is kept; the id argument is ignored, and the id used on activation comes from the
-  /// base class.
-  /// </summary>
   public YouTubeExperience(string id, string url)
   {
+    this.id = id;
     this.url = url;
   }
 

@@ -59,6 +59,16 @@ public class ExperienceTests : IDisposable
 		Present("exp_online");
 		Assert.True(EngineLoop.RunUntil(() => Logged("Device: Vimeo video: 4242"), 5f), AppScene.Log.ToString());
 		Assert.True(Logged("Device: YouTube video: exp_clip"));
+
+		// Built from an id and a URL, each is presented under the id given.
+		foreach (AExperience built in new AExperience[] { new YouTubeExperience("built_youtube", "https://youtu.be/b"), new VimeoExperience("built_vimeo", "https://vimeo.com/7") })
+		{
+			built.SetTargetValues(Vector2.one, new GameObject("built"), default(AnalyticsDefaultExperienceParameters), null, null, null, null, null);
+			built.PrepareToActivate((experience, created) => { });
+			built.Activate(Targets.ExperienceLocation.Target);
+		}
+		Assert.True(Logged("from experience \"built_youtube\""), AppScene.Log.ToString());
+		Assert.True(Logged("from experience \"built_vimeo\""));
 	}
 
 	[Fact]
@@ -229,5 +239,15 @@ public class ExperienceTests : IDisposable
 		EngineLoop.RunFrames(3);
 		Assert.Equal("two", animation.clip.name);
 		Assert.Equal(0.6f, animation["1"].time, 3);
+
+		// Disabled on its second clip, a controller reads as disabled until it is enabled again.
+		GameObject other = new GameObject("Other Slides", typeof(Animation));
+		var controller = new Experience.SlideShow.AnimationController(other.animation, new[] { new AnimationClip(), new AnimationClip() }, false, false);
+		other.animation["0"].time = 1f;
+		controller.Change();
+		controller.enabled = false;
+		Assert.False(controller.enabled);
+		controller.enabled = true;
+		Assert.True(controller.enabled);
 	}
 }

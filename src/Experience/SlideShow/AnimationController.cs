@@ -96,7 +96,7 @@ namespace Experience.SlideShow
     {
       get
       {
-        return _lastIndexTime.HasValue;
+        return !_lastIndexTime.HasValue;
       }
       set
       {
