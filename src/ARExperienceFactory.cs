@@ -91,6 +91,7 @@ public class ARExperienceFactory : ExperienceFactory
   private void InstantiateObject(UnityEngine.Object mainAsset, string name)
   {
     GameObject experience = null;
+    bool delivered = false;
 
     if (parent != null)
     {
@@ -112,7 +113,8 @@ public class ARExperienceFactory : ExperienceFactory
         experience.SetActive(false);
 
         // Creation is reported before timing and analytics run, so the measured time leaves out
-        // that reporting.
+        // that reporting; once reported, a failure below does not take the experience back.
+        delivered = true;
         this.creationFinished(experience);
 
         // For example, 1500 ms becomes 1.5 seconds.
@@ -135,6 +137,11 @@ public class ARExperienceFactory : ExperienceFactory
       {         
         ErrorSystem.RaiseHardError(new UnityException("AR Experience Factory: Asset Bundle Instantiation Failed: " + exception.Message), GlobalDataKeys.ErrorKeys.BUNDLE_ERROR);
       }
+    }
+
+    if (delivered)
+    {
+      return;
     }
 
     // Clean up game object if wasn't properly setup

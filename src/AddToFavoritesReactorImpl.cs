@@ -32,9 +32,10 @@ public abstract class AddToFavoritesReactorImpl : FireReactorBase
         // reactivation.
         useOptionalCardId = optionalCardID >= 0;
 
-        if (experienceCard == null)
+        if (experienceCard == null || (useOptionalCardId && experienceCard.ID != optionalCardID))
         {
-            // The card is looked up once and cached; later fires reuse it.
+            // The card is looked up once and cached; later fires reuse it while the optional ID
+            // stays the same.
             StartCoroutine(FindExperienceCard());
         }
         else
@@ -90,6 +91,10 @@ public abstract class AddToFavoritesReactorImpl : FireReactorBase
             // Waits frame by frame for the handler, which supplies the current card ID.
             while (handler == null)
                 yield return new WaitForEndOfFrame();
+
+            // Without an experience column or its cards there is no card to find.
+            if (CardManager.experiences == null || CardManager.experiences.cards == null)
+                yield break;
 
             // Iterates over a copy, so the list can change while looping; the last matching card
             // wins.

@@ -232,7 +232,7 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
 
   /// <summary>
   /// TargetTrackingLost only counts a loss and sends no report; EndChapter and Error send the final
-  /// report, which also stops further counting.
+  /// report while one is pending, which also stops further counting.
   /// </summary>
   protected void OnDeactivateEvent(AExperience.DeactivationReason reason)
   {
@@ -255,7 +255,10 @@ public abstract class MediaPlayer : MonoBehaviour, IDisposable, iExperienceHandl
         break;
 
       case AExperience.DeactivationReason.Error:
-        SendAnalyticReport(StoppedReason.Error, state);
+        if (sendAnalytics)
+        {
+          SendAnalyticReport(StoppedReason.Error, state);
+        }
         break;
     }
 
