@@ -109,7 +109,7 @@ class DraggableViewQueue : MonoBehaviour
 		if(!allow_start_transition || transition != null)
 			return;
 
-		int next_view = 0;
+		int next_view = -1;
 		ViewTransition.Intent intent = ViewTransition.Intent.Forward;
 
 		switch (gesture.Direction)
@@ -129,7 +129,7 @@ class DraggableViewQueue : MonoBehaviour
 			break;
 		}
 
-		// Other directions leave next_view at 0; out-of-range pages are ignored.
+		// Other directions leave next_view at -1, out of range like the pages past either end, and are ignored.
 		if(next_view < 0 || next_view >= views.Length)
 			return;
 

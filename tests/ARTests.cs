@@ -210,6 +210,15 @@ public class ARTests : IDisposable
 			return go != null ? go.GetComponent<UILabel>().text : null;
 		};
 		Assert.True(EngineLoop.RunUntil(() => label("Meet the Friend") == "Meet the Friend" && label("Meet the Second Friend") == "Meet the Second Friend", 5));
+		// A drag that starts on no row leaves Tier2 where it is.
+		var row = GameObject.Find("Element Root/" + tier2).GetComponent<UI.AppMenu.ArMenu.Tier2>();
+		float turned = 0f;
+		row.GetComponent<DragRecognizer>().OnGesture += gesture => turned = Math.Max(turned, Math.Abs(row.LocalRotation));
+		TouchStandIn.Drag(new Vector2(360f, 640f), new Vector2(460f, 640f), 4);
+		Assert.Equal(0f, turned);
+		// The menu button steps back to Tier1, and Tier2 turns its buttons shut as it goes.
+		Assert.True(EngineLoop.RunUntil(() => Click(Menu + "Closed/Closed(Clone)/AR Menu Button"), 5));
+		Assert.True(EngineLoop.RunUntil(() => row.Rotation < 0.01f, 5));
 
 		ClickTierButton(Tier1 + "Photo Button/Tier Button Photo(Clone)");
 		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ShowPhoto", 10));

@@ -110,6 +110,10 @@ public class ReactorTests
 			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Left);
 			EngineLoop.RunFrames(30);
 			Assert.True(shows("3"));
+			// A swipe up or down pages nowhere.
+			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Up);
+			EngineLoop.RunFrames(30);
+			Assert.True(shows("3"));
 			TouchStandIn.Swipe(center, FingerGestures.SwipeDirection.Right);
 			Assert.True(shows("2"));
 		}

@@ -21,7 +21,8 @@ namespace UI.AppMenu.ArMenu
 
         private float offset;
 
-        private float closingLerp;
+        // Share of the rotations that closing takes away each frame.
+        private float closingLerp = 0.2f;
 
         private float finalLocalRotation;
 

@@ -116,7 +116,8 @@ namespace UI.AppMenu.ArMenu
 
         private float widgetScale;
 
-        private int fingerIndex = 0;
+        // The finger dragging this row, -1 while none is.
+        private int fingerIndex = -1;
 
         public override TierLevel Level 
         {
@@ -237,6 +238,7 @@ namespace UI.AppMenu.ArMenu
                 // If the distance from the current postition to rotation_free is bigger than the distance to rotation_buy,
                 // we want to position us at rotation_buy, if not, position us at rotation_free. 
                 LocalRotation = (LocalRotation - rotation_free) > (rotation_buy - LocalRotation) ? rotation_buy : rotation_free;
+                fingerIndex = -1;
             }
         }
     }
