@@ -42,7 +42,8 @@ public class InputController : MonoBehaviour
 	/// </summary>
 	public static void Allow()
 	{
-		if(--disallow_count == 0)
+		// One that comes after the timeout has no Disallow left to match.
+		if(disallow_count > 0 && --disallow_count == 0)
 			SetInputAllowed(true);
 	}
 	
@@ -83,7 +84,8 @@ public class InputController : MonoBehaviour
 
     private static void EnableInput()
     {
-        // Only the cameras are re-enabled; disallow_count is left as it is.
+        // The timeout ends every Disallow still open, so the next one blocks input again.
+        disallow_count = 0;
         SetInputAllowed(true);
     }
 }

@@ -177,8 +177,8 @@ public class ViewElementBranch : MonoBehaviour
 
         SubBranch subBranch = GetBranch(branchName);
 		
-		// A branch still in transition is destroyed and rebuilt under the same name, so the new
-		// view never plays over a half-finished one.
+		// A branch still in transition is destroyed and rebuilt under the same name and parent, so
+		// the new view never plays over a half-finished one.
 		subBranch = ClearSubBranchTransitions(subBranch);
 		subBranch.SetLeafs(elements, finishedMethod);
 		subBranch.transition = ViewTransition.Prepare(View.FromElements(elements), ViewTransition.Intent.Forward, subBranch.name);
@@ -226,8 +226,9 @@ public class ViewElementBranch : MonoBehaviour
 			subBranch.transition != null)
 		{
 			string name = subBranch.name;
+			Transform trunk = subBranch.transform.parent;
 			RemoveBranch(subBranch);
-			subBranch = GetBranch(name);
+			subBranch = GetBranch(name, trunk);
 		}
 		
 		return(subBranch);

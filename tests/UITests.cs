@@ -86,6 +86,38 @@ public class UITests
 		}
 	}
 
+	// Input blocked past its timeout comes back, and the next block holds again.
+	[Fact]
+	public void InputBlockedPastItsTimeoutComesBackAndTheNextDisallowBlocksItAgain()
+	{
+		using (new Run(true))
+		{
+			Assert.True(Shows("Splash"));
+			UICamera gui = ApplicationManager.GUICamera.GetComponent<UICamera>();
+			InputController.Disallow();
+			Assert.False(gui.enabled);
+			Assert.True(EngineLoop.RunUntil(() => gui.enabled, 10f));
+			InputController.Disallow();
+			Assert.False(gui.enabled);
+		}
+	}
+
+	// A branch on a named trunk set again while its view still plays in is rebuilt on that trunk.
+	[Fact]
+	public void ABranchSetAgainDuringItsTransitionStaysOnItsTrunk()
+	{
+		using (new Run(true))
+		{
+			Assert.True(Shows("Splash"));
+			var branches = new GameObject("Branches").AddComponent<ViewElementBranch>();
+			var trunk = new GameObject("Trunk");
+			branches.SetBranchElements("Menu", new[] { "Elements/Top Menu" }, null, "Trunk");
+			EngineLoop.RunFrames(2);
+			branches.SetBranchElements("Menu", new[] { "Elements/StandardMenu" }, null, "Trunk");
+			Assert.Same(trunk.transform, branches.GetBranchTransform("Menu").parent);
+		}
+	}
+
 	[Fact]
 	public void AnElementThatFailsToLoadLeavesTheMenuWorking()
 	{
