@@ -128,8 +128,8 @@ public class EvmevanPageItem : UnlockableItem
             if (!downloadCanceled)
             {
                 downloadDone = true;
-                // The prompt chain is null-checked because the download can finish after the
-                // manager or its prompt has gone away.
+                // The prompt chain is null-checked, here and on an error, because the download can
+                // finish after the manager or its prompt has gone away.
                 if (EvmevanManager.Instance != null && EvmevanManager.Instance.PromptManager != null && EvmevanManager.Instance.PromptManager.CurrentController != null)
                 {
                     ClearDownloadPrompt();
@@ -140,7 +140,10 @@ public class EvmevanPageItem : UnlockableItem
         else
         {
 
-            ClearDownloadPrompt();
+            if (EvmevanManager.Instance != null && EvmevanManager.Instance.PromptManager != null && EvmevanManager.Instance.PromptManager.CurrentController != null)
+            {
+                ClearDownloadPrompt();
+            }
             NoInternetPrompt();
             // requestedURLs[0] assumes at least one URL is passed back; an empty array throws
             // here.
