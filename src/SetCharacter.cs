@@ -257,6 +257,9 @@ public class SetCharacter : MonoBehaviour, IHasOnClick {
     void TargetReturned(Target data, string url, string error) {
         if (!string.IsNullOrEmpty(error)) {
             Debug.LogError("CRITICAL ERROR: " + error);
+            // The loading prompt goes, and the tiles take clicks again.
+            ClearPrompt();
+            CancelPressed();
             return;
         }
 

@@ -107,7 +107,13 @@ namespace UI.Cards
 
             RefreshCardStreams();
 
+            ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
             ApplicationManager.DoOnApplicationPause += DoOnApplicationPause;
+        }
+
+        private void OnDestroy()
+        {
+            ApplicationManager.DoOnApplicationPause -= DoOnApplicationPause;
         }
 
         public static ColumnDataCurated favorites

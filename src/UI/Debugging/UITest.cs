@@ -71,8 +71,8 @@ public class UITest : MonoBehaviour
 					Camera cam = NGUITools.FindCameraForLayer(go.layer);
 
 					// Only elements whose UI camera is enabled are clicked, so hidden or inactive
-					// layers are skipped.
-					if(cam.enabled)
+					// layers, and layers with no UI camera, are skipped.
+					if(cam != null && cam.enabled)
 					{
 					Debug.LogWarning(Time.frameCount + " Sending message to: " + go.name);
 						go.SendMessage(message);

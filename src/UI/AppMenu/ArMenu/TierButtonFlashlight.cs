@@ -95,6 +95,16 @@ namespace UI.AppMenu.ArMenu
             {
                 state = FlashlightState.Off;
                 TrackerManagerTools.CameraDevice.SetFlashlightEnabled(state == FlashlightState.On);
+
+                // The buttons on screen show the light off too.
+                foreach (TierButtonFlashlight flashlight in FindObjectsOfType<TierButtonFlashlight>())
+                {
+                    if (flashlight.button != null)
+                    {
+                        flashlight.button.Icon.spriteName = flashlightStateIconNames[(int)state];
+                        flashlight.button.Icon.MakePixelPerfect();
+                    }
+                }
             }
         }
 

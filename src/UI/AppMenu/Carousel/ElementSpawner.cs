@@ -106,7 +106,7 @@ namespace UI.AppMenu.Carousel {
 
       public SpawnerData(CardColumnType columnType, int index, string rootName) {
         this.columnType = columnType;
-        // The constructor never stores index, so the readonly field always stays 0.
+        this.index = index;
         if (this.columnType != CardColumnType.Discover &&
           this.columnType != CardColumnType.Offers &&
           this.columnType != CardColumnType.Favorites) {
