@@ -29,6 +29,13 @@ public class EnableGameObjectAfterChapterIsFinished : MonoBehaviour {
 		}
 	}
 
+	void OnDisable()
+	{
+		// A component disabled or destroyed before the chapter finishes enables nothing later.
+		if(EvmevanManager.Instance != null && EvmevanManager.Instance.CurrentTarget != null)
+			EvmevanManager.Instance.CurrentTarget.OnCurrentChapterFinished -= HandleOnChangeChaptersFinished;
+	}
+
 	void OnApplicationPause(bool pause)
 	{
 		// Pausing drops the subscription. Resuming does not call OnEnable, so the objects then
