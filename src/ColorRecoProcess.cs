@@ -71,13 +71,14 @@ public class ColorRecoProcess : EvmevanSubProcess
 
 	private IEnumerator CreateParticleHolder()
 	{		
-		// Offsetting by minus half the target size puts the holder's origin at a corner. For
-		// example, a 200x100 target gives (-100, y, -50), so local positions from zero up to the
-		// full size cover the target.
+		// Offsetting by minus half the target size along the target's own axes puts the holder's
+		// origin at a corner. For example, a 200x100 target gives (-100, 0, -50) from its centre,
+		// so local positions from zero up to the full size cover the target.
 		Vector2 target_size = imageTarget.GetSize();
 		particleHolder = new GameObject( "Particle Holder_" + crayonID );
 		particleHolder.transform.parent = imageTarget.transform;
-		particleHolder.transform.position = new Vector3( -target_size.x / 2f, imageTarget.transform.position.y, -target_size.y / 2f );
+		particleHolder.transform.position = imageTarget.transform.position + imageTarget.transform.rotation * new Vector3( -target_size.x / 2f, 0, -target_size.y / 2f );
+		particleHolder.transform.rotation = imageTarget.transform.rotation;
 		
 		yield return new WaitForEndOfFrame();
 

@@ -46,7 +46,8 @@ public class ParticlePlacer : MonoBehaviour {
 		Vector2 target_size = imageTarget.GetSize();
 		particle_holder = new GameObject( "Particle Holder_" + crayonID );
 		particle_holder.transform.parent = imageTarget.transform;
-		particle_holder.transform.position = new Vector3( -target_size.x / 2f,imageTarget.transform.position.y, -target_size.y / 2f );
+		particle_holder.transform.position = imageTarget.transform.position + imageTarget.transform.rotation * new Vector3( -target_size.x / 2f, 0, -target_size.y / 2f );
+		particle_holder.transform.rotation = imageTarget.transform.rotation;
 		// The holder starts hidden and shows only after EnableParticles, for example when
 		// CrayonUpdated gets this crayonID with activate true.
 		particle_holder.SetActive(false);
@@ -98,7 +99,7 @@ public class ParticlePlacer : MonoBehaviour {
 						int x_width = colorCoord.colorCoordinates.GetLength(0);
 
 						// Calculate position, based on dimensions, and the amount of divisions
-						Vector2 target_pos = getTargetPositionFromCoordinate( x, y, x_width );
+						Vector2 target_pos = getTargetPositionFromCoordinate( x, y, x_width, colorCoord.colorCoordinates.GetLength(1) );
 						
 						particle.transform.parent = particle_holder.transform;
 						particle.transform.localPosition = new Vector3( target_pos.x, 0, target_pos.y );
@@ -108,13 +109,13 @@ public class ParticlePlacer : MonoBehaviour {
 		}
 	}
 
-	private Vector2 getTargetPositionFromCoordinate(int x, int y, int stride)
+	private Vector2 getTargetPositionFromCoordinate(int x, int y, int stride, int rows)
 	{
 		Vector2 target_size = imageTarget.GetSize();
-		// Both axes are divided by the grid width. For example, y = 64 of width 256 on a 100-deep
-		// target gives 25.
+		// Each axis is divided by its own grid size. For example, y = 64 of height 256 on a
+		// 100-deep target gives 25.
 		float x_pos = (x * target_size.x)/ stride;
-        float y_pos = (y * target_size.y) / stride;
+        float y_pos = (y * target_size.y) / rows;
 		return new Vector2(x_pos, y_pos);
 	}
 	

@@ -158,7 +158,7 @@ public class ScreenCapture : MonoBehaviour
 		 ) / (screen_marker.transform.position.x * 2);
 		float crop_sides = width * percent_crop;
 
-        saveTex = new Texture2D(width - ((int)crop_sides * 2), height - (int)crop_top);
+        saveTex = new Texture2D(width - ((int)crop_sides * 2), height - (int)crop_top - (int)crop_bottom);
 		saveTex.ReadPixels(new Rect((int)crop_sides, (int)crop_bottom, saveTex.width, saveTex.height), 0, 0);
 		saveTex.Apply();
 

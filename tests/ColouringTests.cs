@@ -92,6 +92,7 @@ public class ColouringTests : IDisposable
 
 	// The page is pink (the unlocked crayon's colour) on its left half and green on its right. The crayon looks
 	// at every 4th cell (pixelSteps) of the page's 128 x 128 mip (colorRecoMipLevel 2 of 512): 16 x 32 cells are pink.
+	// The particles lie on the page's left half, wherever the camera holds the page.
 	[Fact]
 	public void AMagicCrayonPlacesParticlesWhereItsColourIsOnThePage()
 	{
@@ -105,6 +106,8 @@ public class ColouringTests : IDisposable
 		Assert.Equal(16 * 32, particles.Length);
 		Assert.All(particles, p => Assert.InRange(p.localPosition.x, 0f, 105f));
 		Assert.All(particles, p => Assert.InRange(p.localPosition.z, 0f, 297f));
+		Transform page = Holder("RainbowCrayon").transform.parent;
+		Assert.All(particles.Select(p => page.InverseTransformPoint(p.position)), p => Assert.True(p.x >= -105.01f && p.x <= 0f && Mathf.Abs(p.y) < 0.01f && Mathf.Abs(p.z) <= 148.51f, p.ToString()));
 	}
 
 	// The crayon of the book in hand (GlitterCrayon here) starts on; with a limit of one active crayon, turning

@@ -204,12 +204,18 @@ public class SelfieTests : IDisposable
 	}
 
 	// With no page found in time, the help picks page 1 of the Enchanted Forest and its outline; the capture
-	// of the camera's image colours the page's character, shown in fail-safe mode.
+	// of the camera's image colours the page's character, shown in fail-safe mode. The capture leaves out the
+	// screen's bottom 23% and top 32%, where the camera sees blue and green around the page.
 	[Fact]
 	public void TheFailSafeCaptureGivesTheCharacterTheCapturedPage()
 	{
 		Start();
-		CameraSees(new Color32(200, 40, 40, 255));
+		var seen = new Texture2D(64, 100);
+		for (int y = 0; y < 100; y++)
+			for (int x = 0; x < 64; x++)
+				seen.SetPixel(x, y, y < 23 ? new Color32(0, 0, 255, 255) : y < 68 ? new Color32(200, 40, 40, 255) : new Color32(0, 255, 0, 255));
+		File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, "page.png"), seen.EncodeToPNG());
+		Assert.True(CameraStandIn.SetCameraImage(Path.Combine(Application.temporaryCachePath, "page.png")));
 		OpenBook();
 		Assert.True(EngineLoop.RunUntil(() => EvmevanManager.Instance.PromptManager.CurrentController != null, 40, 1f));
 		Click(() => EvmevanManager.Instance.PromptManager.CurrentController.buttonComp2.gameObject, "No");
@@ -228,6 +234,8 @@ public class SelfieTests : IDisposable
 		var texture = (Texture2D)character.renderer.sharedMaterial.mainTexture;
 		Assert.Equal(512, texture.width);
 		Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[256 * 512 + 256]);
+		Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[20 * 512 + 256]);
+		Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[490 * 512 + 256]);
 		Assert.Equal(11, character.layer);
 
 		// The character goes on into selfie mode; after it, a saved character plays in selfie mode too.
