@@ -72,6 +72,7 @@ public static class ReviewManager {
   }
 
   public static void ReturnToPreviousMenu() {
+    StopSetup();
     string previousMenuState = menuToReturnTo;
     // Cleared first so a second call with no new ShowReview logs an error instead of changing
     // menus again.
@@ -144,6 +145,10 @@ public static class ReviewManager {
   }
 
   private static void GotTexture(Texture2D data, string url, string error) {
+    // A texture that arrives after the review was left is dropped.
+    if(!reviewActive) {
+      return;
+    }
     if(string.IsNullOrEmpty(error)) {
       ReviewTexture = data;
       UIManager.ChangeMenuState(menuStatesShow[(int)reviewType]);

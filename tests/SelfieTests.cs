@@ -287,6 +287,15 @@ public class SelfieTests : IDisposable
 		Assert.True(Shows("AR"));
 		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "CameraRoll")));
 		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Printed")));
+
+		// A review left while its photo loads stays left.
+		ReviewManager.ShowReview(photo, "AR", UI.AppMenu.ImageReview.ReviewType.Photo);
+		Assert.True(EngineLoop.RunUntil(() => UIManager.CurrentState == "ReviewPhoto" && !UIManager.Transitioning, 5));
+		ReviewManager.ReturnToPreviousMenu();
+		Assert.True(Shows("AR"));
+		EngineLoop.RunFrames(30);
+		Assert.Equal("AR", UIManager.CurrentState);
+		Assert.Null(ReviewManager.ReviewTexture);
 	}
 
 	[Fact]
