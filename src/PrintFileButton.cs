@@ -69,6 +69,12 @@ public class PrintFileButton : MonoBehaviour, IHasOnClick
 	/// </summary>
 	void SavePDFAndPrint(byte[] bytes, string localPath, string error)
 	{
+		if (!string.IsNullOrEmpty(error))
+		{
+			Log.Error("PrintFileButton: SavePDFAndPrint: Could not read " + localPath + ": " + error);
+			return;
+		}
+
 		completePath = System.IO.Path.Combine(Application.temporaryCachePath, "CCA_Print4Pages_Opt.pdf");
 		
 		

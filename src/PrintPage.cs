@@ -20,6 +20,11 @@ public class PrintPage : MonoBehaviour {
 		}
 	}
 
+	void OnDisable()
+	{
+		UIManager.AppMenuTransitionFinished -= HandleAppMenuTransitionFinished;
+	}
+
 	private void HandleAppMenuTransitionFinished (string currentState)
 	{
 		// Prints only when the InstructionB menu transition finishes.

@@ -79,9 +79,8 @@ public class TargetExtractor : MonoBehaviour {
     // Helper to find all required components.
     private void FindComponents()
     {
-        // Materials, camera, target and texture are only set up outside these menu states;
-        // RunRender relies on them being set and fails if extraction is requested in one of these
-        // states.
+        // Materials, camera, target and texture are only set up outside these menu states; one
+        // started in them sets them up when an extraction is requested later.
         if (UIManager.CurrentState != "Vision4DPlacement" && UIManager.CurrentState != "Vision4DTracking" && UIManager.CurrentState != "SelfieMode" && UIManager.CurrentState != "SelfieModeWithoutCameraButton" && UIManager.CurrentState != "SavedCharacters")
         {
             sampleMaterial = new Material(Shader.Find("Custom/Sample Background"));
@@ -265,6 +264,10 @@ public class TargetExtractor : MonoBehaviour {
     /// </summary>
     public void ExtractTarget()
     {
+        if (rotateMaterial == null)
+        {
+            FindComponents();
+        }
         StartCoroutine(RunCameraRt());
     }
 
