@@ -253,11 +253,16 @@ public class ConfigurationManager
 				configuration = newConfiguration;
 
                 // The first-run preference defaults to 1, so cached content is cleared by index
-                // only when the key has been explicitly stored as 0.
+                // only when the key has been explicitly stored as 0; a first run stores the index, so
+                // the next start keeps what this one downloads.
                 if (PlayerPrefs.GetInt(GlobalDataKeys.PlayerPrefKeys.FIRST_RUN_KEY, 1) == 0)
                 {
                     IOManager.ClearCachedBasedOnIndex(configuration.clearCacheIndex);
                 }  
+                else
+                {
+                    PlayerPrefs.SetInt(EvmevanUtilities.CLEAR_CACHE_KEY, configuration.clearCacheIndex);
+                }
 
 				// This must run after the configuration field is set, so localization sees the new
 				// configuration.

@@ -201,6 +201,8 @@ public class IOTests
 			AppScene.End();
 
 			AddPreDownloadGroup(backend, 2);
+			// Newer than the first start's copy by more than the second that Last-Modified tells.
+			File.SetLastWriteTimeUtc(Path.Combine(backend.Data, "configuration", "1.json"), DateTime.UtcNow.AddMinutes(1));
 			File.WriteAllText(Path.Combine(backend.Data, "files", "a.txt"), "page one, new");
 			Boot(backend, false, () => { Application.persistentDataPath = persistent; Application.temporaryCachePath = cache; });
 			string copy = Path.Combine(persistent, "Pages", "a.txt");
@@ -225,10 +227,11 @@ public class IOTests
 			string[] changed = { "localization/1", "cards/mobile_app/1", "content/targets/EnchantedForest_p1.json", "content/targets/EnchantedForest_p2.json", "content/targets/OceanFriends_p1.json", "content/targets/ColorAlive_p1.json" };
 			foreach (string file in changed)
 				File.SetLastWriteTimeUtc(Path.Combine(backend.Data, file.EndsWith(".json") ? file : file + ".json"), DateTime.UtcNow.AddMinutes(1));
-			// A start before this one has cleared the cache for the configuration's index.
-			Boot(backend, false, () => { Application.persistentDataPath = persistent; Application.temporaryCachePath = cache; PlayerPrefs.SetInt("ClearCacheIndex", 1); });
+			Boot(backend, false, () => { Application.persistentDataPath = persistent; Application.temporaryCachePath = cache; });
 			Assert.True(EngineLoop.RunUntil(() => changed.All(file => backend.Count("GET /" + file) == 2), 10f));
 			Assert.Equal(1, backend.Count("GET /configuration/1"));
+			// The second start keeps what the first one cached.
+			Assert.True(IOManager.CheckCache(backend.Url("configuration/1")));
 			AppScene.End();
 		}
 	}
