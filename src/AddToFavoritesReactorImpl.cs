@@ -32,10 +32,12 @@ public abstract class AddToFavoritesReactorImpl : FireReactorBase
         // reactivation.
         useOptionalCardId = optionalCardID >= 0;
 
-        if (experienceCard == null || (useOptionalCardId && experienceCard.ID != optionalCardID))
+        if (experienceCard == null ||
+            experienceCard.ID != (useOptionalCardId ? optionalCardID : handler == null ? -1 : handler.GetCardID()))
         {
-            // The card is looked up once and cached; later fires reuse it while the optional ID
+            // The card is looked up once and cached; later fires reuse it while the wanted ID
             // stays the same.
+            experienceCard = null;
             StartCoroutine(FindExperienceCard());
         }
         else
