@@ -481,7 +481,7 @@ IAnalyticsTarget, IAnalyticsVideo
 		{
 			if (button != null)
 			{
-				AddInputLogger(button.gameObject, "Button", button.name);
+				AddInputLogger(button.gameObject, AnalyticsMenuInputLogger.DEAFAULT_INPUT_TYPE_NAME, button.name);
 			}
 		}
 		

@@ -123,7 +123,7 @@ public class ErrorSystem
     {
         // Alerts are built only on the thread with this name; from any other thread the work is
         // queued onto the main thread.
-        if (Thread.CurrentThread.Name != "Galdarix Main Thread")
+        if (Thread.CurrentThread.Name != Utilities.Core.MAIN_THREAD_NAME)
         {
             // Copies the key into a local captured by the queued lambda.
             string localMethodMessageKey = messageKey;
