@@ -123,7 +123,7 @@ public class Analytics4DReporter : MonoBehaviour, IAnalytics4D, IAnalyticsReport
 			return (
 				(_appID != null)
 				? (int)_appID
-				: (int)(_appID = (int)ConfigurationManager.CurrentIdentity.AppID)
+				: (int)(_appID = ConfigurationManager.CurrentIdentity.AppID)
 				);
 		}
 	}

@@ -125,11 +125,9 @@ public class ErrorSystem
         // queued onto the main thread.
         if (Thread.CurrentThread.Name != Utilities.Core.MAIN_THREAD_NAME)
         {
-            // Copies the key into a local captured by the queued lambda.
-            string localMethodMessageKey = messageKey;
             Loom.QueueOnMainThread(() =>
             {
-                NotifyUserNonThreadSafe(localMethodMessageKey);
+                NotifyUserNonThreadSafe(messageKey);
             });
         }
         else
