@@ -20,13 +20,13 @@ public abstract class AnimatorReactorImpl : FireReactorBase {
 	}
 
 	[System.Serializable]
-	public class FLoatParameter {
+	public class FloatParameter {
 		[SerializeField]
 		public string name;
 		[SerializeField]
 		public FloatLogicBase value;
 		
-		public FLoatParameter(string name, FloatLogicBase value){
+		public FloatParameter(string name, FloatLogicBase value){
 			this.name = name;
 			this.value = value;
 		}
@@ -50,7 +50,7 @@ public abstract class AnimatorReactorImpl : FireReactorBase {
 	[SerializeField]
 	public List<IntParameter> IntParametersList;
 	[SerializeField]
-	public List<FLoatParameter> FloatParametersList;
+	public List<FloatParameter> FloatParametersList;
 	[SerializeField]
 	public List<BoolParameter> BoolParametersList;
 
@@ -62,7 +62,7 @@ public abstract class AnimatorReactorImpl : FireReactorBase {
 	}
 
 	public void AddFloat(string name, FloatLogicBase floatLogic) {
-		FloatParametersList.Add(new FLoatParameter(name, floatLogic));
+		FloatParametersList.Add(new FloatParameter(name, floatLogic));
 	}
 
 	public void AddBool(string name, BoolLogicBase boolLogic) {
@@ -85,7 +85,7 @@ public abstract class AnimatorReactorImpl : FireReactorBase {
 				animComponent.SetInteger(parameter.name, parameter.value.GetIntValue());
 			}
 			
-			foreach ( FLoatParameter parameter in FloatParametersList){
+			foreach ( FloatParameter parameter in FloatParametersList){
 				animComponent.SetFloat(parameter.name, parameter.value.GetFloatValue());
 			}
 			
