@@ -17,13 +17,13 @@ public class OnPausedTexture : MonoBehaviour {
         {  
             // This runs only on resume. The background stays hidden for a number of rendered
             // frames.
-            StartCoroutine(DerpyCoroutine());
+            StartCoroutine(HideBackgroundForFrames());
         }
 
 
     }
 
-    IEnumerator DerpyCoroutine()
+    IEnumerator HideBackgroundForFrames()
     {
         background.SetActive(false);
 
