@@ -75,8 +75,8 @@ public abstract class AddToFavoritesReactorImpl : FireReactorBase
 
         if (!useOptionalCardId)
         {
-            var cardColumn = CardManager.experiences.Find(experienceCard);
-            CardManager.favorites.Add(cardColumn);
+            var card = CardManager.experiences.Find(experienceCard);
+            CardManager.favorites.Add(card);
         }
         else
         {
