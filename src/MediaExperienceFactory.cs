@@ -37,8 +37,7 @@ public abstract class MediaExperienceFactory : ExperienceFactory
   
   protected GameObject CreateMediaPlayerGameObject(string name)
   {
-    GameObject mediaPlayerGo = new GameObject(name);
-    return mediaPlayerGo;
+    return new GameObject(name);
   }
   
   protected void AddCollider(GameObject mediaPlayerGo)
