@@ -160,7 +160,7 @@ public class ConnectivityProvider : IDisposable
 		lock (pingLock) {
 			if (!shouldRunPingTest) {
 				shouldRunPingTest = true;
-				if (Thread.CurrentThread.Name != "Galdarix Main Thread") {
+				if (Thread.CurrentThread.Name != Utilities.Core.MAIN_THREAD_NAME) {
 					Loom.QueueOnMainThread (TryRunPingTest);
 				}
 				else {
@@ -200,7 +200,7 @@ public class ConnectivityProvider : IDisposable
 				// Bumping the generation ends a running coroutine at its next check, even before
 				// the queued StopCoroutine runs.
 				currentPingTest++;
-				if (Thread.CurrentThread.Name != "Galdarix Main Thread") {
+				if (Thread.CurrentThread.Name != Utilities.Core.MAIN_THREAD_NAME) {
 					Loom.QueueOnMainThread (TryStopPingTest);
 				}
 				else {

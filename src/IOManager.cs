@@ -132,18 +132,18 @@ public class IOManager : MonoBehaviour
 
 		if (index != 0)
 		{
-			Debug.Log("Checking Cache Index: "+PlayerPrefs.GetInt("ClearCacheIndex"));
+			Debug.Log("Checking Cache Index: "+PlayerPrefs.GetInt(EvmevanUtilities.CLEAR_CACHE_KEY));
 
 			// in case PlayerPrefs dont have that key
-			if(!PlayerPrefs.HasKey("ClearCacheIndex"))
+			if(!PlayerPrefs.HasKey(EvmevanUtilities.CLEAR_CACHE_KEY))
 			{
 				// Seeding -1 ensures the comparison below clears on first run for any non-zero
 				// index, including negative ones other than -1.
-				PlayerPrefs.SetInt("ClearCacheIndex", -1);
+				PlayerPrefs.SetInt(EvmevanUtilities.CLEAR_CACHE_KEY, -1);
 				PlayerPrefs.Save();
 			}
 
-			if(PlayerPrefs.GetInt("ClearCacheIndex") != index)
+			if(PlayerPrefs.GetInt(EvmevanUtilities.CLEAR_CACHE_KEY) != index)
 			{
 				ClearingCache = true;
 
@@ -153,7 +153,7 @@ public class IOManager : MonoBehaviour
 
 				// Stored only after ClearCache returns; if it throws, the index is not saved and
 				// the clear is tried again next time.
-				PlayerPrefs.SetInt("ClearCacheIndex", index);
+				PlayerPrefs.SetInt(EvmevanUtilities.CLEAR_CACHE_KEY, index);
 				PlayerPrefs.Save();
 			}
 		}
