@@ -21,25 +21,25 @@ public class ConnectivityProvider : IDisposable
 	/// Defines the time between pings.
 	/// </summary>
 	/// <value>The ping interval.</value>
-	public float PingInterval = 5f;
+	public float PingInterval = DEFAULT_PING_INTERVAL;
 
 	/// <summary>
 	/// Defines the timeout before failing the ping.
 	/// </summary>
 	/// <value>The ping timeout.</value>
-	public float PingTimeOut = 2.5f;
+	public float PingTimeOut = DEFAULT_PING_TIMEOUT;
 
 	/// <summary>
 	/// Defines the amount of failed pings in a row necessary 
 	/// from going from FullConnectivity to NoConnectivity.
 	/// </summary>
-	public int PingsNeededToFail = 3;
+	public int PingsNeededToFail = DEFAULT_PING_NEEDED_TO_FAIL;
 
 	/// <summary>
 	/// Defines the adress that the pings should be sent to.
 	/// For detecting connectivity.
 	/// </summary>
-	public string PingAddress = "8.8.8.8";
+	public string PingAddress = DEFAULT_PING_ADRESS;
 	/// <summary>
 	/// A generation number. Each ping coroutine keeps the number it started with and quits once
 	/// this differs. Bumping it ends the running test.

@@ -3,10 +3,10 @@ public class IOData : ManagerDataBase
     public int cacheMaxSize = -1;
     public int downloadRefreshInterval = -1;
     public int downloadTimeoutMilliseconds = 4000;
-    public float pingInterval = 5f;
-    public float pingTimeOut = 2.5f;
-    public int pingsNeededToFail = 3;
-    public string pingAdress = "8.8.8.8";
+    public float pingInterval = ConnectivityProvider.DEFAULT_PING_INTERVAL;
+    public float pingTimeOut = ConnectivityProvider.DEFAULT_PING_TIMEOUT;
+    public int pingsNeededToFail = ConnectivityProvider.DEFAULT_PING_NEEDED_TO_FAIL;
+    public string pingAdress = ConnectivityProvider.DEFAULT_PING_ADRESS;
     public bool postTargetRequests = false;
     public int loggingLevel;
     public bool allowGPS = true;
