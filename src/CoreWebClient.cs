@@ -66,7 +66,7 @@ public class CoreWebClient : WebClient
 
 		if (w != null) {
 			// The timeout is in milliseconds, so 4000 means 4 s.
-			w.Timeout = Timeout * 1;
+			w.Timeout = Timeout;
 		}
 
 		return w;
