@@ -240,7 +240,7 @@ public class DownloadStatus : IDisposable
             currentDownloadSampleBytes = bytesDownloadedThisSample;
             bytesDownloadedThisSample = 0L;
 
-            currentDownloadSampleRates.Enqueue((float)(currentDownloadSampleBytes) / (float)(SAMPLE_RATE));
+            currentDownloadSampleRates.Enqueue((float)currentDownloadSampleBytes / SAMPLE_RATE);
 
             while (currentDownloadSampleRates.Count > NUMBER_OF_SAMPLES)
                 currentDownloadSampleRates.Dequeue();
@@ -250,7 +250,7 @@ public class DownloadStatus : IDisposable
 
             // The count is at least one here because a sample was just queued, so this never
             // divides by zero.
-            downloadRateInBytes = sampleSum / (float)(currentDownloadSampleRates.Count);
+            downloadRateInBytes = sampleSum / currentDownloadSampleRates.Count;
 
             if (downloadRateChangedEvent != null)
                 downloadRateChangedEvent(downloadRateInBytes);
@@ -272,7 +272,7 @@ public class DownloadStatus : IDisposable
 
             // Progress is 0 while no download reports a total, since unknown totals are stored as
             // 0.
-            this.progressComplete = totalBytesToReceive == 0L ? 0f : (float) bytesReceived/(float) totalBytesToReceive;
+            this.progressComplete = totalBytesToReceive == 0L ? 0f : (float) bytesReceived/totalBytesToReceive;
         }
     }
 
