@@ -18,10 +18,7 @@ public class JSONSerializer : ISerializationHandler
 	{
 		ProcessSource<T>(ref source);
 
-		T result;
-		result = JsonConvert.DeserializeObject<T>(source, settings);
-
-		return result;
+		return JsonConvert.DeserializeObject<T>(source, settings);
 	}
 
     private void ProcessSource<T>(ref string source)
