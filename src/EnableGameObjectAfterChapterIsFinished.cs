@@ -11,12 +11,12 @@ public class EnableGameObjectAfterChapterIsFinished : MonoBehaviour {
 
 	// This chapter is not a chapter, this chapter is a flag that tells this class
 	// to enable a given game object
-	public int enableGameObjectOnChaper = -1;
+	public int enableGameObjectOnChapter = -1;
 
 	void OnEnable() 
 	{
 		// Is the current chapter, this one
-		if(EvmevanManager.Instance.CurrentTarget.CurrentChapter == enableGameObjectOnChaper)
+		if(EvmevanManager.Instance.CurrentTarget.CurrentChapter == enableGameObjectOnChapter)
 		{
 			HandleOnChangeChaptersFinished();
 		}

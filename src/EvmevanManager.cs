@@ -566,7 +566,7 @@ public class EvmevanManager : ConfigurationBase
 			yield return StartCoroutine(userManifest.UpdatePurchablesDataList (manifest.PurchasableDataList));
 			yield return StartCoroutine(userManifest.UpdatePreloadCharacters(manifest.SavedCharacters));
 			yield return new WaitForEndOfFrame ();
-			userManifest.UpdateVerionCode (manifest.ManifestVersionCode);
+			userManifest.UpdateVersionCode (manifest.ManifestVersionCode);
 			manifest = userManifest;
 			ContentManager.SaveManifest (manifest);
 			Debug.LogWarning ("Finished Updating Manifest...");

@@ -249,7 +249,7 @@ public class EvmevanManifest
         }
     }
 
-    public void UpdateVerionCode(int newCode)
+    public void UpdateVersionCode(int newCode)
     {
         manifestVersionCode = newCode;
     }

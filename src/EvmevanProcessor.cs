@@ -12,7 +12,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
     /// UI states in which no new extraction runs; in these the effect plays from the texture
     /// already held by the target.
     /// </summary>
-    public HashSet<string> nonExtrationStates = new HashSet<string>()
+    public HashSet<string> nonExtractionStates = new HashSet<string>()
     {
         "SavedCharacters",
         "Vision4DPlacement",
@@ -100,7 +100,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
         // unsubscribe makes textures arrive more than once.
         if (Extractor != null)
         {
-            Extractor.OnTargetExtracted += OnTextureAquired;
+            Extractor.OnTargetExtracted += OnTextureAcquired;
         }
         // The serialized list is replaced with an empty one, so sub-processes have to be added
         // after Initialize.
@@ -143,7 +143,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
             }
 
         }
-        if (!nonExtrationStates.Contains(UIManager.CurrentState))
+        if (!nonExtractionStates.Contains(UIManager.CurrentState))
         {
             Activate();
         }
@@ -159,7 +159,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
     {
         if (ready)
         {
-            // Setting the event to null drops all subscribers, which is why OnTextureAquired
+            // Setting the event to null drops all subscribers, which is why OnTextureAcquired
             // checks it for null.
             ActivateEffect = null;
             // The coroutine cannot start on an inactive object. In that case the sub-processes are
@@ -193,7 +193,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
 
     }
 
-    void OnTextureAquired(Texture2D t)
+    void OnTextureAcquired(Texture2D t)
     {
 
         if (ActivateEffect != null)

@@ -32,14 +32,14 @@ public static class EvmevanUtilities
     /// <param name="texture">The Texture</param>
     /// <param name="saveDirectory">The directory to save to</param>
     /// <returns>The save path</returns>
-    public static string SaveTexture(Texture2D texture, string saveDirectory, bool overide = false)
+    public static string SaveTexture(Texture2D texture, string saveDirectory, bool overwrite = false)
     {
         // The name returned is one that did not exist when checked, so CreateNew normally
-        // succeeds. Create is used only when overide is true.
+        // succeeds. Create is used only when overwrite is true.
         string path = NextAvailableFilename(saveDirectory + "/" + texture.name+".png");
         byte[] _bytes = texture.EncodeToPNG();
         FileStream file;
-        if(overide)
+        if(overwrite)
         {
             //Override existing file
             file = System.IO.File.Open(path,FileMode.Create);

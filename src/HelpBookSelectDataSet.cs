@@ -43,12 +43,12 @@ public class HelpBookSelectDataSet : MonoBehaviour, IHasOnClick
         // Choosing the book already selected goes to its page list; otherwise it switches dataset
         // and returns to AR.
         if (EvmevanManager.Instance.bookIDSelected == bookID)
-            GoToHelpeSelectPage();
+            GoToHelpSelectPage();
         else
             SwapSelectedBook();
     }
 
-    void GoToHelpeSelectPage()
+    void GoToHelpSelectPage()
     {
         // Makes the organizer open on the pages view.
         EvmevanManager.Instance.preSetOrganizerState = OrganizerState.Pages;
