@@ -9,7 +9,7 @@ public class HelpBookSelectState : MonoBehaviour, IHasOnClick
 
     public string menuState;
     public string bookID;
-    private string prevState;
+    private string previousDataSet;
     public string thisBook;
 
     #endregion
@@ -37,7 +37,7 @@ public class HelpBookSelectState : MonoBehaviour, IHasOnClick
     void Awake()
     {
         // Captured once at wake, so later changes to the previous set are not seen on click.
-        prevState = EvmevanManager.Instance.PreviousEvmevanSet.ToString();
+        previousDataSet = EvmevanManager.Instance.PreviousEvmevanSet.ToString();
     }
 
     void OnClick()
@@ -48,7 +48,7 @@ public class HelpBookSelectState : MonoBehaviour, IHasOnClick
         }
 
         // Compared as strings against the enum name of the previous set.
-        if (prevState == bookID)
+        if (previousDataSet == bookID)
         {
             EvmevanManager.Instance.preSetOrganizerState = OrganizerState.Pages;
             UIManager.ChangeMenuState("HelpSelectPage");

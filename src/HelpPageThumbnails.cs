@@ -163,7 +163,7 @@ public class HelpPageThumbnails : MonoBehaviour
     /// This will assign the texture to the thumbnail on PageGallery Scroll List.
     /// </summary>
     /// <param name="t"></param>
-    void ReceiveThumbnailTexture(Texture2D t, string url, string idk)
+    void ReceiveThumbnailTexture(Texture2D t, string url, string error)
     {
         if (t != null)
         {

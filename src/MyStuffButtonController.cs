@@ -36,19 +36,19 @@ public class MyStuffButtonController : MonoBehaviour, IHasOnClick {
 	{
 		if (organizer != null)
 		{
-			organizer.OnChangedStateEvent += Handle_organizerOnOrganizerStateChangedEvent;
+			organizer.OnChangedStateEvent += OnOrganizerStateChanged;
 		}
 	}
 
 	void Start ()
 	{
 		// Throws if no organizer is assigned, although Awake checks for null.
-		Handle_organizerOnOrganizerStateChangedEvent(organizer.State);
+		OnOrganizerStateChanged(organizer.State);
 	}
 	#endregion
 
 	#region Local Methods
-	void Handle_organizerOnOrganizerStateChangedEvent (OrganizerState inboundState)
+	void OnOrganizerStateChanged (OrganizerState inboundState)
 	{
 		// Only Inactive disables the button; every other organizer state enables it.
 		if (inboundState == OrganizerState.Inactive)

@@ -56,12 +56,12 @@ namespace UI.AppMenu.Intro
         private void InputCallback(string returnString)
         {
             int age;
-            const int g_AgeCutOff = 13;
+            const int ageCutOff = 13;
             if (int.TryParse(returnString,out age))
             {
                 // A year in the future gives a negative difference and is refused. A very small
                 // year such as 0 gives a large difference and passes.
-                if ((DateTime.Today.Year - age) >= g_AgeCutOff)
+                if ((DateTime.Today.Year - age) >= ageCutOff)
                 {
                     if (!string.IsNullOrEmpty(UIManager.privacyPolicy))
                     {
