@@ -49,7 +49,7 @@ public class ChangeOrganizerState : MonoBehaviour, IHasOnClick {
             this.init = true;
             // Subscribed only once the button is usable; no unsubscribe is shown, so the organizer
             // keeps a reference to this button.
-            this.organizer.OnChangedStateEvent += new Action<OrganizerState>(this.OnOrganizerStateChanged);
+            this.organizer.OnChangedStateEvent += this.OnOrganizerStateChanged;
         }
         if (this.init)
         {

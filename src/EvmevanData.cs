@@ -296,18 +296,15 @@ public class EvmevanData : ManagerDataBase
 
 			newEvmevanManager.Initialize(extractionSettings, contentManagerSettings, manifest);
 
-			ConfigurationBase config = newEvmevanManager as ConfigurationBase;
-
             container.RegisterChangedApplicationState(newEvmevanManager.HandleChangedApplicationState);
-			return config;
+			return newEvmevanManager;
 		}
 			
 		EvmevanManager.Instance.Initialize(extractionSettings, contentManagerSettings, manifest);
-		ConfigurationBase existingConfig = EvmevanManager.Instance as ConfigurationBase;
 
         container.RegisterChangedApplicationState(EvmevanManager.Instance.HandleChangedApplicationState);
 
-		return existingConfig;
+		return EvmevanManager.Instance;
 	}
 	#endregion
 

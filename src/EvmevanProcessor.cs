@@ -112,7 +112,7 @@ public abstract class EvmevanProcessor : MonoBehaviour
     {
 
         // Extraction starts only when every sub-process is Ready. An empty list also passes.
-        if (!subProcessors.ToList().Exists(p => { bool r = true; return p.Ready != r; }))
+        if (!subProcessors.Exists(p => !p.Ready))
         {
             if (Extractor != null)
             {

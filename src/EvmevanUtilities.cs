@@ -187,8 +187,7 @@ public static class EvmevanUtilities
         // that does not contain the base directory (-1) is also returned unchanged.
         if (startIndex > 0)
         {
-            string relativePath =path.Substring(startIndex);
-            return relativePath;
+            return path.Substring(startIndex);
         }
         return path;
     }

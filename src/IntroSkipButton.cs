@@ -22,7 +22,7 @@ internal class IntroSkipButton : MonoBehaviour, IHasOnClick
 
         // The intro view is removed immediately, before the state change, so it does not stay on
         // screen during the next transition.
-        ViewTransition.Prepare((View)splashIntroView, ViewTransition.Intent.Immediate, "Element Root").Play(false);
+        ViewTransition.Prepare(splashIntroView, ViewTransition.Intent.Immediate, "Element Root").Play(false);
 
         if (UIManager.splashEnabled)
         {
