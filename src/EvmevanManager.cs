@@ -500,7 +500,7 @@ public class EvmevanManager : ConfigurationBase
         foreach(var scanner in FindScanners(activeEvmevanSet.ToString()))
 		{
 			// The ColorAlive dataset is never destroyed here.
-			if(scanner.Initialized && scanner.XMLPath!="QCAR/EvmevanData/DataSet/EvmevanColorAlive.xml")
+			if(scanner.Initialized && scanner.XMLPath!=EvmevanUtilities.COLORALIVE_CRAYONS_DATASET)
 			{
 				scanner.DestroyTargets();
 			}
