@@ -500,7 +500,7 @@ public class EvmevanManager : ConfigurationBase
         foreach(var scanner in FindScanners(activeEvmevanSet.ToString()))
 		{
 			// The ColorAlive dataset is never destroyed here.
-			if(scanner.Initialized && scanner.XMLPath!="QCAR/EvmevanData/DataSet/EvmevanColorAlive.xml")
+			if(scanner.Initialized && scanner.XMLPath!=EvmevanUtilities.COLORALIVE_CRAYONS_DATASET)
 			{
 				scanner.DestroyTargets();
 			}
@@ -566,7 +566,7 @@ public class EvmevanManager : ConfigurationBase
 			yield return StartCoroutine(userManifest.UpdatePurchablesDataList (manifest.PurchasableDataList));
 			yield return StartCoroutine(userManifest.UpdatePreloadCharacters(manifest.SavedCharacters));
 			yield return new WaitForEndOfFrame ();
-			userManifest.UpdateVerionCode (manifest.ManifestVersionCode);
+			userManifest.UpdateVersionCode (manifest.ManifestVersionCode);
 			manifest = userManifest;
 			ContentManager.SaveManifest (manifest);
 			Debug.LogWarning ("Finished Updating Manifest...");
