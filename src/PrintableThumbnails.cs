@@ -176,7 +176,7 @@ public class PrintableThumbnails : MonoBehaviour,IHasOnClick {
 		pageItem.OnLockStatusUpdated -= pageItem_OnLockStatusUpdated;
 	}
 	
-	void ReceiveThumbnailTexture(Texture2D t, string url, string idk)
+	void ReceiveThumbnailTexture(Texture2D t, string url, string error)
 	{
 		if(t != null)
 		{

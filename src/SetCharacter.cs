@@ -80,11 +80,11 @@ public class SetCharacter : MonoBehaviour, IHasOnClick {
             bundlePath = JSONSerializer.InsertBundleVersion(bundlePath);
 
             var paths = new string[] { characterTexturePath, bundlePath };
-            // Paths[0] is the character texture because of the order of the array above; the
+            // requestedURLs[0] is the character texture because of the order of the array above; the
             // bundle at index 1 is only downloaded here and resolved again in ConfigureTargetData.
-            IOManager.Download(paths, (Paths, error) => {
+            IOManager.Download(paths, (requestedURLs, error) => {
                 if(error == null) {
-                    IOManager.GetTexture(Paths[0], SavedCharTexture, 512);
+                    IOManager.GetTexture(requestedURLs[0], SavedCharTexture, 512);
                     buttonComp.isEnabled = true;
                 }
             });
@@ -139,9 +139,9 @@ public class SetCharacter : MonoBehaviour, IHasOnClick {
             bundlePath = JSONSerializer.InsertBundleVersion(bundlePath);
 
             var paths = new string[] { characterTexturePath, bundlePath };
-            IOManager.Download(paths, (Paths, error) => {
+            IOManager.Download(paths, (requestedURLs, error) => {
                 if (error == null) {
-                    IOManager.GetTexture(Paths[0], SavedCharTexture, 512);
+                    IOManager.GetTexture(requestedURLs[0], SavedCharTexture, 512);
                     buttonComp.isEnabled = true;
                 }
             });
@@ -323,11 +323,11 @@ public class SetCharacter : MonoBehaviour, IHasOnClick {
     #endregion
 
     #region IO CALLBACKS
-    void SavedCharTexture(Texture2D t, string eh, string meh) {
+    void SavedCharTexture(Texture2D t, string url, string error) {
         extractedSavedTexture = t;
     }
 
-    void SavedThumbnail(Texture2D t, string s, string i) {
+    void SavedThumbnail(Texture2D t, string url, string error) {
         textureComp.mainTexture = t;
         labelComp.text = character.CharacterName;
     }
