@@ -249,13 +249,13 @@ public class ScreenCapture : MonoBehaviour
         EvmevanManager.Instance.SetCurrentTarget(data);
 
         // The handler is added on every capture and never removed here.
-        EvmevanManager.Instance.CurrentTarget.GetChapterController().OnChangeChaptersFinished += this.OnChangeChapterFisnish;
+        EvmevanManager.Instance.CurrentTarget.GetChapterController().OnChangeChaptersFinished += this.OnChangeChapterFinish;
         EvmevanManager.Instance.CurrentTarget.ChangeChapterIndex(1);
 
         ApplicationManager.Instance.AnalyticsReporter.LogCustomEvent("Failsafe_Character_Displayed");
     }
 
-    private void OnChangeChapterFisnish(int preChapter, int currentChapter)
+    private void OnChangeChapterFinish(int preChapter, int currentChapter)
     {
         if (currentChapter == 1)
         {
