@@ -119,15 +119,15 @@ public class SelfieMode : MonoBehaviour
 		_experienceCameraGO.transform.Rotate(90f, 0f, 0f);
 		_experienceCameraGO.tag = "MainCamera";
 
-		Camera _cameraType = _experienceCameraGO.AddComponent<Camera>();
-		_cameraType.orthographic = true;
-		_cameraType.orthographicSize = 100f;
+		Camera _camera = _experienceCameraGO.AddComponent<Camera>();
+		_camera.orthographic = true;
+		_camera.orthographicSize = 100f;
 		// This renders only layer 11, the layer the copied character is moved to.
-		_cameraType.cullingMask = 1 << 11;
+		_camera.cullingMask = 1 << 11;
 		// Depth-only clear at depth 4 draws the character over the camera feed rendered by
 		// lower-depth cameras.
-		_cameraType.clearFlags = CameraClearFlags.Depth;
-		_cameraType.depth = 4f;
+		_camera.clearFlags = CameraClearFlags.Depth;
+		_camera.depth = 4f;
 		_experienceCameraGO.AddComponent<AudioListener>();
 
 		Light _cameraLight = _experienceCameraGO.AddComponent<Light>();

@@ -28,8 +28,8 @@ namespace UI.AppMenu.ArMenu
 		{
 			tookScreenShot = true;
 			
-			GameObject stc = new GameObject("ScreenShot");
-			ScreenShotTool tool = stc.AddComponent<ScreenShotTool>();
+			GameObject host = new GameObject("ScreenShot");
+			ScreenShotTool tool = host.AddComponent<ScreenShotTool>();
 			tool.deactivateGUICamera = deactivateGUICamera;
 			tool.finishedEvent = finishedEvent;
 			tool.StartCoroutine("TakeShot");
