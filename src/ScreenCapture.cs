@@ -113,11 +113,11 @@ public class ScreenCapture : MonoBehaviour
         Color[] rpixels = result.GetPixels(0);
         // The two factors reduce to 1 / targetWidth, which maps the output columns onto 0..1
         // texture coordinates.
-        float incX = (1.0f / (float)imageIn.width) * ((float)imageIn.width / (float)targetWidth);
-        float incY = (1.0f / (float)imageIn.height) * ((float)imageIn.height / (float)targetHeight);
+        float incX = (1.0f / imageIn.width) * ((float)imageIn.width / targetWidth);
+        float incY = (1.0f / imageIn.height) * ((float)imageIn.height / targetHeight);
         for (int px = 0; px < rpixels.Length; px++)
         {
-            rpixels[px] = imageIn.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = imageIn.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

@@ -197,7 +197,7 @@ public class SelfieMode : MonoBehaviour
                 if (data.SelfieExtractCharacter && !FailSafeCharacterMode.instance.FailSafeActive)
                 {
                     newCharacter.transform.rotation = Quaternion.Euler(data.SelfieRotation);
-                    newCharacter.transform.localScale = Vector3.one * (float)data.SelfieScale;
+                    newCharacter.transform.localScale = Vector3.one * data.SelfieScale;
 
                     yield return StartCoroutine(AttachBaseBehaviors(newCharacter, data));
                     Debug.Log("Chracter Extraction Happend");
@@ -553,9 +553,9 @@ public class SelfieMode : MonoBehaviour
 			while (!QCARFinished)
 			{
 				if (useFront)
-					QCARFinished = TrackerManagerTools.CameraDevice.GetDirection() == CameraDirection.FRONT ? true : false;
+					QCARFinished = TrackerManagerTools.CameraDevice.GetDirection() == CameraDirection.FRONT;
 				else
-					QCARFinished = TrackerManagerTools.CameraDevice.GetDirection() == CameraDirection.BACK ? true : false;
+					QCARFinished = TrackerManagerTools.CameraDevice.GetDirection() == CameraDirection.BACK;
 
 				yield return new WaitForEndOfFrame();
 			}
