@@ -99,7 +99,6 @@ public class ColorizationProcessor : EvmevanProcessor {
                 colorRecoProcess.hueTol = derivedHue;
                 colorRecoProcess.briMin = derivedBrightnessMin;
                 colorRecoProcess.satMin = derivedSaturationMin;
-                colorRecoProcess.crayonID = color.ItemID;
                 colorRecoProcess.imageTarget = gameObject.GetComponent<Vuforia.ImageTargetBehaviour>();
                 colorRecoProcess.divisionNum = derivedPixelSteps;
                 // Throws when ParticleEffects has no entry for the crayon's ItemID.

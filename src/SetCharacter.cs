@@ -55,8 +55,6 @@ public class SetCharacter : MonoBehaviour, IHasOnClick {
         }
     }
 
-    static Action ob;
-
     public void Initialize(CharacterSaveData saveData, UIScrollView _scrollViewComp) {
         character = saveData;
 
