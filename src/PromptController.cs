@@ -26,20 +26,20 @@ public class PromptController : MonoBehaviour
 	private Action<string> 	button1ClickedInput;
 	private Action 			button2Clicked;
 	
-	private GameObject dragon;
+	private GameObject phone;
 	/// <summary>
 	/// Hides the scene object named "Phone_Whole" while a dialog is open and restores it on
 	/// disable; if it is absent, nothing is hidden or restored.
 	/// </summary>
 	private void OnEnable()
 	{
-		dragon = GameObject.Find("Phone_Whole");
-		if(dragon != null) {dragon.SetActive(false);}
+		phone = GameObject.Find("Phone_Whole");
+		if(phone != null) {phone.SetActive(false);}
 	}
 	
 	private void OnDisable()
 	{
-		if(dragon != null) {dragon.SetActive(true);}
+		if(phone != null) {phone.SetActive(true);}
 	}
 	
 	public void NoButtonPrompt(
@@ -377,7 +377,7 @@ public class PromptController : MonoBehaviour
 		}
 	}
 	
-	private void GetTexture(Texture2D t, string d, string b)
+	private void GetTexture(Texture2D t, string url, string error)
 	{
 		thumbnailComp.mainTexture = t;
 		AdjustThumbnail(thumbnailComp);
