@@ -235,9 +235,9 @@ public class ViewElement : MonoBehaviour
             ErrorSystem.RaiseSoftError(new Exception("No prefab found for " + element_name));
             return (null);
         }
-        GameObject elelement_object = (GameObject)GameObject.Instantiate(obj, Vector3.zero, Quaternion.identity);
+        GameObject element_object = (GameObject)GameObject.Instantiate(obj, Vector3.zero, Quaternion.identity);
 
-        return (FinishLoad(elelement_object, element_root_name));
+        return (FinishLoad(element_object, element_root_name));
     }
 
     public static ViewElement Load(GameObject obj, string element_root_name)
