@@ -150,9 +150,9 @@ namespace UI.UISystem.Data
 				uxStyle.color = entry.Value;
 				// Scales red, green and blue from 0–255 down to 0–1 (1/255); alpha is left
 				// unscaled. For example, 255 becomes 1.0 and 128 becomes about 0.502.
-				uxStyle.color.r *= 0.003921569f;
-				uxStyle.color.g *= 0.003921569f;
-				uxStyle.color.b *= 0.003921569f;
+				uxStyle.color.r *= 1f / 255f;
+				uxStyle.color.g *= 1f / 255f;
+				uxStyle.color.b *= 1f / 255f;
 
 				uxStyle.OnValidate();
 			}
