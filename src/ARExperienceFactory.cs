@@ -120,14 +120,14 @@ public class ARExperienceFactory : ExperienceFactory
         // For example, 1500 ms becomes 1.5 seconds.
         float timeToIntantiate = (float)(stopwatch.ElapsedMilliseconds * 0.001);
         // The bundle URL is passed in the content-id slot, with "null" used when it is empty.
-        string strAudioContentID = string.IsNullOrEmpty(bundleURL) ? "null" : bundleURL;
+        string contentID = string.IsNullOrEmpty(bundleURL) ? "null" : bundleURL;
 
         string extraData = "[Target: Name=" + parent.name + "]";
         ProfileReport.Report(ProfileReport.ProfileType.TargetToInstatiate, ProfileReport.ProfileFlag.End, extraData);
 
         if (analyticsReporter != null && analyticsParameters != null)
         {
-          this.analyticsReporter.LogExperienceInstantiationFinished(this.analyticsParameters.Value, strAudioContentID, timeToIntantiate);
+          this.analyticsReporter.LogExperienceInstantiationFinished(this.analyticsParameters.Value, contentID, timeToIntantiate);
         }
 
         // Returning here skips the cleanup below, which runs only on failure.

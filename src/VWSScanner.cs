@@ -437,7 +437,7 @@ public class VWSTargetData : ScannerTargetData
 		{
 			if (trackable != null)
 			{
-				var ite = trackable.gameObject.AddComponent<CoreTrackableEventHandler>();
+				var eventHandler = trackable.gameObject.AddComponent<CoreTrackableEventHandler>();
 
 
 				// Init the Target object decoupling the target from Vuforia
@@ -465,7 +465,7 @@ public class VWSTargetData : ScannerTargetData
 				if (result != 1)
 				{
 					// A target that could not be initialized is neither tracked nor added.
-					UnityEngine.Object.Destroy(ite);
+					UnityEngine.Object.Destroy(eventHandler);
 					targetCreationFailed(this);
 					var exception = new Exception("VWS Target Data: Target Request Complete: Could not initialize the target " + searchResult.TargetName + " and Init returned the value of " + result.ToString() + ".");
 					ErrorSystem.RaiseHardError(exception, ErrorKeys.INTERNAL_ERROR);
@@ -490,7 +490,7 @@ public class VWSTargetData : ScannerTargetData
 					Log.Debug("Setting OnTrackingFound (To Suspend Cloud Reco...)");
 				}
 
-				ite.RegisterTracking(
+				eventHandler.RegisterTracking(
 					target,
 					trackingFound,
 					trackingLost,

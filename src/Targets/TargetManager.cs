@@ -296,11 +296,10 @@ namespace Targets {
 				TargetFoundProcessUI();
 			}
 			// Cloud recognition is only stopped when the target came from cloud data or when the
-			// tracked count has reached maximumTargets. Despite its name, targetCountAtMax here is
-			// true when the count is below the limit, which it always is with -1 (unlimited).
+			// tracked count has reached maximumTargets, which it never has with -1 (unlimited).
 			bool usingLocalTarget = target.OriginType != typeof(VWSTargetData);
-			bool targetCountAtMax = maximumTargets == -1 || GetTargetsByStatus(TrackingStatus.Tracking).Count() < maximumTargets;
-			if(usingLocalTarget && targetCountAtMax) {
+			bool targetCountBelowMax = maximumTargets == -1 || GetTargetsByStatus(TrackingStatus.Tracking).Count() < maximumTargets;
+			if(usingLocalTarget && targetCountBelowMax) {
 				return;
 			}
 			Galdarix.App.AR.TrackerManagers.ITrackerManager trackerManger = TrackerManagerTools.TrackerManager;
