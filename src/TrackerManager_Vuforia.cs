@@ -234,17 +234,13 @@ public class TrackerManager_Vuforia : ITrackerManager
 	/// </summary>
 	public IEnumerable<DataSet> GetDataSets()
 	{
-		IEnumerable<DataSet> dataSets = null;
-
 		if (null == VuforiaImageTracker)
 		{
 			Utilities.Log.Warning("TrackerManager_Vuforia::GetDataSets -- ImageTracker is NULL.  Returning NULL.");
 			return null;
 		}
 
-		dataSets = VuforiaImageTracker.GetDataSets();
-
-		return dataSets;
+		return VuforiaImageTracker.GetDataSets();
 	}
 
 	public bool ActivateDataSet(DataSet dataSet)

@@ -305,12 +305,9 @@ public class VWSScanner : ScannerBase, ICloudRecoEventHandler, IConnectivityResp
 
 	void RequestFinderClearTrackables(bool reactivate)
 	{
-		// Copied into a local before the lambda captures it.
-		var rectivateCache = reactivate;
-
 		ARManager.WaitVuforiaInitialized(() =>
 		{
-			PluginFactory.TrackerManager.StopAndClearTrackables(rectivateCache);
+			PluginFactory.TrackerManager.StopAndClearTrackables(reactivate);
 		});
 	}
 
