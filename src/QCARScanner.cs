@@ -513,7 +513,7 @@ public class QCARScanner : ScannerBase, IConnectivityResponder
 		{
 			// Destroys all active datasets except the one whose path contains this ColorAlive
 			// entry, so that dataset survives every scanner's teardown.
-			List<DataSet> tmp = tracker.GetActiveDataSets().Where(p => !p.Path.Contains("QCAR/EvmevanData/DataSet/EvmevanColorAlive.xml")).ToList();
+			List<DataSet> tmp = tracker.GetActiveDataSets().Where(p => !p.Path.Contains(EvmevanUtilities.COLORALIVE_CRAYONS_DATASET)).ToList();
 			for (int i = 0; i < tmp.Count; i++)
 			{
 				StateManager stateManager = Vuforia.TrackerManager.Instance.GetStateManager();

@@ -272,7 +272,7 @@ public class Target : IARTarget, IAnalyticsDataTarget, IChapterData, IInitializa
             // later code must null-check those processors before use.
             if (experiences.Values.ToList().Exists(e => e.GetType() == typeof(ColorUnlockExperience)))
             {
-                gameObject.tag = "CrayonUnlock";
+                gameObject.tag = EvmevanUtilities.CRAYON_UNLOCK;
             }
             else
             {
@@ -722,7 +722,7 @@ public class Target : IARTarget, IAnalyticsDataTarget, IChapterData, IInitializa
 			UIManager.CurrentState == "SelfieMode"                    ||            
 			UIManager.CurrentState == "SelfieModeWithoutCameraButton" ||
 			UIManager.CurrentState == "HelpAlignPicture"              ||
-			gameObject.tag == "CrayonUnlock")
+			gameObject.tag == EvmevanUtilities.CRAYON_UNLOCK)
             return;
 
         Inject4DButtons injectChapterNavigator = gameObject.GetComponent<Inject4DButtons>();

@@ -50,7 +50,7 @@ public class TargetExtractionProcessor : EvmevanProcessor
 		var children = exp.GetComponentsInChildren<Transform>(true).ToList();
 		for(int i = 0; i < children.Count; i++)
 		{
-			if (!Drawables.Contains(children[i]) && children[i].tag == "Drawable")
+			if (!Drawables.Contains(children[i]) && children[i].tag == EvmevanUtilities.DRAWABLE_TAG)
 			{
 				Drawables.Add(children[i]);
 			}

@@ -292,7 +292,7 @@ namespace Targets {
 			// The casts to Target assume every found target is that type; any other
 			// IARTarget throws here.
 			EvmevanManager.Instance.SetCurrentTarget((Target)target);
-			if(((Target)target).Transform.tag != "CrayonUnlock") {
+			if(((Target)target).Transform.tag != EvmevanUtilities.CRAYON_UNLOCK) {
 				TargetFoundProcessUI();
 			}
 			// Cloud recognition is only stopped when the target came from cloud data or when the
