@@ -618,7 +618,7 @@ public class ApplicationManager : MonoBehaviour
 			PlayerPrefs.SetInt(GlobalDataKeys.PlayerPrefKeys.SHOWED_UPDATE_PROMPT, 0);
 		}
 		
-		if(configurationManager.UserSystemSleepTimeout())
+		if(configurationManager.UseSystemSleepTimeout())
 		{
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		}

@@ -215,7 +215,7 @@ public class ConfigurationManager
 			: null;
 	}
 
-    public bool UserSystemSleepTimeout()
+    public bool UseSystemSleepTimeout()
     {
         return configuration != null 
             ? configuration.UseSystemSleepTimeout()
