@@ -353,7 +353,7 @@ public class ApplicationManager : MonoBehaviour
 		DoEarlySystemInitialization();
 		
 		DoOnApplicationQuit += Loom.ShutDown;
-		DoOnApplicationPause += CheckRechabilityOnPause;
+		DoOnApplicationPause += CheckReachabilityOnPause;
 		StartCoroutine(CheckInternetConnectionTheFirstTime());
 		DoOnApplicationPause += ReInitCameraAfterPauseOnSplash;
 		
@@ -654,11 +654,11 @@ public class ApplicationManager : MonoBehaviour
 	/// Raises a connectivity error on resume when the network is down, and also once about one
 	/// second after startup.
 	/// </summary>
-	private void CheckRechabilityOnPause(bool pause)
+	private void CheckReachabilityOnPause(bool pause)
 	{
 		if(!pause && IOManager.IsDisconnectedFromNetwork)
 		{
-			string logResult = string.Format("Application Manager: CheckRechabilityOnPause: {0}",Application.internetReachability.ToString());
+			string logResult = string.Format("Application Manager: CheckReachabilityOnPause: {0}",Application.internetReachability.ToString());
 			ErrorSystem.RaiseHardError(new System.Net.WebException(logResult), GlobalDataKeys.ErrorKeys.NO_CONNECTIVITY_ERROR);
 		}
 	}
@@ -703,7 +703,7 @@ public class ApplicationManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(1f);
 		
-		CheckRechabilityOnPause(false);
+		CheckReachabilityOnPause(false);
 	}
 
 	

@@ -24,7 +24,7 @@ public class ConfigurationManager
 	/// Nothing is loaded until the identity request succeeds. Analytics and localization are only
 	/// wired up after that, so a failed identity request leaves the configuration null.
 	/// </summary>
-	public ConfigurationManager( Action analyticsInit, Action localizaionInit, Action notifyConfigurationUpdated, bool useLocalPath )
+	public ConfigurationManager( Action analyticsInit, Action localizationInit, Action notifyConfigurationUpdated, bool useLocalPath )
 	{
 		ApplicationManager.DoOnApplicationQuit += DeInit;
 		ApplicationManager.DoOnApplicationPause += DoOnApplicationPause;
@@ -37,7 +37,7 @@ public class ConfigurationManager
 			if ( string.IsNullOrEmpty( error ) )
 			{
 				CurrentIdentity = identity;
-				localizationInit = localizaionInit;
+				this.localizationInit = localizationInit;
 				analyticsInit();
 
 				SetConfiguration();

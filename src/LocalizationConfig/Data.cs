@@ -108,10 +108,10 @@ namespace LocalizationConfig
 			Set( currentLanguage );
 		}
 
-		private static void ProcessData( Data localiztion, string url, string error )
+		private static void ProcessData( Data localization, string url, string error )
 		{
 			if ( string.IsNullOrEmpty( error ) )
-				localiztion.Init();
+				localization.Init();
 			else
 				ErrorSystem.RaiseSoftError( new IOException( "LocalizationConfig.Data: ProcessData: Handle Localization Returned: " + error ) );
 		}
