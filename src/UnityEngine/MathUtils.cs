@@ -45,14 +45,14 @@ namespace UnityEngine
 
       float inverseLerp = 1.0f - lerp;
       float t2 = lerp * lerp;
-      float inverseT1 = inverseLerp * inverseLerp;
+      float inverseT2 = inverseLerp * inverseLerp;
 
       // At lerp 0.5 the weights are 0.25, 0.5, 0.25, putting the point halfway between the chord
       // midpoint and the control point.
       return new Vector3( 
-        inverseT1 * startOfCurve.x + 2f * lerp * inverseLerp * bezierCurveControlPoint.x + t2 * endOfCurve.x,
-        inverseT1 * startOfCurve.y + 2f * lerp * inverseLerp * bezierCurveControlPoint.y + t2 * endOfCurve.y,
-        inverseT1 * startOfCurve.z + 2f * lerp * inverseLerp * bezierCurveControlPoint.z + t2 * endOfCurve.z );
+        inverseT2 * startOfCurve.x + 2f * lerp * inverseLerp * bezierCurveControlPoint.x + t2 * endOfCurve.x,
+        inverseT2 * startOfCurve.y + 2f * lerp * inverseLerp * bezierCurveControlPoint.y + t2 * endOfCurve.y,
+        inverseT2 * startOfCurve.z + 2f * lerp * inverseLerp * bezierCurveControlPoint.z + t2 * endOfCurve.z );
     }
   }
 }
