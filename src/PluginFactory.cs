@@ -105,14 +105,9 @@ internal class PluginFactory
     /// </summary>
     public static void InitDecompressor()
     {
-        bool b = true;
-        // The flag is always taken from the configuration. The initial value is overwritten before
-        // it is read.
-        b = App.Main.Configuration.CoreIdentity.IsAndroidArt;
-
         // Android ART builds use the managed decompressor, and every other build uses the native
         // C++ one.
-        if (b)
+        if (App.Main.Configuration.CoreIdentity.IsAndroidArt)
         {
             decompressor = new AssetBundleDecompressor_CSharp();
         }
