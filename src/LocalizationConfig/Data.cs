@@ -184,7 +184,7 @@ namespace LocalizationConfig
 
 			// set it into the projects localization manager on the main object
 			Localization.Set(
-				language.ToString(),
+				language,
 				localizedTextLocalized );
 
 			// find and update all objects that use the UILocalize component.
