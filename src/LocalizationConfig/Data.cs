@@ -108,10 +108,10 @@ namespace LocalizationConfig
 			Set( currentLanguage );
 		}
 
-		private static void ProcessData( Data localiztion, string url, string error )
+		private static void ProcessData( Data localization, string url, string error )
 		{
 			if ( string.IsNullOrEmpty( error ) )
-				localiztion.Init();
+				localization.Init();
 			else
 				ErrorSystem.RaiseSoftError( new IOException( "LocalizationConfig.Data: ProcessData: Handle Localization Returned: " + error ) );
 		}
@@ -184,7 +184,7 @@ namespace LocalizationConfig
 
 			// set it into the projects localization manager on the main object
 			Localization.Set(
-				language.ToString(),
+				language,
 				localizedTextLocalized );
 
 			// find and update all objects that use the UILocalize component.
